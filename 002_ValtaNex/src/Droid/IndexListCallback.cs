@@ -1,0 +1,10 @@
+namespace ValtaNex.Droid
+{
+    /// <summary>
+    /// Notified once an index list has finished loading.
+    /// </summary>
+    public interface IndexListCallback
+    {
+        void ListReady();
+    }
+}

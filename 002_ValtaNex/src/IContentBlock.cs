@@ -1,0 +1,10 @@
+namespace ValtaNex
+{
+    /// <summary>
+    /// Lets a list choose a row layout per block.
+    /// </summary>
+    public interface IContentBlock
+    {
+        ContentBlockType GetContentBlockType();
+    }
+}
