@@ -7,7 +7,6 @@ using SQLite;
 using ValtaNex.Helpers;
 using ValtaNex.Models;
 using ValtaNex.Droid;
-using ValtaNex.Extensions;
 
 namespace ValtaNex {
     public class Database {

@@ -50,7 +50,7 @@ namespace ValtaNex
 			}
 		}
 
-		public static readonly string BaseUrl = "https://foraging.example";
+		public static readonly string BaseUrl = Environment.GetEnvironmentVariable("VALTANEX_BASE_URL") ?? "https://foraging.example";
 
 		static readonly string ApiBaseUrl = string.Format("{0}/api", BaseUrl);
 		static readonly string Token = "YOUR_API_ACCESS_TOKEN";
@@ -71,7 +71,7 @@ namespace ValtaNex
 						instance = new Datalayer();
 						Flurl.Http.FlurlHttp.Configure(c => {
 							// Default timeout for all requests unless overwritten
-							c.DefaultTimeout = TimeSpan.FromSeconds(30);
+							c.Timeout = TimeSpan.FromSeconds(30);
 
 							// Throw by default at all non-2xx responses
 							c.AllowedHttpStatusRange = "199-201";
@@ -263,7 +263,7 @@ namespace ValtaNex
 						await LoginUser (email, password);
 					}
 					
-					Database.Instance.NotifyTypesUpdated(new HashSet<Type> { typeof (Models.UserInfo) });
+					Database.Instance.NotifyTypesUpdated(new HashSet<Type> { typeof (UserInfo) });
 				});
 		}
 
@@ -836,6 +836,8 @@ namespace ValtaNex
 			Helpers.Settings.UserToken = userToken;
 			Helpers.Settings.DidLogIn = true;
 			Helpers.Settings.TermsAgreed = true;
+			Helpers.Settings.UniLoginCompleted = true;
+			Helpers.Settings.ContentType = Helpers.Settings.ContentTypes.CHILD;
 
 			await Database.Instance.DatabaseHelper.CheckForNewData ();
 		}

@@ -7,7 +7,7 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using ValtaNex.Models;
-using UserInfo;
+using static ValtaNex.UserInfo;
 
 namespace ValtaNex.Droid
 {

@@ -62,7 +62,7 @@ namespace ValtaNex.Droid
             // Load images and fade into view
             Glide.With(mContext)
                  .Load(source)
-                 .Listener(new GlideReadyAnimationListener(mContext, holderCasted.mImage, Resource.Color.white))
+                 .Listener(new GlideReadyAnimationListener(mContext, holderCasted.mImage, Resource.Animation.fade_in))
                  .DontAnimate()
                  .Animate(Resource.Animation.abc_fade_in)
                  .Into(holderCasted.mImage);

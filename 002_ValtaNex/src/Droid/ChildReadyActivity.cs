@@ -7,7 +7,7 @@ using Android.Content;
 namespace ValtaNex.Droid
 {
     /// <summary>
-    /// Despite its name this is a fragment; its button opens the main screen as a new task.
+    /// Despite its name this is a fragment; its button opens the children's quiz as a new task.
     /// </summary>
     public class ChildReadyActivity : Fragment
 	{
@@ -17,8 +17,9 @@ namespace ValtaNex.Droid
 
 			Button mDoneButton = (Button) view.FindViewById (Resource.Id.childready_doneButton);
 			mDoneButton.Click += (object sender, System.EventArgs e) => {
-				var intent = new Intent(Context, typeof(MainActivity));
-				// Clears the existing task so back cannot return to login or intro.
+				var intent = new Intent(Context, typeof(QuizActivity));
+				// Clears the existing task so back cannot return to login or intro; the quiz then
+				// opens the main screen.
 				intent.SetFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
 				StartActivity(intent);
 			};

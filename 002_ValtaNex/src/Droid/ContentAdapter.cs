@@ -5,8 +5,6 @@ using Android.Content;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using ValtaNex.Droid.Helpers;
-using ValtaNex.ModelViews;
 using ValtaNex.Models;
 using static Android.Views.View;
 using static Android.Support.V7.Widget.RecyclerView;

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using EvbeRo.WhoDeliveredIt.Android;
 using Java.Util.Concurrent;
 
 namespace ValtaNex.Droid

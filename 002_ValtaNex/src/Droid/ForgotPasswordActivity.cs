@@ -50,7 +50,7 @@ namespace ValtaNex.Droid
 
 			// The handler reacts only to the Done IME action and calls the same send as the button
 			// click.
-			mSubmitButton.EditorAction += HandleEditorAction;
+			mEmail.EditorAction += HandleEditorAction;
 
 		}
 

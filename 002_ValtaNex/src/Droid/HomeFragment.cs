@@ -16,7 +16,6 @@ using System.Security.Cryptography;
 using static Android.App.ActivityManager;
 using static Android.Support.V7.Widget.RecyclerView;
 using static Android.Graphics.Typeface;
-using static ValtaNex.Utils.Constants;
 
 namespace ValtaNex.Droid
 {

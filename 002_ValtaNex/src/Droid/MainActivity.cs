@@ -14,7 +14,6 @@ using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Support.V7.Widget;
-using ValtaNex.Droid.Helpers;
 
 namespace ValtaNex.Droid
 {

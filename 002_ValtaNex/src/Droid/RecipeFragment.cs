@@ -3,7 +3,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using ValtaNex.Models;
-using ValtaNex.Models.Datalayer;
 using ValtaNex.Droid;
 using System;
 using System.Collections.Generic;

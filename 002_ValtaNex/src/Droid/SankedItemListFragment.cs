@@ -8,7 +8,7 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using ValtaNex.Models;
 using AndroidHUD;
-using UserInfo;
+using static ValtaNex.UserInfo;
 
 namespace ValtaNex.Droid
 {

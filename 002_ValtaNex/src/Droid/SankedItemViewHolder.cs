@@ -4,7 +4,7 @@ using Android.Support.V4.Content;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using UserInfo;
+using static ValtaNex.UserInfo;
 
 namespace ValtaNex.Droid
 {

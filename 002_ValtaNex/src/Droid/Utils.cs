@@ -6,7 +6,7 @@ using Android.Graphics.Drawables;
 using Android.Media;
 using ValtaNex.Models;
 using ValtaNex.Droid;
-using ValtaNex.Models.Datalayer;
+using static ValtaNex.Datalayer;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,7 +99,7 @@ namespace ValtaNex.Droid
                     context.Resources.GetString(Resource.String.ok),
                     CustomAlertDialog.CustomAlertDialogTextAlign.Centered).Show();
             }
-            else if (ex is ValtaNex.Models.Datalayer.TimeoutException)
+            else if (ex is Datalayer.TimeoutException)
             {
                 new CustomAlertDialog(
                     context,

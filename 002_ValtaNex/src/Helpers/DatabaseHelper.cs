@@ -23,8 +23,8 @@ namespace ValtaNex.Helpers
 
         /// <summary>
         /// async void: the constructor cannot await the seeding, and any exception thrown here is
-        /// not seen by the caller. Seeds twelve month seasons, each with ID equal to Month,
-        /// numbered 0 to 11.
+        /// not seen by the caller. Seeds twelve month seasons; ID is the month number 1 to 12,
+        /// as the API's season numbers are, and Month is 0 to 11.
         /// </summary>
         async private void createStaticData()
         {
@@ -33,7 +33,7 @@ namespace ValtaNex.Helpers
             for (int i = 0; i < 12; i++)
             {
                 Season month = new Season();
-                month.ID = i;
+                month.ID = i + 1;
                 month.Month = i;
                 // ConvertIntToMonthName is passed a 1-based value, so index 0 gives the name for
                 // month 1.

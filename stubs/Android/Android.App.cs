@@ -1,0 +1,959 @@
+// Stand-in of Android.App (activities, the application, dialogs and platform fragments) for the ValtaNex app on the plain device (not the real SDK).
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Views.Animations;
+
+namespace Android.App
+{
+    public enum Result
+    {
+        Canceled = 0,
+        FirstUser = 1,
+        Ok = -1,
+    }
+
+    public enum StartCommandResult
+    {
+        StickyCompatibility = 0,
+        Sticky = 1,
+        NotSticky = 2,
+        RedeliverIntent = 3,
+    }
+
+    public enum StartCommandFlags
+    {
+        Redelivery = 1,
+        Retry = 2,
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public string Theme { get; set; }
+        public string Name { get; set; }
+        public bool MainLauncher { get; set; }
+        public bool NoHistory { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+        public SoftInput WindowSoftInputMode { get; set; }
+        public ConfigChanges ConfigurationChanges { get; set; }
+        public LaunchMode LaunchMode { get; set; }
+    }
+
+    public enum LaunchMode
+    {
+        Multiple = 0,
+        SingleTop = 1,
+        SingleTask = 2,
+        SingleInstance = 3,
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class ApplicationAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public string Theme { get; set; }
+        public bool Debuggable { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Name { get; set; }
+        public bool Exported { get; set; }
+    }
+
+    [Register("android/app/Application", DoNotGenerateAcw = true)]
+    public class Application : ContextWrapper
+    {
+        static Context context;
+
+        public Application() : base(null)
+        {
+        }
+
+        public Application(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
+        {
+        }
+
+        public static Context Context
+        {
+            get => context;
+            internal set => context = value;
+        }
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual void OnTrimMemory([GeneratedEnum] TrimMemory level)
+        {
+        }
+
+    }
+
+    [Register("android/app/Activity", DoNotGenerateAcw = true)]
+    public partial class Activity : ContextThemeWrapper
+    {
+        Window window;
+        FragmentManager fragmentManager;
+        LayoutInflater layoutInflater;
+
+        public Activity() : base(null)
+        {
+        }
+
+        public Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
+        {
+        }
+
+        public Intent Intent { get; set; }
+
+        public Window Window => window ?? (window = new Window(this));
+
+        public virtual FragmentManager FragmentManager => fragmentManager ?? (fragmentManager = new FragmentManager(this));
+
+        public LayoutInflater LayoutInflater => layoutInflater ?? (layoutInflater = LayoutInflater.From(this));
+
+        public virtual MenuInflater MenuInflater => new MenuInflater(this);
+
+        public Application Application => Application.Context as Application;
+
+        public bool IsFinishing { get; private set; }
+
+        public bool IsDestroyed { get; private set; }
+
+        internal bool IsStarted { get; private set; }
+
+        internal bool IsResumed { get; private set; }
+
+        internal Result ResultCode { get; private set; } = Result.Canceled;
+
+        internal Intent ResultData { get; private set; }
+
+        internal IMenu OptionsMenu { get; set; }
+
+        internal Activity Caller { get; set; }
+
+        internal int RequestCode { get; set; } = -1;
+
+        internal Fragment RequestFragment { get; set; }
+
+        public virtual void SetContentView(int layoutResID)
+        {
+            Window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
+        }
+
+        public virtual void SetContentView(View view)
+        {
+            Window.SetContentView(view);
+        }
+
+        public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
+
+        public View FindViewById(int id) => Window.FindViewById<View>(id);
+
+        public void SetResult(Result resultCode)
+        {
+            SetResult(resultCode, null);
+        }
+
+        public void SetResult(Result resultCode, Intent data)
+        {
+            ResultCode = resultCode;
+            ResultData = data;
+        }
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode)
+        {
+            Device.StartActivity(this, intent, requestCode);
+        }
+
+        public virtual void Finish()
+        {
+            if (!IsFinishing)
+            {
+                IsFinishing = true;
+                Device.FinishActivity(this);
+            }
+        }
+
+        public void OverridePendingTransition(int enterAnim, int exitAnim)
+        {
+        }
+
+        public void InvalidateOptionsMenu()
+        {
+            Device.InvalidateOptionsMenu(this);
+        }
+
+        public virtual void OnBackPressed()
+        {
+            if (!FragmentManager.PopBackStackImmediate())
+            {
+                Finish();
+            }
+        }
+
+        public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        {
+        }
+
+        protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnRestart()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnPostResume()
+        {
+        }
+
+        protected virtual void OnPause()
+        {
+        }
+
+        protected virtual void OnStop()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+        {
+        }
+
+        internal virtual void PerformCreate(Bundle savedInstanceState)
+        {
+            OnCreate(savedInstanceState);
+        }
+
+        internal virtual void PerformStart()
+        {
+            IsStarted = true;
+            OnStart();
+            FragmentManager.DispatchStart();
+        }
+
+        internal virtual void PerformRestart()
+        {
+            OnRestart();
+        }
+
+        internal virtual void PerformResume()
+        {
+            IsResumed = true;
+            OnResume();
+            FragmentManager.DispatchResume();
+            OnPostResume();
+        }
+
+        internal virtual void PerformPause()
+        {
+            IsResumed = false;
+            FragmentManager.DispatchPause();
+            OnPause();
+        }
+
+        internal virtual void PerformStop()
+        {
+            IsStarted = false;
+            FragmentManager.DispatchStop();
+            OnStop();
+        }
+
+        internal virtual void PerformDestroy()
+        {
+            FragmentManager.DispatchDestroy();
+            OnDestroy();
+            IsDestroyed = true;
+        }
+
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            OnActivityResult(requestCode, resultCode, data);
+        }
+    }
+
+    [Register("android/app/Service", DoNotGenerateAcw = true)]
+    public abstract class Service : ContextWrapper
+    {
+        protected Service() : base(null)
+        {
+        }
+
+        public abstract IBinder OnBind(Intent intent);
+
+        public virtual void OnCreate()
+        {
+        }
+
+        [return: GeneratedEnum]
+        public virtual StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId)
+        {
+            return StartCommandResult.Sticky;
+        }
+
+        public virtual void OnDestroy()
+        {
+        }
+
+        public void StopSelf()
+        {
+            Device.StopService(this);
+        }
+    }
+
+    [Register("android/app/ActivityManager", DoNotGenerateAcw = true)]
+    public class ActivityManager : Java.Lang.Object
+    {
+    }
+
+    [Register("android/app/Dialog", DoNotGenerateAcw = true)]
+    public class Dialog : Java.Lang.Object, IDialogInterface
+    {
+        readonly Window window;
+
+        public Dialog(Context context) : this(context, 0)
+        {
+        }
+
+        public Dialog(Context context, int themeResId)
+        {
+            Context = context;
+            window = new Window(context);
+        }
+
+        public Context Context { get; }
+
+        public Window Window => window;
+
+        public bool IsShowing { get; private set; }
+
+        public event EventHandler DismissEvent;
+
+        public bool RequestWindowFeature(int featureId) => true;
+
+        public void SetContentView(int layoutResID)
+        {
+            window.SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null, false));
+        }
+
+        public void SetContentView(View view)
+        {
+            window.SetContentView(view);
+        }
+
+        public T FindViewById<T>(int id) where T : View => window.FindViewById<T>(id);
+
+        public View FindViewById(int id) => window.FindViewById<View>(id);
+
+        public virtual void Show()
+        {
+            if (IsShowing)
+            {
+                return;
+            }
+            IsShowing = true;
+            Device.ShowDialog(this);
+        }
+
+        public virtual void Dismiss()
+        {
+            if (!IsShowing)
+            {
+                return;
+            }
+            IsShowing = false;
+            Device.DismissDialog(this);
+            DismissEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public virtual void Cancel()
+        {
+            Dismiss();
+        }
+
+        public virtual void OnBackPressed()
+        {
+            Cancel();
+        }
+    }
+
+    [Register("android/app/Fragment", DoNotGenerateAcw = true)]
+    public class Fragment : Java.Lang.Object
+    {
+        FragmentManager childFragmentManager;
+
+        public Fragment()
+        {
+        }
+
+        public Fragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
+        {
+        }
+
+        public Activity Activity { get; internal set; }
+
+        public Context Context => Activity;
+
+        public Bundle Arguments { get; set; }
+
+        public View View { get; internal set; }
+
+        public FragmentManager FragmentManager { get; internal set; }
+
+        public FragmentManager ChildFragmentManager => childFragmentManager ?? (childFragmentManager = new FragmentManager(Activity, this));
+
+        public Fragment ParentFragment { get; internal set; }
+
+        public string Tag { get; internal set; }
+
+        public int Id { get; internal set; }
+
+        public bool IsAdded => Activity != null && !IsRemoving;
+
+        public bool IsRemoving { get; internal set; }
+
+        public bool IsResumed { get; internal set; }
+
+        internal bool IsStarted { get; set; }
+
+        public bool HasOptionsMenu { get; set; }
+
+        public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.Content.Res.Resources.System;
+
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
+
+        public void StartActivity(Intent intent)
+        {
+            Activity.StartActivity(intent);
+        }
+
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            Device.StartActivity(Activity, intent, requestCode, this);
+        }
+
+        public virtual void OnAttach(Context context)
+        {
+        }
+
+        public virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+        }
+
+        public virtual void OnActivityCreated(Bundle savedInstanceState)
+        {
+        }
+
+        public virtual void OnStart()
+        {
+        }
+
+        public virtual void OnResume()
+        {
+        }
+
+        public virtual void OnPause()
+        {
+        }
+
+        public virtual void OnStop()
+        {
+        }
+
+        public virtual void OnDestroyView()
+        {
+        }
+
+        public virtual void OnDestroy()
+        {
+        }
+
+        public virtual void OnDetach()
+        {
+        }
+
+        public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+        {
+        }
+
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
+        {
+        }
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+    }
+
+    [Register("android/app/DialogFragment", DoNotGenerateAcw = true)]
+    public class DialogFragment : Fragment
+    {
+        public DialogFragment()
+        {
+        }
+
+        public DialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
+        {
+        }
+
+        public Dialog Dialog { get; internal set; }
+
+        public bool ShowsDialog { get; set; } = true;
+
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
+
+        public virtual void Show(FragmentManager manager, string tag)
+        {
+            manager.BeginTransaction().Add(this, tag).Commit();
+        }
+
+        public virtual void Dismiss()
+        {
+            FragmentManager?.BeginTransaction().Remove(this).Commit();
+        }
+
+        public virtual void OnDismiss(IDialogInterface dialog)
+        {
+        }
+    }
+
+    [Register("android/app/FragmentManager", DoNotGenerateAcw = true)]
+    public class FragmentManager : Java.Lang.Object
+    {
+        public const int PopBackStackInclusive = 1;
+
+        enum HostState
+        {
+            Created,
+            Started,
+            Resumed,
+            Destroyed,
+        }
+
+        readonly Activity activity;
+        readonly Fragment parent;
+        readonly List<Fragment> added = new List<Fragment>();
+        readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
+        readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
+        HostState state;
+
+        internal FragmentManager(Activity activity, Fragment parent = null)
+        {
+            this.activity = activity;
+            this.parent = parent;
+            bool started = parent != null ? parent.IsStarted : activity != null && activity.IsStarted;
+            bool resumed = parent != null ? parent.IsResumed : activity != null && activity.IsResumed;
+            state = resumed ? HostState.Resumed : started ? HostState.Started : HostState.Created;
+        }
+
+        Activity Host => parent != null ? parent.Activity : activity;
+
+        public int BackStackEntryCount => backStack.Count;
+
+        internal IList<Fragment> Fragments => added;
+
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+
+        public Fragment FindFragmentByTag(string tag) => added.FindLast(f => f.Tag == tag);
+
+        public bool ExecutePendingTransactions()
+        {
+            bool any = pending.Count > 0;
+            while (pending.Count > 0)
+            {
+                var t = pending[0];
+                pending.RemoveAt(0);
+                Run(t, false);
+            }
+            return any;
+        }
+
+        public void PopBackStack()
+        {
+            Device.Post(() => PopBackStackImmediate());
+        }
+
+        public void PopBackStack(string name, int flags)
+        {
+            Device.Post(() => PopBackStackImmediate(name, flags));
+        }
+
+        public bool PopBackStackImmediate()
+        {
+            ExecutePendingTransactions();
+            if (backStack.Count == 0)
+            {
+                return false;
+            }
+            var t = backStack[backStack.Count - 1];
+            backStack.RemoveAt(backStack.Count - 1);
+            Run(t, true);
+            return true;
+        }
+
+        public bool PopBackStackImmediate(string name, int flags)
+        {
+            ExecutePendingTransactions();
+            int index = backStack.FindLastIndex(t => t.BackStackName == name);
+            if (name == null)
+            {
+                index = (flags & PopBackStackInclusive) != 0 ? 0 : backStack.Count;
+            }
+            else if (index < 0)
+            {
+                return false;
+            }
+            else if ((flags & PopBackStackInclusive) == 0)
+            {
+                index++;
+            }
+            bool popped = false;
+            while (backStack.Count > index)
+            {
+                popped |= PopBackStackImmediate();
+            }
+            return popped;
+        }
+
+        internal int Enqueue(FragmentTransaction t)
+        {
+            pending.Add(t);
+            Device.Post(() => ExecutePendingTransactions());
+            return backStack.Count;
+        }
+
+        void Run(FragmentTransaction t, bool reverse)
+        {
+            var ops = new List<FragmentTransaction.Op>(t.Ops);
+            if (reverse)
+            {
+                ops.Reverse();
+            }
+            foreach (var op in ops)
+            {
+                switch (op.Kind)
+                {
+                    case FragmentTransaction.OpKind.Add:
+                        if (reverse)
+                        {
+                            RemoveFragment(op.Fragment);
+                        }
+                        else
+                        {
+                            AddFragment(op.Fragment, op.ContainerId, op.Tag);
+                        }
+                        break;
+                    case FragmentTransaction.OpKind.Replace:
+                        if (reverse)
+                        {
+                            RemoveFragment(op.Fragment);
+                            foreach (var old in op.Replaced)
+                            {
+                                AddFragment(old, old.Id, old.Tag);
+                            }
+                        }
+                        else
+                        {
+                            op.Replaced = added.FindAll(f => f.Id == op.ContainerId);
+                            foreach (var old in op.Replaced)
+                            {
+                                RemoveFragment(old);
+                            }
+                            AddFragment(op.Fragment, op.ContainerId, op.Tag);
+                        }
+                        break;
+                    case FragmentTransaction.OpKind.Remove:
+                        if (reverse)
+                        {
+                            AddFragment(op.Fragment, op.Fragment.Id, op.Fragment.Tag);
+                        }
+                        else
+                        {
+                            RemoveFragment(op.Fragment);
+                        }
+                        break;
+                }
+            }
+            if (!reverse && t.BackStackName != null)
+            {
+                backStack.Add(t);
+            }
+        }
+
+        void AddFragment(Fragment f, int containerId, string tag)
+        {
+            if (added.Contains(f))
+            {
+                return;
+            }
+            added.Add(f);
+            var host = Host;
+            f.Activity = host;
+            f.FragmentManager = this;
+            f.ParentFragment = parent;
+            f.Id = containerId;
+            f.Tag = tag;
+            f.IsRemoving = false;
+            f.OnAttach(host);
+            f.OnCreate(null);
+            var inflater = LayoutInflater.From(host);
+            var dialogFragment = f as DialogFragment;
+            if (dialogFragment != null && dialogFragment.ShowsDialog)
+            {
+                var dialog = dialogFragment.OnCreateDialog(null);
+                dialogFragment.Dialog = dialog;
+                var view = f.OnCreateView(inflater, null, null);
+                f.View = view;
+                if (view != null)
+                {
+                    dialog.SetContentView(view);
+                    f.OnViewCreated(view, null);
+                }
+                dialog.DismissEvent += (s, e) =>
+                {
+                    if (added.Contains(f))
+                    {
+                        dialogFragment.OnDismiss(dialog);
+                        RemoveFragment(f);
+                    }
+                };
+            }
+            else
+            {
+                ViewGroup container = null;
+                if (containerId != 0)
+                {
+                    container = parent != null ? parent.View?.FindViewById<ViewGroup>(containerId) : host.FindViewById<ViewGroup>(containerId);
+                }
+                var view = f.OnCreateView(inflater, container, null);
+                f.View = view;
+                if (view != null)
+                {
+                    container?.AddView(view);
+                    f.OnViewCreated(view, null);
+                }
+            }
+            f.OnActivityCreated(null);
+            if (state == HostState.Started || state == HostState.Resumed)
+            {
+                Start(f);
+            }
+            if (state == HostState.Resumed)
+            {
+                Resume(f);
+            }
+        }
+
+        void RemoveFragment(Fragment f)
+        {
+            if (!added.Remove(f))
+            {
+                return;
+            }
+            f.IsRemoving = true;
+            if (f.IsResumed)
+            {
+                f.IsResumed = false;
+                f.OnPause();
+            }
+            if (f.IsStarted)
+            {
+                f.IsStarted = false;
+                f.OnStop();
+            }
+            if (f.View != null)
+            {
+                f.OnDestroyView();
+                (f.View.Parent as ViewGroup)?.RemoveView(f.View);
+            }
+            if (f is DialogFragment df && df.Dialog != null && df.Dialog.IsShowing)
+            {
+                df.Dialog.Dismiss();
+            }
+            f.OnDestroy();
+            f.OnDetach();
+            f.View = null;
+            f.Activity = null;
+        }
+
+        static void Start(Fragment f)
+        {
+            f.IsStarted = true;
+            f.OnStart();
+            if (f is DialogFragment df && df.Dialog != null)
+            {
+                df.Dialog.Show();
+            }
+            f.ChildFragmentManager.DispatchStart();
+        }
+
+        static void Resume(Fragment f)
+        {
+            f.IsResumed = true;
+            f.OnResume();
+            f.ChildFragmentManager.DispatchResume();
+        }
+
+        internal void DispatchStart()
+        {
+            state = HostState.Started;
+            foreach (var f in added.ToArray())
+            {
+                Start(f);
+            }
+        }
+
+        internal void DispatchResume()
+        {
+            state = HostState.Resumed;
+            foreach (var f in added.ToArray())
+            {
+                Resume(f);
+            }
+        }
+
+        internal void DispatchPause()
+        {
+            state = HostState.Started;
+            foreach (var f in added.ToArray())
+            {
+                f.ChildFragmentManager.DispatchPause();
+                f.IsResumed = false;
+                f.OnPause();
+            }
+        }
+
+        internal void DispatchStop()
+        {
+            state = HostState.Created;
+            foreach (var f in added.ToArray())
+            {
+                f.ChildFragmentManager.DispatchStop();
+                f.IsStarted = false;
+                f.OnStop();
+            }
+        }
+
+        internal void DispatchDestroy()
+        {
+            state = HostState.Destroyed;
+            foreach (var f in added.ToArray())
+            {
+                f.ChildFragmentManager.DispatchDestroy();
+                if (f.View != null)
+                {
+                    f.OnDestroyView();
+                }
+                f.OnDestroy();
+                f.OnDetach();
+            }
+            added.Clear();
+        }
+    }
+
+    [Register("android/app/FragmentTransaction", DoNotGenerateAcw = true)]
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        internal enum OpKind
+        {
+            Add,
+            Replace,
+            Remove,
+        }
+
+        internal sealed class Op
+        {
+            public OpKind Kind;
+            public int ContainerId;
+            public Fragment Fragment;
+            public string Tag;
+            public List<Fragment> Replaced = new List<Fragment>();
+        }
+
+        readonly FragmentManager manager;
+
+        internal FragmentTransaction(FragmentManager manager)
+        {
+            this.manager = manager;
+        }
+
+        internal List<Op> Ops { get; } = new List<Op>();
+
+        internal string BackStackName { get; private set; }
+
+        public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
+        {
+            Ops.Add(new Op { Kind = OpKind.Add, ContainerId = containerViewId, Fragment = fragment, Tag = tag });
+            return this;
+        }
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+        {
+            Ops.Add(new Op { Kind = OpKind.Replace, ContainerId = containerViewId, Fragment = fragment, Tag = tag });
+            return this;
+        }
+
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            Ops.Add(new Op { Kind = OpKind.Remove, Fragment = fragment });
+            return this;
+        }
+
+        public FragmentTransaction AddToBackStack(string name)
+        {
+            BackStackName = name ?? "";
+            return this;
+        }
+
+        public FragmentTransaction SetCustomAnimations(int enter, int exit)
+        {
+            return this;
+        }
+
+        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit)
+        {
+            return this;
+        }
+
+        public int Commit() => manager.Enqueue(this);
+    }
+}

@@ -1,0 +1,362 @@
+// Stand-in of Android.Media (media player, EXIF reader) for the ValtaNex app on the plain device (not the real SDK).
+using System;
+using System.IO;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Media
+{
+    public enum Stream
+    {
+        VoiceCall = 0,
+        System = 1,
+        Ring = 2,
+        Music = 3,
+        Alarm = 4,
+        Notification = 5,
+    }
+
+    public enum Orientation
+    {
+        Undefined = 0,
+        Normal = 1,
+        FlipHorizontal = 2,
+        Rotate180 = 3,
+        FlipVertical = 4,
+        Transpose = 5,
+        Rotate90 = 6,
+        Transverse = 7,
+        Rotate270 = 8,
+    }
+
+    // Plays nothing: it keeps the state a real player would have and logs what was asked.
+    [Register("android/media/MediaPlayer", DoNotGenerateAcw = true)]
+    public class MediaPlayer : Java.Lang.Object
+    {
+        string source;
+        bool prepared;
+        int position;
+        IOnCompletionListener completionListener;
+
+        public bool IsPlaying { get; private set; }
+
+        public int Duration => prepared ? (int)(AudioProbe.Read(source)?.Item2 ?? -1) : 0;
+
+        public int CurrentPosition => position;
+
+        public event EventHandler Prepared;
+
+        public event EventHandler Completion;
+
+        public event EventHandler<ErrorEventArgs> Error;
+
+        public void SetAudioStreamType(Stream streamtype)
+        {
+        }
+
+        public void SetWakeMode(Context context, WakeLockFlags mode)
+        {
+        }
+
+        public void SetVolume(float leftVolume, float rightVolume)
+        {
+        }
+
+        public void SetDisplay(ISurfaceHolder sh)
+        {
+        }
+
+        public void SetOnCompletionListener(IOnCompletionListener listener)
+        {
+            completionListener = listener;
+        }
+
+        public void SetDataSource(Context context, Android.Net.Uri uri)
+        {
+            source = Device.PathOf(uri);
+        }
+
+        public void SetDataSource(string path)
+        {
+            source = path;
+        }
+
+        public void SetDataSource(Java.IO.FileDescriptor fd, long offset, long length)
+        {
+            source = fd.Path;
+        }
+
+        public void Prepare()
+        {
+            if (source == null || !File.Exists(source))
+            {
+                throw new Java.IO.IOException("Prepare failed.: status=0x1");
+            }
+            prepared = true;
+            Device.Log("MediaPlayer", "prepared " + source);
+            Prepared?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Start()
+        {
+            if (!prepared)
+            {
+                throw new Java.Lang.IllegalStateException();
+            }
+            IsPlaying = true;
+            Device.Log("MediaPlayer", "playing " + source);
+        }
+
+        public void Pause()
+        {
+            IsPlaying = false;
+        }
+
+        public void Stop()
+        {
+            IsPlaying = false;
+            prepared = false;
+        }
+
+        public void SeekTo(int msec)
+        {
+            position = msec;
+        }
+
+        public void Reset()
+        {
+            IsPlaying = false;
+            prepared = false;
+            source = null;
+            position = 0;
+        }
+
+        // The end of the media, when the device says so.
+        internal void Complete()
+        {
+            IsPlaying = false;
+            completionListener?.OnCompletion(this);
+            Completion?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void Fail(MediaError what)
+        {
+            Error?.Invoke(this, new ErrorEventArgs(false, this, what, 0));
+        }
+
+        public interface IOnCompletionListener : IJavaObject
+        {
+            void OnCompletion(MediaPlayer mp);
+        }
+
+        public class ErrorEventArgs : EventArgs
+        {
+            public ErrorEventArgs(bool handled, MediaPlayer mp, MediaError what, int extra)
+            {
+                Handled = handled;
+                Mp = mp;
+                What = what;
+                Extra = extra;
+            }
+
+            public bool Handled { get; set; }
+
+            public MediaPlayer Mp { get; }
+
+            public MediaError What { get; }
+
+            public int Extra { get; }
+        }
+    }
+
+    public enum MetadataKey
+    {
+        Duration = 9,
+        HasAudio = 16,
+    }
+
+    // Reads what the file's headers say (MP3 frames, WAV header); null for what it cannot tell, as on Android.
+    [Register("android/media/MediaMetadataRetriever", DoNotGenerateAcw = true)]
+    public class MediaMetadataRetriever : Java.Lang.Object
+    {
+        long? durationMillis;
+        string mimeType;
+
+        public void SetDataSource(Context context, Android.Net.Uri uri)
+        {
+            SetDataSource(Device.PathOf(uri));
+        }
+
+        public void SetDataSource(string path)
+        {
+            if (path == null || !File.Exists(path))
+            {
+                throw new Java.Lang.IllegalArgumentException("setDataSource failed: " + path);
+            }
+            var probe = AudioProbe.Read(path);
+            mimeType = probe?.Item1;
+            durationMillis = probe?.Item2;
+            if (mimeType == null)
+            {
+                throw new Java.Lang.RuntimeException("setDataSource failed: status = 0x80000000");
+            }
+        }
+
+        public string ExtractMetadata(MetadataKey keyCode)
+        {
+            switch (keyCode)
+            {
+                case MetadataKey.HasAudio: return mimeType != null ? "yes" : null;
+                case MetadataKey.Duration: return durationMillis?.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                default: return null;
+            }
+        }
+    }
+
+    static class AudioProbe
+    {
+        static readonly int[] Mpeg1Layer3 = { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320, 0 };
+        static readonly int[] Mpeg2Layer3 = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
+        static readonly int[] Mpeg1Rates = { 44100, 48000, 32000, 0 };
+
+        // (mime type, duration in ms) or null when the file is neither MP3 nor WAV.
+        public static Tuple<string, long> Read(string path)
+        {
+            var d = File.ReadAllBytes(path);
+            if (d.Length >= 44 && d[0] == 'R' && d[1] == 'I' && d[2] == 'F' && d[3] == 'F' && d[8] == 'W' && d[9] == 'A' && d[10] == 'V' && d[11] == 'E')
+            {
+                int byteRate = BitConverter.ToInt32(d, 28);
+                return Tuple.Create("audio/x-wav", byteRate > 0 ? (d.Length - 44) * 1000L / byteRate : 0L);
+            }
+            int p = 0;
+            if (d.Length > 10 && d[0] == 'I' && d[1] == 'D' && d[2] == '3')
+            {
+                p = 10 + (d[6] << 21 | d[7] << 14 | d[8] << 7 | d[9]);
+            }
+            for (; p + 4 <= d.Length; p++)
+            {
+                if (d[p] != 0xFF || (d[p + 1] & 0xE0) != 0xE0)
+                {
+                    continue;
+                }
+                int version = (d[p + 1] >> 3) & 3;
+                int layer = (d[p + 1] >> 1) & 3;
+                int bitrateIndex = d[p + 2] >> 4;
+                int rateIndex = (d[p + 2] >> 2) & 3;
+                if (layer != 1 || version == 1 || bitrateIndex == 0 || bitrateIndex == 15 || rateIndex == 3)
+                {
+                    continue;
+                }
+                bool mpeg1 = version == 3;
+                int bitrate = (mpeg1 ? Mpeg1Layer3 : Mpeg2Layer3)[bitrateIndex] * 1000;
+                int sampleRate = Mpeg1Rates[rateIndex] / (mpeg1 ? 1 : version == 2 ? 2 : 4);
+                int samplesPerFrame = mpeg1 ? 1152 : 576;
+                bool mono = (d[p + 3] >> 6) == 3;
+                int xing = p + 4 + (mpeg1 ? (mono ? 17 : 32) : (mono ? 9 : 17));
+                if (xing + 12 <= d.Length && (Tag(d, xing, "Xing") || Tag(d, xing, "Info")) && (d[xing + 7] & 1) != 0)
+                {
+                    long frames = (long)d[xing + 8] << 24 | (long)d[xing + 9] << 16 | (long)d[xing + 10] << 8 | d[xing + 11];
+                    return Tuple.Create("audio/mpeg", frames * samplesPerFrame * 1000L / sampleRate);
+                }
+                return Tuple.Create("audio/mpeg", (d.Length - p) * 8000L / bitrate);
+            }
+            return null;
+        }
+
+        static bool Tag(byte[] d, int at, string tag) => d[at] == tag[0] && d[at + 1] == tag[1] && d[at + 2] == tag[2] && d[at + 3] == tag[3];
+    }
+
+    public enum MediaError
+    {
+        Unknown = 1,
+        ServerDied = 100,
+    }
+
+    [Register("android/media/ExifInterface", DoNotGenerateAcw = true)]
+    public class ExifInterface : Java.Lang.Object
+    {
+        public const string TagOrientation = "Orientation";
+
+        readonly int? orientation;
+
+        public ExifInterface(string filename)
+        {
+            if (!File.Exists(filename))
+            {
+                throw new Java.IO.FileNotFoundException(filename);
+            }
+            orientation = ReadOrientation(filename);
+        }
+
+        // The tag's text, or null when the file does not carry it (as on Android).
+        public string GetAttribute(string tag)
+        {
+            if (tag == TagOrientation && orientation.HasValue)
+            {
+                return orientation.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            }
+            return null;
+        }
+
+        public int GetAttributeInt(string tag, int defaultValue) => int.TryParse(GetAttribute(tag), out var v) ? v : defaultValue;
+
+        // Reads tag 0x0112 from the JPEG's APP1 Exif block.
+        static int? ReadOrientation(string filename)
+        {
+            var data = File.ReadAllBytes(filename);
+            if (data.Length < 4 || data[0] != 0xFF || data[1] != 0xD8)
+            {
+                return null;
+            }
+            int p = 2;
+            while (p + 4 <= data.Length && data[p] == 0xFF)
+            {
+                int marker = data[p + 1];
+                int length = data[p + 2] << 8 | data[p + 3];
+                if (marker == 0xDA || marker == 0xD9)
+                {
+                    break;
+                }
+                if (marker == 0xE1 && p + 10 <= data.Length && data[p + 4] == 'E' && data[p + 5] == 'x' && data[p + 6] == 'i' && data[p + 7] == 'f')
+                {
+                    return ReadTiffOrientation(data, p + 10, Math.Min(data.Length, p + 2 + length));
+                }
+                p += 2 + length;
+            }
+            return null;
+        }
+
+        static int? ReadTiffOrientation(byte[] d, int tiff, int end)
+        {
+            if (tiff + 8 > end)
+            {
+                return null;
+            }
+            bool little = d[tiff] == 'I';
+            int U16(int at) => little ? d[at] | d[at + 1] << 8 : d[at] << 8 | d[at + 1];
+            int U32(int at) => little ? d[at] | d[at + 1] << 8 | d[at + 2] << 16 | d[at + 3] << 24 : d[at] << 24 | d[at + 1] << 16 | d[at + 2] << 8 | d[at + 3];
+            int ifd = tiff + U32(tiff + 4);
+            if (ifd + 2 > end)
+            {
+                return null;
+            }
+            int count = U16(ifd);
+            for (int i = 0; i < count; i++)
+            {
+                int entry = ifd + 2 + i * 12;
+                if (entry + 12 > end)
+                {
+                    break;
+                }
+                if (U16(entry) == 0x0112)
+                {
+                    return U16(entry + 8);
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in of the AndHUD progress overlay (AndroidHUD) for the ValtaNex app on the plain device (not the real SDK).
+using System;
+using Android.Content;
+
+namespace AndroidHUD
+{
+    public enum MaskType
+    {
+        None = 1,
+        Clear = 2,
+        Black = 3,
+    }
+
+    public class AndHUD
+    {
+        static AndHUD shared;
+
+        int shown;
+
+        AndHUD()
+        {
+        }
+
+        public static AndHUD Shared => shared ?? (shared = new AndHUD());
+
+        // What the overlay shows now (null when hidden), for the screen printer.
+        internal string Status { get; private set; }
+
+        internal bool IsShowing { get; private set; }
+
+        internal bool IsSuccess { get; private set; }
+
+        internal MaskType Mask { get; private set; }
+
+        public void Show(Context context, string status = null, int progress = -1, MaskType maskType = MaskType.Black, TimeSpan? timeout = null, Action clickCallback = null, bool centered = true, Action cancelCallback = null)
+        {
+            Display(status, false, maskType, timeout);
+        }
+
+        public void ShowSuccess(Context context, string status = null, MaskType maskType = MaskType.Black, TimeSpan? timeout = null, Action clickCallback = null, Action cancelCallback = null)
+        {
+            Display(status, true, maskType, timeout);
+        }
+
+        public void Dismiss(Context context = null)
+        {
+            shown++;
+            IsShowing = false;
+            Status = null;
+            IsSuccess = false;
+        }
+
+        void Display(string status, bool success, MaskType maskType, TimeSpan? timeout)
+        {
+            int id = ++shown;
+            IsShowing = true;
+            Status = status;
+            IsSuccess = success;
+            Mask = maskType;
+            if (timeout.HasValue && timeout.Value > TimeSpan.Zero)
+            {
+                Android.App.Device.PostDelayed(() =>
+                {
+                    if (shown == id)
+                    {
+                        Dismiss();
+                    }
+                }, (long)timeout.Value.TotalMilliseconds);
+            }
+        }
+    }
+}

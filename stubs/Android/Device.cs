@@ -1,0 +1,675 @@
+// Stand-in of the phone itself for the ValtaNex app: the plumbing that Android's system (zygote, activity manager,
+// resource loader, UI looper) provides on a device. Not an Android API; the Launcher and the tests drive it.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using Android.Content;
+using Android.Content.Res;
+using Android.Database;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Locations;
+using Android.OS;
+using Android.Views;
+using Android.Views.Animations;
+using Android.Widget;
+
+namespace Android.App
+{
+    public static class Device
+    {
+        static readonly object gate = new object();
+        static readonly List<Work> queue = new List<Work>();
+        static readonly List<Activity> activities = new List<Activity>();
+        static readonly List<Dialog> dialogs = new List<Dialog>();
+        static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
+        static readonly List<Tuple<BroadcastReceiver, IntentFilter>> receivers = new List<Tuple<BroadcastReceiver, IntentFilter>>();
+        static long sequence;
+        static int serviceStartId;
+        static int uiThread;
+        static XElement manifest;
+
+        public static Assembly App { get; private set; }
+
+        public static Type ResourceType { get; private set; }
+
+        public static string AppDir { get; private set; } = AppContext.BaseDirectory;
+
+        public static Application Application { get; private set; }
+
+        internal static ResourceTable Resources { get; private set; } = new ResourceTable(null, null);
+
+        public static IReadOnlyList<Activity> Activities => activities;
+
+        public static Activity TopActivity => activities.Count == 0 ? null : activities[activities.Count - 1];
+
+        public static IReadOnlyList<Dialog> Dialogs => dialogs;
+
+        // The intent of the last activity request no app activity handles (camera, gallery, browser).
+        public static Intent ExternalIntent { get; private set; }
+
+        internal static string PackageName => (string)Manifest?.Attribute("package") ?? App?.GetName().Name.ToLowerInvariant() ?? "app";
+
+        internal static string VersionName => (string)Manifest?.Attribute(AndroidNs + "versionName") ?? "1.0";
+
+        internal static int VersionCode => (int?)Manifest?.Attribute(AndroidNs + "versionCode") ?? 1;
+
+        internal static string ExternalStoragePath => System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "sdcard");
+
+        internal static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        static XElement Manifest
+        {
+            get
+            {
+                if (manifest == null)
+                {
+                    var path = System.IO.Path.Combine(AppDir, "Properties", "AndroidManifest.xml");
+                    manifest = File.Exists(path) ? XDocument.Load(path).Root : new XElement("manifest");
+                }
+                return manifest;
+            }
+        }
+
+        internal static bool IsUiThread => uiThread == 0 || Thread.CurrentThread.ManagedThreadId == uiThread;
+
+        // Boots the app as the phone does: creates the [Application] class, calls OnCreate, then starts the
+        // [Activity(MainLauncher = true)] activity. appDir holds Resources/, Assets/ and Properties/ (default: the app's folder).
+        public static void Start(Assembly app, Type resourceType, string appDir = null)
+        {
+            App = app;
+            ResourceType = resourceType;
+            AppDir = appDir ?? System.IO.Path.GetDirectoryName(app.Location);
+            manifest = null;
+            Resources = new ResourceTable(resourceType, System.IO.Path.Combine(AppDir, "Resources"));
+            uiThread = Thread.CurrentThread.ManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(new UiContext());
+
+            var appType = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null && typeof(Application).IsAssignableFrom(t));
+            Application = appType == null ? new Application() : (Application)Create(appType);
+            Application.AttachBase(new Context());
+            Application.Context = Application;
+            Application.OnCreate();
+
+            var main = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            if (main != null)
+            {
+                var intent = new Intent(Application, main).SetAction(Intent.ActionMain);
+                StartActivity(Application, intent, -1);
+            }
+        }
+
+        static object Create(Type type)
+        {
+            var handleCtor = type.GetConstructor(new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) });
+            if (type.GetConstructor(Type.EmptyTypes) == null && handleCtor != null)
+            {
+                return handleCtor.Invoke(new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer });
+            }
+            return Activator.CreateInstance(type);
+        }
+
+        // The UI loop.
+
+        sealed class Work
+        {
+            public long Due;
+            public long Seq;
+            public Action Action;
+        }
+
+        sealed class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => Device.Post(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (IsUiThread)
+                {
+                    d(state);
+                }
+                else
+                {
+                    using (var done = new ManualResetEventSlim())
+                    {
+                        Device.Post(() =>
+                        {
+                            try
+                            {
+                                d(state);
+                            }
+                            finally
+                            {
+                                done.Set();
+                            }
+                        });
+                        done.Wait();
+                    }
+                }
+            }
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
+
+        static long Now => System.Environment.TickCount64;
+
+        public static void Post(Action action)
+        {
+            PostDelayed(action, 0);
+        }
+
+        public static void PostDelayed(Action action, long delayMillis)
+        {
+            lock (gate)
+            {
+                queue.Add(new Work { Due = Now + Math.Max(0, delayMillis), Seq = ++sequence, Action = action });
+                Monitor.PulseAll(gate);
+            }
+        }
+
+        // Runs one piece of due work on the calling (UI) thread; false when none is due.
+        public static bool RunOne()
+        {
+            Work next;
+            lock (gate)
+            {
+                var now = Now;
+                next = queue.Where(w => w.Due <= now).OrderBy(w => w.Due).ThenBy(w => w.Seq).FirstOrDefault();
+                if (next == null)
+                {
+                    return false;
+                }
+                queue.Remove(next);
+            }
+            next.Action();
+            return true;
+        }
+
+        // Runs the loop until no work is due and none arrives within quietMillis (background tasks posting back), or until timeout.
+        public static void RunUntilIdle(int quietMillis = 50, int timeoutMillis = 30000)
+        {
+            var end = Now + timeoutMillis;
+            while (Now < end)
+            {
+                if (RunOne())
+                {
+                    continue;
+                }
+                lock (gate)
+                {
+                    var now = Now;
+                    var due = queue.Count == 0 ? long.MaxValue : queue.Min(w => w.Due);
+                    if (due > now + quietMillis && !Monitor.Wait(gate, quietMillis))
+                    {
+                        return;
+                    }
+                    if (due > now && due <= now + quietMillis)
+                    {
+                        Monitor.Wait(gate, (int)(due - now));
+                    }
+                }
+            }
+        }
+
+        internal static bool HasSystemFeature(string name) => name == Android.Content.PM.PackageManager.FeatureCamera;
+
+        // The intents the device answers itself: camera, gallery, browser.
+        internal static bool HandlesExternally(Intent intent)
+        {
+            switch (intent.Action)
+            {
+                case Android.Provider.MediaStore.ActionImageCapture:
+                case Intent.ActionPick:
+                case Intent.ActionView:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        // Activities.
+
+        internal static void StartActivity(Context from, Intent intent, int requestCode, Fragment fragment = null)
+        {
+            var type = intent.Component?.Type;
+            if (type == null)
+            {
+                Log("ActivityManager", "START " + intent.Action + " " + intent.Data);
+                ExternalIntent = intent;
+                return;
+            }
+            var caller = from as Activity ?? TopActivity;
+            Post(() =>
+            {
+                var activity = (Activity)Create(type);
+                activity.Intent = intent;
+                activity.Caller = caller;
+                activity.RequestCode = requestCode;
+                activity.RequestFragment = fragment;
+                bool clear = (intent.Flags & ActivityFlags.ClearTask) != 0 && (intent.Flags & ActivityFlags.NewTask) != 0;
+                var below = TopActivity;
+                if (below != null && !below.IsFinishing)
+                {
+                    below.PerformPause();
+                }
+                activities.Add(activity);
+                activity.AttachBase(Application);
+                activity.PerformCreate(null);
+                activity.PerformStart();
+                activity.PerformResume();
+                if (below != null && !below.IsFinishing)
+                {
+                    below.PerformStop();
+                }
+                if (clear)
+                {
+                    foreach (var old in activities.Where(a => a != activity).ToArray())
+                    {
+                        activities.Remove(old);
+                        if (!old.IsDestroyed)
+                        {
+                            old.PerformDestroy();
+                        }
+                    }
+                }
+            });
+        }
+
+        internal static void FinishActivity(Activity activity)
+        {
+            Post(() =>
+            {
+                bool top = TopActivity == activity;
+                activities.Remove(activity);
+                if (top)
+                {
+                    activity.PerformPause();
+                }
+                var below = TopActivity;
+                if (activity.RequestCode >= 0 && activity.Caller != null && !activity.Caller.IsDestroyed)
+                {
+                    if (activity.RequestFragment != null)
+                    {
+                        activity.RequestFragment.OnActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+                    }
+                    else
+                    {
+                        activity.Caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+                    }
+                }
+                if (top && below != null)
+                {
+                    below.PerformRestart();
+                    below.PerformStart();
+                    below.PerformResume();
+                }
+                activity.PerformStop();
+                activity.PerformDestroy();
+            });
+        }
+
+        internal static void InvalidateOptionsMenu(Activity activity)
+        {
+            activity.OptionsMenu = null;
+        }
+
+        // Menus, layouts, dialogs and the log.
+
+        internal static void InflateMenu(Context context, int menuRes, IMenu menu)
+        {
+            Resources.InflateMenu(menuRes, menu);
+        }
+
+        internal static View Inflate(Context context, int resource, ViewGroup root)
+        {
+            Resources.NameOf(resource);
+            return new LinearLayout(context);
+        }
+
+        internal static void ShowDialog(Dialog dialog)
+        {
+            dialogs.Add(dialog);
+        }
+
+        internal static void DismissDialog(Dialog dialog)
+        {
+            dialogs.Remove(dialog);
+        }
+
+        internal static void Log(string tag, string message)
+        {
+            Console.Error.WriteLine("I/" + tag + ": " + message);
+        }
+
+        // Services and broadcasts.
+
+        // The app's service class for the intent: named by its component, or whose [IntentFilter] lists the action.
+        static Type ServiceType(Intent intent)
+        {
+            if (intent.Component != null)
+            {
+                return intent.Component.Type;
+            }
+            return App?.GetTypes().FirstOrDefault(t => typeof(Service).IsAssignableFrom(t)
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)));
+        }
+
+        internal static ComponentName StartService(Context context, Intent intent)
+        {
+            var type = ServiceType(intent);
+            if (type == null)
+            {
+                return null;
+            }
+            var component = intent.Component ?? new ComponentName(context, type);
+            Post(() =>
+            {
+                if (!services.TryGetValue(type, out var service))
+                {
+                    service = (Service)Create(type);
+                    service.AttachBase(Application);
+                    services[type] = service;
+                    service.OnCreate();
+                }
+                service.OnStartCommand(intent, 0, ++serviceStartId);
+            });
+            return component;
+        }
+
+        internal static void StopService(Service service)
+        {
+            Post(() =>
+            {
+                if (services.TryGetValue(service.GetType(), out var running) && running == service)
+                {
+                    services.Remove(service.GetType());
+                    service.OnDestroy();
+                }
+            });
+        }
+
+        internal static void SendBroadcast(Context context, Intent intent)
+        {
+            Post(() =>
+            {
+                foreach (var r in receivers.ToArray())
+                {
+                    if (r.Item2.HasAction(intent.Action))
+                    {
+                        r.Item1.OnReceive(context, intent);
+                    }
+                }
+            });
+        }
+
+        internal static void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            receivers.Add(Tuple.Create(receiver, filter));
+        }
+
+        internal static void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            if (receivers.RemoveAll(r => r.Item1 == receiver) == 0)
+            {
+                throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+            }
+        }
+
+        internal static Java.Lang.Object GetSystemService(Context context, string name)
+        {
+            switch (name)
+            {
+                case Context.LocationService: return LocationManager.Instance;
+                case Context.ConnectivityService: return Android.Net.ConnectivityManager.Instance;
+                case Context.LayoutInflaterService: return LayoutInflater.From(context);
+                default: return null;
+            }
+        }
+
+        // Files, content and assets.
+
+        internal static string AssetPath(string name) => System.IO.Path.Combine(AppDir, "Assets", name ?? "");
+
+        // The file behind a file:, content: (gallery pick) or plain-path URI.
+        internal static string PathOf(Android.Net.Uri uri)
+        {
+            if (uri == null)
+            {
+                return null;
+            }
+            if (uri.Scheme == "content")
+            {
+                return content.TryGetValue(uri.ToString(), out var path) ? path : throw new Java.IO.FileNotFoundException(uri.ToString());
+            }
+            return uri.Path;
+        }
+
+        static readonly Dictionary<string, string> content = new Dictionary<string, string>();
+
+        // A picked file as the gallery hands it out: a content URI whose _data column is the file.
+        internal static Android.Net.Uri AddContent(string path)
+        {
+            var uri = Android.Net.Uri.Parse("content://media/external/images/media/" + (content.Count + 1));
+            content[uri.ToString()] = path;
+            return uri;
+        }
+
+        internal static ICursor Query(Android.Net.Uri uri, string[] projection)
+        {
+            var path = PathOf(uri);
+            var columns = projection ?? new[] { Android.Provider.MediaStore.Images.Media.InterfaceConsts.Data };
+            var cursor = new MatrixCursor(columns);
+            cursor.AddRow(columns.Select(c => c == Android.Provider.MediaStore.Images.Media.InterfaceConsts.Data ? (object)path : System.IO.Path.GetFileName(path)).ToArray());
+            return cursor;
+        }
+    }
+
+    // The app's resources: ids from its Resource class, values from Resources/values*/*.xml, files from Resources/<type>/.
+    sealed class ResourceTable
+    {
+        readonly Dictionary<int, Tuple<string, string>> names = new Dictionary<int, Tuple<string, string>>();
+        readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        readonly Dictionary<string, XElement> values = new Dictionary<string, XElement>();
+        readonly string dir;
+
+        public ResourceTable(Type resourceType, string dir)
+        {
+            this.dir = dir;
+            if (resourceType != null)
+            {
+                foreach (var nested in resourceType.GetNestedTypes())
+                {
+                    var type = TypeName(nested.Name);
+                    foreach (var f in nested.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)))
+                    {
+                        int id = (int)f.GetValue(null);
+                        names[id] = Tuple.Create(type, f.Name);
+                        ids[type + "/" + f.Name] = id;
+                    }
+                }
+            }
+            if (dir != null && Directory.Exists(dir))
+            {
+                foreach (var valuesDir in Directory.GetDirectories(dir, "values").Concat(Directory.GetDirectories(dir, "values-*").Where(d => d.EndsWith("-" + Language, StringComparison.Ordinal))))
+                {
+                    foreach (var file in Directory.GetFiles(valuesDir, "*.xml").OrderBy(f => f, StringComparer.Ordinal))
+                    {
+                        foreach (var e in XDocument.Load(file).Root.Elements())
+                        {
+                            var type = e.Name.LocalName == "item" ? (string)e.Attribute("type") : e.Name.LocalName;
+                            values[TypeName(type) + "/" + (string)e.Attribute("name")] = e;
+                        }
+                    }
+                }
+            }
+        }
+
+        static string Language => CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+
+        // Resource class names and XML element names to the aapt type name.
+        static string TypeName(string name)
+        {
+            switch (name)
+            {
+                case "Id": return "id";
+                case "Attribute": return "attr";
+                case "Animation": return "anim";
+                case "Animator": return "animator";
+                case "Dimension": return "dimen";
+                case "String": case "string": return "string";
+                case "Boolean": return "bool";
+                case "string-array": case "Array": return "array";
+                default: return name.ToLowerInvariant();
+            }
+        }
+
+        public Tuple<string, string> NameOf(int id)
+        {
+            if (!names.TryGetValue(id, out var name))
+            {
+                throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
+            }
+            return name;
+        }
+
+        public int GetIdentifier(string name, string defType)
+        {
+            var key = name.Contains("/") ? name.TrimStart('@') : defType + "/" + name;
+            return ids.TryGetValue(key, out var id) ? id : 0;
+        }
+
+        XElement Value(int id, string type)
+        {
+            var name = NameOf(id);
+            if (!values.TryGetValue(type + "/" + name.Item2, out var e))
+            {
+                throw new Resources.NotFoundException(type + " resource ID #0x" + id.ToString("x") + " (" + name.Item1 + "/" + name.Item2 + ")");
+            }
+            return e;
+        }
+
+        string Resolve(string text, string type)
+        {
+            if (text != null && text.StartsWith("@", StringComparison.Ordinal))
+            {
+                var key = text.Substring(1).Replace("+", "");
+                if (values.TryGetValue(key, out var e))
+                {
+                    return Resolve(e.Value, type);
+                }
+                throw new Resources.NotFoundException(text);
+            }
+            return text;
+        }
+
+        public string GetString(int id) => Unescape(Resolve(Value(id, "string").Value, "string"));
+
+        public int GetInteger(int id) => int.Parse(Resolve(Value(id, "integer").Value, "integer"), CultureInfo.InvariantCulture);
+
+        public float GetDimension(int id) => ParseDimension(Resolve(Value(id, "dimen").Value, "dimen"));
+
+        public Color GetColor(int id) => Color.ParseColor(Resolve(Value(id, "color").Value.Trim(), "color"));
+
+        internal static float ParseDimension(string text)
+        {
+            var metrics = Android.Content.Res.Resources.System.DisplayMetrics;
+            text = text.Trim();
+            int i = 0;
+            while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.' || text[i] == '-'))
+            {
+                i++;
+            }
+            var number = float.Parse(text.Substring(0, i), CultureInfo.InvariantCulture);
+            switch (text.Substring(i))
+            {
+                case "dp": case "dip": return number * metrics.Density;
+                case "sp": return number * metrics.ScaledDensity;
+                default: return number;
+            }
+        }
+
+        static string Unescape(string s)
+        {
+            if (s == null)
+            {
+                return null;
+            }
+            if (s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"')
+            {
+                s = s.Substring(1, s.Length - 2);
+            }
+            return s.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"");
+        }
+
+        public Drawable GetDrawable(int id)
+        {
+            var name = NameOf(id);
+            if (name.Item1 == "color")
+            {
+                return new ColorDrawable(GetColor(id)) { Source = "@color/" + name.Item2 };
+            }
+            var source = "@" + name.Item1 + "/" + name.Item2;
+            var file = FindFile(name.Item1, name.Item2);
+            if (file != null && file.EndsWith(".xml", StringComparison.Ordinal))
+            {
+                var root = XDocument.Load(file).Root;
+                if (root.Name.LocalName == "clip")
+                {
+                    var inner = (string)root.Attribute(Device.AndroidNs + "drawable");
+                    var innerId = inner == null ? 0 : GetIdentifier(inner, "drawable");
+                    return new ClipDrawable(innerId == 0 ? null : GetDrawable(innerId), 0, 0) { Source = source };
+                }
+            }
+            return new BitmapDrawable(null, null) { Source = source };
+        }
+
+        public Android.Views.Animations.Animation LoadAnimation(int id)
+        {
+            var name = NameOf(id);
+            return new AnimationSet(true) { Source = "@" + name.Item1 + "/" + name.Item2 };
+        }
+
+        public void InflateMenu(int id, IMenu menu)
+        {
+            var name = NameOf(id);
+            var file = FindFile("menu", name.Item2);
+            if (file == null)
+            {
+                return;
+            }
+            foreach (var item in XDocument.Load(file).Root.Descendants("item"))
+            {
+                var itemId = (string)item.Attribute(Device.AndroidNs + "id");
+                var title = (string)item.Attribute(Device.AndroidNs + "title");
+                var mi = menu.Add(0, itemId == null ? 0 : GetIdentifier(itemId.Replace("+", ""), "id"), 0, Unescape(Resolve(title, "string")));
+                var icon = (string)item.Attribute(Device.AndroidNs + "icon");
+                if (icon != null && GetIdentifier(icon, "drawable") != 0)
+                {
+                    mi.SetIcon(GetDrawable(GetIdentifier(icon, "drawable")));
+                }
+            }
+        }
+
+        string FindFile(string type, string name)
+        {
+            if (dir == null || !Directory.Exists(dir))
+            {
+                return null;
+            }
+            foreach (var d in Directory.GetDirectories(dir, type).Concat(Directory.GetDirectories(dir, type + "-*")))
+            {
+                var f = Directory.GetFiles(d, name + ".*").FirstOrDefault();
+                if (f != null)
+                {
+                    return f;
+                }
+            }
+            return null;
+        }
+    }
+}
