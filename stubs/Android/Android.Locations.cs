@@ -56,6 +56,11 @@ namespace Android.Locations
             listeners.RemoveAll(l => l.Item2 == listener);
         }
 
+        internal void RemoveAll()
+        {
+            listeners.Clear();
+        }
+
         // A fix from the device (the gps command).
         internal void Report(double latitude, double longitude)
         {

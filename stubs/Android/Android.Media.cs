@@ -39,6 +39,7 @@ namespace Android.Media
         string source;
         bool prepared;
         int position;
+        int starts;
         IOnCompletionListener completionListener;
 
         public bool IsPlaying { get; private set; }
@@ -51,7 +52,16 @@ namespace Android.Media
 
         public event EventHandler Completion;
 
-        public event EventHandler<ErrorEventArgs> Error;
+        // The stand-in player never fails.
+        public event EventHandler<ErrorEventArgs> Error
+        {
+            add
+            {
+            }
+            remove
+            {
+            }
+        }
 
         public void SetAudioStreamType(Stream streamtype)
         {
@@ -108,6 +118,17 @@ namespace Android.Media
             }
             IsPlaying = true;
             Device.Log("MediaPlayer", "playing " + source);
+            // The media ends after its length (a second when that is unknown, as for the placeholder videos).
+            int run = ++starts;
+            var left = Duration > 0 ? Duration - position : 1000;
+            Device.PostDelayed(() =>
+            {
+                if (IsPlaying && run == starts)
+                {
+                    position = Math.Max(position, Duration);
+                    Complete();
+                }
+            }, left);
         }
 
         public void Pause()
@@ -140,11 +161,6 @@ namespace Android.Media
             IsPlaying = false;
             completionListener?.OnCompletion(this);
             Completion?.Invoke(this, EventArgs.Empty);
-        }
-
-        internal void Fail(MediaError what)
-        {
-            Error?.Invoke(this, new ErrorEventArgs(false, this, what, 0));
         }
 
         public interface IOnCompletionListener : IJavaObject

@@ -408,6 +408,7 @@ namespace Android.Views
 
         void Run()
         {
+            Listener?.OnAnimationStart(null);
             if (alpha.HasValue)
             {
                 view.Alpha = alpha.Value;
@@ -434,7 +435,7 @@ namespace Android.Views
 
         public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            var view = Device.Inflate(context, resource, root);
+            var view = Device.Inflate(context, resource);
             if (root != null && attachToRoot)
             {
                 root.AddView(view);

@@ -420,14 +420,6 @@ namespace Android.Widget
             listener?.OnProgressChanged(this, Progress, fromUser);
         }
 
-        // What a finger drag does: start, move, stop.
-        internal void Drag(int value)
-        {
-            listener?.OnStartTrackingTouch(this);
-            SetProgress(value, true);
-            listener?.OnStopTrackingTouch(this);
-        }
-
         public interface IOnSeekBarChangeListener : IJavaObject
         {
             void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);

@@ -30,16 +30,14 @@ namespace AndroidHUD
 
         internal bool IsSuccess { get; private set; }
 
-        internal MaskType Mask { get; private set; }
-
         public void Show(Context context, string status = null, int progress = -1, MaskType maskType = MaskType.Black, TimeSpan? timeout = null, Action clickCallback = null, bool centered = true, Action cancelCallback = null)
         {
-            Display(status, false, maskType, timeout);
+            Display(status, false, timeout);
         }
 
         public void ShowSuccess(Context context, string status = null, MaskType maskType = MaskType.Black, TimeSpan? timeout = null, Action clickCallback = null, Action cancelCallback = null)
         {
-            Display(status, true, maskType, timeout);
+            Display(status, true, timeout);
         }
 
         public void Dismiss(Context context = null)
@@ -50,13 +48,12 @@ namespace AndroidHUD
             IsSuccess = false;
         }
 
-        void Display(string status, bool success, MaskType maskType, TimeSpan? timeout)
+        void Display(string status, bool success, TimeSpan? timeout)
         {
             int id = ++shown;
             IsShowing = true;
             Status = status;
             IsSuccess = success;
-            Mask = maskType;
             if (timeout.HasValue && timeout.Value > TimeSpan.Zero)
             {
                 Android.App.Device.PostDelayed(() =>

@@ -2,6 +2,7 @@
 // resource loader, UI looper) provides on a device. Not an Android API; the Launcher and the tests drive it.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -15,13 +16,15 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Locations;
 using Android.OS;
+using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
+using SkiaSharp;
 
 namespace Android.App
 {
-    public static class Device
+    public static partial class Device
     {
         static readonly object gate = new object();
         static readonly List<Work> queue = new List<Work>();
@@ -32,26 +35,20 @@ namespace Android.App
         static long sequence;
         static int serviceStartId;
         static int uiThread;
+        static int operations;
+        static int requests;
+        static bool watching;
         static XElement manifest;
 
-        public static Assembly App { get; private set; }
+        internal static Assembly App { get; private set; }
 
-        public static Type ResourceType { get; private set; }
+        static string AppDir { get; set; } = AppContext.BaseDirectory;
 
-        public static string AppDir { get; private set; } = AppContext.BaseDirectory;
-
-        public static Application Application { get; private set; }
+        static Application Application { get; set; }
 
         internal static ResourceTable Resources { get; private set; } = new ResourceTable(null, null);
 
-        public static IReadOnlyList<Activity> Activities => activities;
-
-        public static Activity TopActivity => activities.Count == 0 ? null : activities[activities.Count - 1];
-
-        public static IReadOnlyList<Dialog> Dialogs => dialogs;
-
-        // The intent of the last activity request no app activity handles (camera, gallery, browser).
-        public static Intent ExternalIntent { get; private set; }
+        static Activity TopActivity => activities.Count == 0 ? null : activities[activities.Count - 1];
 
         internal static string PackageName => (string)Manifest?.Attribute("package") ?? App?.GetName().Name.ToLowerInvariant() ?? "app";
 
@@ -80,10 +77,17 @@ namespace Android.App
 
         // Boots the app as the phone does: creates the [Application] class, calls OnCreate, then starts the
         // [Activity(MainLauncher = true)] activity. appDir holds Resources/, Assets/ and Properties/ (default: the app's folder).
+        // A second start first closes the running app (its activities, dialogs, services and queued work).
         public static void Start(Assembly app, Type resourceType, string appDir = null)
         {
+            Reset();
+            if (display == null)
+            {
+                // What the app writes to standard output goes to the device log (standard error), as on a phone.
+                display = Console.Out;
+                Console.SetOut(Console.Error);
+            }
             App = app;
-            ResourceType = resourceType;
             AppDir = appDir ?? System.IO.Path.GetDirectoryName(app.Location);
             manifest = null;
             Resources = new ResourceTable(resourceType, System.IO.Path.Combine(AppDir, "Resources"));
@@ -101,6 +105,91 @@ namespace Android.App
             {
                 var intent = new Intent(Application, main).SetAction(Intent.ActionMain);
                 StartActivity(Application, intent, -1);
+            }
+            var end = Now + 10000;
+            while (TopActivity?.IsResumed != true && Now < end)
+            {
+                if (!RunOne())
+                {
+                    Thread.Sleep(5);
+                }
+            }
+        }
+
+        static void Reset()
+        {
+            if (!watching)
+            {
+                watching = true;
+                DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+            }
+            foreach (var a in activities.Where(a => !a.IsDestroyed).Reverse().ToArray())
+            {
+                try
+                {
+                    a.PerformDestroy();
+                }
+                catch (Exception e)
+                {
+                    Crash(e);
+                }
+            }
+            activities.Clear();
+            dialogs.Clear();
+            services.Clear();
+            receivers.Clear();
+            content.Clear();
+            events.Clear();
+            photo = null;
+            LocationManager.Instance.RemoveAll();
+            AndroidHUD.AndHUD.Shared.Dismiss();
+            lock (gate)
+            {
+                queue.Clear();
+                operations = 0;
+            }
+        }
+
+        // An exception no app code caught: Android would end the app; the device reports it on the screen and goes on.
+        internal static void Crash(Exception e)
+        {
+            while ((e is TargetInvocationException || e is AggregateException) && e.InnerException != null)
+            {
+                e = e.InnerException;
+            }
+            Console.Error.WriteLine("E/AndroidRuntime: FATAL EXCEPTION: " + e);
+            events.Add("! " + e.GetType().Name + ": " + e.Message);
+        }
+
+        // Counts the HTTP requests in flight (HttpClient's diagnostic events), so the loop waits for their answers.
+        sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this, name => name.StartsWith("System.Net.Http.HttpRequestOut", StringComparison.Ordinal));
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key.EndsWith(".Start", StringComparison.Ordinal))
+                {
+                    Interlocked.Increment(ref requests);
+                }
+                else if (e.Key.EndsWith(".Stop", StringComparison.Ordinal))
+                {
+                    Interlocked.Decrement(ref requests);
+                }
+            }
+
+            public void OnCompleted()
+            {
+            }
+
+            public void OnError(Exception error)
+            {
             }
         }
 
@@ -154,16 +243,21 @@ namespace Android.App
             }
 
             public override SynchronizationContext CreateCopy() => this;
+
+            // async void methods: the loop is not idle while one is running.
+            public override void OperationStarted() => Interlocked.Increment(ref operations);
+
+            public override void OperationCompleted() => Interlocked.Decrement(ref operations);
         }
 
         static long Now => System.Environment.TickCount64;
 
-        public static void Post(Action action)
+        internal static void Post(Action action)
         {
             PostDelayed(action, 0);
         }
 
-        public static void PostDelayed(Action action, long delayMillis)
+        internal static void PostDelayed(Action action, long delayMillis)
         {
             lock (gate)
             {
@@ -173,7 +267,7 @@ namespace Android.App
         }
 
         // Runs one piece of due work on the calling (UI) thread; false when none is due.
-        public static bool RunOne()
+        static bool RunOne()
         {
             Work next;
             lock (gate)
@@ -186,31 +280,42 @@ namespace Android.App
                 }
                 queue.Remove(next);
             }
-            next.Action();
+            try
+            {
+                next.Action();
+            }
+            catch (Exception e)
+            {
+                Crash(e);
+            }
             return true;
         }
 
-        // Runs the loop until no work is due and none arrives within quietMillis (background tasks posting back), or until timeout.
-        public static void RunUntilIdle(int quietMillis = 50, int timeoutMillis = 30000)
+        // Runs the loop until it is idle: no work due within 3 s, no HTTP request in flight, and nothing run for
+        // 150 ms (2.5 s while an async void method is still running, e.g. one awaiting a dialog); at most timeoutMillis.
+        static void RunUntilIdle(int timeoutMillis = 30000)
         {
             var end = Now + timeoutMillis;
+            var last = Now;
             while (Now < end)
             {
                 if (RunOne())
                 {
+                    last = Now;
                     continue;
                 }
                 lock (gate)
                 {
                     var now = Now;
                     var due = queue.Count == 0 ? long.MaxValue : queue.Min(w => w.Due);
-                    if (due > now + quietMillis && !Monitor.Wait(gate, quietMillis))
+                    var quiet = requests > 0 || due - now < 3000 ? long.MaxValue : operations > 0 ? 2500 : 150;
+                    if (now - last >= quiet)
                     {
                         return;
                     }
-                    if (due > now && due <= now + quietMillis)
+                    if (due > now)
                     {
-                        Monitor.Wait(gate, (int)(due - now));
+                        Monitor.Wait(gate, (int)Math.Min(20, due - now));
                     }
                 }
             }
@@ -237,13 +342,17 @@ namespace Android.App
         internal static void StartActivity(Context from, Intent intent, int requestCode, Fragment fragment = null)
         {
             var type = intent.Component?.Type;
+            var caller = from as Activity ?? TopActivity;
             if (type == null)
             {
                 Log("ActivityManager", "START " + intent.Action + " " + intent.Data);
-                ExternalIntent = intent;
+                events.Add("> " + intent.Action + (intent.Data == null ? "" : " " + intent.Data));
+                if (requestCode >= 0)
+                {
+                    Post(() => Answer(caller, intent, requestCode, fragment));
+                }
                 return;
             }
-            var caller = from as Activity ?? TopActivity;
             Post(() =>
             {
                 var activity = (Activity)Create(type);
@@ -278,6 +387,54 @@ namespace Android.App
                     }
                 }
             });
+        }
+
+        // The device's camera and gallery: the camera writes a JPEG (the `photo` file, or a plain picture) to the
+        // intent's output; the gallery hands out the `photo` file as a content URI, or is cancelled without one.
+        static void Answer(Activity caller, Intent intent, int requestCode, Fragment fragment)
+        {
+            var result = Result.Canceled;
+            Intent data = null;
+            if (intent.Action == Android.Provider.MediaStore.ActionImageCapture && intent.Extras?.GetParcelable(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output)
+            {
+                var path = PathOf(output);
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+                if (photo != null && (photo.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || photo.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase)))
+                {
+                    File.Copy(photo, path, true);
+                }
+                else
+                {
+                    using (var bitmap = photo != null ? SKBitmap.Decode(photo) : new SKBitmap(640, 480))
+                    using (var jpeg = (photo != null ? bitmap : Fill(bitmap)).Encode(SKEncodedImageFormat.Jpeg, 90))
+                    {
+                        // As a phone camera does, with an Exif block whose Orientation (0x0112) is 1, normal.
+                        var bytes = jpeg.ToArray();
+                        var exif = new byte[] { 0xFF, 0xE1, 0, 34, (byte)'E', (byte)'x', (byte)'i', (byte)'f', 0, 0, (byte)'M', (byte)'M', 0, 42, 0, 0, 0, 8, 0, 1, 0x01, 0x12, 0, 3, 0, 0, 0, 1, 0, 1, 0, 0, 0, 0, 0, 0 };
+                        File.WriteAllBytes(path, bytes.Take(2).Concat(exif).Concat(bytes.Skip(2)).ToArray());
+                    }
+                }
+                result = Result.Ok;
+            }
+            else if (intent.Action == Intent.ActionPick && photo != null)
+            {
+                data = new Intent { Data = AddContent(photo) };
+                result = Result.Ok;
+            }
+            if (fragment != null)
+            {
+                fragment.OnActivityResult(requestCode, result, data);
+            }
+            else if (caller != null && !caller.IsDestroyed)
+            {
+                caller.PerformActivityResult(requestCode, result, data);
+            }
+        }
+
+        static SKBitmap Fill(SKBitmap bitmap)
+        {
+            bitmap.Erase(new SKColor(0x4c, 0x8c, 0x3c));
+            return bitmap;
         }
 
         internal static void FinishActivity(Activity activity)
@@ -325,11 +482,7 @@ namespace Android.App
             Resources.InflateMenu(menuRes, menu);
         }
 
-        internal static View Inflate(Context context, int resource, ViewGroup root)
-        {
-            Resources.NameOf(resource);
-            return new LinearLayout(context);
-        }
+        internal static View Inflate(Context context, int resource) => Resources.Inflate(context, resource);
 
         internal static void ShowDialog(Dialog dialog)
         {
@@ -397,6 +550,12 @@ namespace Android.App
         {
             Post(() =>
             {
+                // An explicit broadcast goes to a new instance of the receiver class the manifest declares.
+                if (intent.Component != null)
+                {
+                    ((BroadcastReceiver)Create(intent.Component.Type)).OnReceive(context, intent);
+                    return;
+                }
                 foreach (var r in receivers.ToArray())
                 {
                     if (r.Item2.HasAction(intent.Action))
@@ -609,39 +768,136 @@ namespace Android.App
         public Drawable GetDrawable(int id)
         {
             var name = NameOf(id);
-            if (name.Item1 == "color")
-            {
-                return new ColorDrawable(GetColor(id)) { Source = "@color/" + name.Item2 };
-            }
-            var source = "@" + name.Item1 + "/" + name.Item2;
-            var file = FindFile(name.Item1, name.Item2);
-            if (file != null && file.EndsWith(".xml", StringComparison.Ordinal))
+            return name.Item1 == "color" ? new ColorDrawable(GetColor(id)) { Source = "@color/" + name.Item2 } : LoadDrawable(name.Item1, name.Item2);
+        }
+
+        Drawable LoadDrawable(string type, string name)
+        {
+            var source = "@" + type + "/" + name;
+            var file = FindFile(type, name) ?? throw new Resources.NotFoundException("File " + source + " not found");
+            if (file.EndsWith(".xml", StringComparison.Ordinal))
             {
                 var root = XDocument.Load(file).Root;
                 if (root.Name.LocalName == "clip")
                 {
-                    var inner = (string)root.Attribute(Device.AndroidNs + "drawable");
-                    var innerId = inner == null ? 0 : GetIdentifier(inner, "drawable");
-                    return new ClipDrawable(innerId == 0 ? null : GetDrawable(innerId), 0, 0) { Source = source };
+                    return new ClipDrawable(Reference((string)root.Attribute(Device.AndroidNs + "drawable")), 0, 0) { Source = source };
                 }
             }
             return new BitmapDrawable(null, null) { Source = source };
         }
 
+        // A drawable attribute of a resource file: @drawable/x, @color/x or #colour.
+        Drawable Reference(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return null;
+            }
+            if (value.StartsWith("#", StringComparison.Ordinal))
+            {
+                return new ColorDrawable(Color.ParseColor(value)) { Source = value };
+            }
+            var parts = value.TrimStart('@').Split('/');
+            if (parts.Length != 2)
+            {
+                throw new Resources.NotFoundException(value);
+            }
+            return parts[0] == "color" ? new ColorDrawable(Color.ParseColor(Resolve(value, "color").Trim())) { Source = value } : LoadDrawable(parts[0], parts[1]);
+        }
+
         public Android.Views.Animations.Animation LoadAnimation(int id)
         {
             var name = NameOf(id);
+            if (FindFile(name.Item1, name.Item2) == null)
+            {
+                throw new Resources.NotFoundException("File @" + name.Item1 + "/" + name.Item2 + " not found");
+            }
             return new AnimationSet(true) { Source = "@" + name.Item1 + "/" + name.Item2 };
         }
+
+        // Layouts: one view per element, created by its class's (Context, IAttributeSet) constructor.
+        static readonly Dictionary<string, Type> viewTypes = new Dictionary<string, Type>();
+
+        public View Inflate(Context context, int id)
+        {
+            var name = NameOf(id);
+            var file = FindFile("layout", name.Item2) ?? throw new Resources.NotFoundException("File @layout/" + name.Item2 + " not found");
+            return CreateView(context, XDocument.Load(file).Root);
+        }
+
+        View CreateView(Context context, XElement e)
+        {
+            var attrs = new AttributeSet();
+            foreach (var a in e.Attributes().Where(a => !a.IsNamespaceDeclaration))
+            {
+                attrs.Add(a.Name.LocalName, a.Value);
+            }
+            var view = (View)Activator.CreateInstance(ViewType(e.Name.LocalName), context, attrs);
+            var value = attrs.GetAttributeValue(null, "id");
+            if (value != null && ids.TryGetValue("id/" + value.Substring(value.IndexOf('/') + 1), out var viewId))
+            {
+                view.Id = viewId;
+            }
+            value = attrs.GetAttributeValue(null, "text");
+            if (value != null && view is TextView text)
+            {
+                text.Text = Unescape(Resolve(value, "string"));
+            }
+            value = attrs.GetAttributeValue(null, "visibility");
+            if (value != null)
+            {
+                view.Visibility = value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
+            }
+            value = attrs.GetAttributeValue(null, "src");
+            if (value != null && view is ImageView image)
+            {
+                image.SetImageDrawable(Reference(value));
+            }
+            view.Background = Reference(attrs.GetAttributeValue(null, "background")) ?? view.Background;
+            foreach (var child in e.Elements())
+            {
+                ((ViewGroup)view).AddView(CreateView(context, child));
+            }
+            return view;
+        }
+
+        // Framework short names (TextView, WebView), [Register]ed Java names, or the app's own classes by full name.
+        static Type ViewType(string tag)
+        {
+            lock (viewTypes)
+            {
+                if (viewTypes.Count == 0)
+                {
+                    foreach (var t in typeof(View).Assembly.GetTypes().Where(t => typeof(View).IsAssignableFrom(t)))
+                    {
+                        var register = t.GetCustomAttribute<Android.Runtime.RegisterAttribute>();
+                        if (register != null)
+                        {
+                            viewTypes[register.Name.Replace('/', '.')] = t;
+                        }
+                    }
+                }
+                var names = tag.Contains('.') ? new[] { tag } : new[] { "android.widget." + tag, "android.view." + tag, "android.webkit." + tag };
+                foreach (var n in names)
+                {
+                    if (viewTypes.TryGetValue(n, out var known))
+                    {
+                        return known;
+                    }
+                }
+                var type = Device.App?.GetTypes().FirstOrDefault(t => typeof(View).IsAssignableFrom(t) && string.Equals(t.FullName, tag, StringComparison.OrdinalIgnoreCase));
+                return viewTypes[tag] = type ?? throw new Java.Lang.RuntimeException("Binary XML file: Error inflating class " + tag);
+            }
+        }
+
+        internal string IdName(int id) => names.TryGetValue(id, out var name) && name.Item1 == "id" ? name.Item2 : null;
+
+        internal string Label(string value) => value != null && value.StartsWith("@string/", StringComparison.Ordinal) ? Unescape(Resolve(value, "string")) : value;
 
         public void InflateMenu(int id, IMenu menu)
         {
             var name = NameOf(id);
-            var file = FindFile("menu", name.Item2);
-            if (file == null)
-            {
-                return;
-            }
+            var file = FindFile("menu", name.Item2) ?? throw new Resources.NotFoundException("File @menu/" + name.Item2 + " not found");
             foreach (var item in XDocument.Load(file).Root.Descendants("item"))
             {
                 var itemId = (string)item.Attribute(Device.AndroidNs + "id");

@@ -1,5 +1,5 @@
 // Stands in for the app's content and user server (Datalayer.BaseUrl + "/api", plus the UniLogin school sign-in and the media files).
-// Contract: shared/JOBS-AND-API.md section 2 and /tmp/plan.md. State lives in memory for the server's life.
+// It serves the API contract that the app's Datalayer reads. State lives in memory for the server's life.
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using Microsoft.AspNetCore.Http.Features;

@@ -132,7 +132,7 @@ public class Store
 		Uploads[u.AvatarKey] = image;
 	}
 
-	// GET /api/User, with the exact names of /tmp/plan.md.
+	// GET /api/User, with the names that the app's UserInfo reads.
 	public object UserInfo(User u, string baseUrl) => new
 	{
 		UserId = u.Id,

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ValtaNex.Tests
+{
+    // One scratch data folder, one in-process content server and the booted app for the whole run:
+    // the app reads HOME and VALTANEX_BASE_URL once, as a phone's app reads its settings.
+    public static class TestEnv
+    {
+        public static string BaseUrl { get; private set; }
+
+        public static string Home { get; private set; }
+
+        [ModuleInitializer]
+        internal static void Init()
+        {
+            Home = Directory.CreateTempSubdirectory("valtanex-home").FullName;
+            Environment.SetEnvironmentVariable("HOME", Home);
+            var server = ForagingApi.Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            server.StartAsync().GetAwaiter().GetResult();
+            BaseUrl = server.Urls.First();
+            Environment.SetEnvironmentVariable("VALTANEX_BASE_URL", BaseUrl);
+            // The app is booted as the launcher boots it, on a thread of its own so the test threads
+            // keep their own synchronization context.
+            var boot = new Thread(() => Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource)));
+            boot.Start();
+            boot.Join();
+        }
+
+        // The season rows are seeded without being awaited when the database opens.
+        public static async Task<Database> Db()
+        {
+            var db = Database.Instance;
+            for (int i = 0; i < 100 && (await db.GetSeasons()).Count < 12; i++)
+            {
+                await Task.Delay(20);
+            }
+            return db;
+        }
+    }
+}
