@@ -45,4 +45,25 @@ namespace ValtaNex.Tests
             return db;
         }
     }
+
+    // A test that drives the app on the device from its own thread, which becomes the UI thread:
+    // Start boots the app afresh; Query reads the database off that thread; the test thread's own
+    // synchronization context comes back afterwards.
+    public abstract class DeviceTest : IDisposable
+    {
+        readonly SynchronizationContext context = SynchronizationContext.Current;
+
+        protected static string Start()
+        {
+            TestEnv.Db().GetAwaiter().GetResult();
+            Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource));
+            return Android.App.Device.Screen();
+        }
+
+        protected static string Do(string command) => Android.App.Device.Command(command);
+
+        protected static T Query<T>(Func<Task<T>> query) => Task.Run(query).GetAwaiter().GetResult();
+
+        public void Dispose() => SynchronizationContext.SetSynchronizationContext(context);
+    }
 }
