@@ -454,10 +454,8 @@ namespace ValtaNex {
         public async Task<List<Bookmark>> GetBookmarks ()
         {
             // Bookmarks whose entity no longer exists as an Ingredient or Recipe are left out.
-            // Because the join is on ID only, a bookmark can also match when an ingredient or
-            // recipe with the same ID exists, whatever its Type.
-            var ing_bookmarks = await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Ingredient AS i ON b.EntityID = i.ID");
-            var rec_bookmarks = await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Recipe AS r ON b.EntityID = r.ID");
+            var ing_bookmarks = await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Ingredient AS i ON b.EntityID = i.ID WHERE b.Type = ?", "Ingredient");
+            var rec_bookmarks = await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Recipe AS r ON b.EntityID = r.ID WHERE b.Type = ?", "Recipe");
 
             // Newest first, assuming Bookmark IDs grow with insertion order.
             return ing_bookmarks.Concat (rec_bookmarks).OrderByDescending (o => o.ID).ToList ();

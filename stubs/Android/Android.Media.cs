@@ -39,6 +39,7 @@ namespace Android.Media
         string source;
         bool prepared;
         int position;
+        long since;
         int starts;
         IOnCompletionListener completionListener;
 
@@ -46,7 +47,8 @@ namespace Android.Media
 
         public int Duration => prepared ? (int)(AudioProbe.Read(source)?.Item2 ?? -1) : 0;
 
-        public int CurrentPosition => position;
+        // While playing, the position runs on with the clock from where playback last started.
+        public int CurrentPosition => IsPlaying ? (int)Math.Min(position + System.Environment.TickCount64 - since, Duration > 0 ? Duration : int.MaxValue) : position;
 
         public event EventHandler Prepared;
 
@@ -107,7 +109,8 @@ namespace Android.Media
             }
             prepared = true;
             Device.Log("MediaPlayer", "prepared " + source);
-            Prepared?.Invoke(this, EventArgs.Empty);
+            // Android delivers onPrepared through the looper of the player's thread, after prepare() has returned.
+            Device.Post(() => Prepared?.Invoke(this, EventArgs.Empty));
         }
 
         public void Start()
@@ -116,8 +119,18 @@ namespace Android.Media
             {
                 throw new Java.Lang.IllegalStateException();
             }
+            if (IsPlaying)
+            {
+                return;
+            }
             IsPlaying = true;
             Device.Log("MediaPlayer", "playing " + source);
+            Schedule();
+        }
+
+        void Schedule()
+        {
+            since = System.Environment.TickCount64;
             // The media ends after its length (a second when that is unknown, as for the placeholder videos).
             int run = ++starts;
             var left = Duration > 0 ? Duration - position : 1000;
@@ -133,11 +146,13 @@ namespace Android.Media
 
         public void Pause()
         {
+            position = CurrentPosition;
             IsPlaying = false;
         }
 
         public void Stop()
         {
+            position = CurrentPosition;
             IsPlaying = false;
             prepared = false;
         }
@@ -145,6 +160,10 @@ namespace Android.Media
         public void SeekTo(int msec)
         {
             position = msec;
+            if (IsPlaying)
+            {
+                Schedule();
+            }
         }
 
         public void Reset()

@@ -1,4 +1,4 @@
-// Stand-in of Android.Webkit (a web view that follows the page's redirects and tells its client) for the ValtaNex app on the plain device (not the real SDK).
+// Stand-in of Android.Webkit (a web view that follows the redirects of loopback pages and tells its client; other addresses are never fetched) for the ValtaNex app on the plain device (not the real SDK).
 using System;
 using System.Net;
 using System.Net.Http;
@@ -99,7 +99,7 @@ namespace Android.Webkit
         {
         }
 
-        // Fetches the page off the UI thread; each URL of the redirect chain gets OnPageStarted, the last one OnPageFinished.
+        // Fetches a loopback page off the UI thread (other URLs only get the two calls); each URL of the redirect chain gets OnPageStarted, the last one OnPageFinished.
         public void LoadUrl(string url)
         {
             int mine = ++load;
@@ -146,7 +146,7 @@ namespace Android.Webkit
         static async Task<Tuple<string, string>> Fetch(string url)
         {
             var uri = new System.Uri(url);
-            if (uri.Scheme != "http" && uri.Scheme != "https")
+            if (uri.Scheme != "http" && uri.Scheme != "https" || !uri.IsLoopback)
             {
                 return Tuple.Create<string, string>(null, url);
             }

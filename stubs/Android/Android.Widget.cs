@@ -420,6 +420,14 @@ namespace Android.Widget
             listener?.OnProgressChanged(this, Progress, fromUser);
         }
 
+        // A finger that takes the thumb, drags it to the value and lets go.
+        internal void Drag(int value)
+        {
+            listener?.OnStartTrackingTouch(this);
+            SetProgress(value, true);
+            listener?.OnStopTrackingTouch(this);
+        }
+
         public interface IOnSeekBarChangeListener : IJavaObject
         {
             void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);

@@ -60,6 +60,8 @@ namespace AndroidHUD
                 {
                     if (shown == id)
                     {
+                        // A message that came and went between two screens still shows in the printout.
+                        Android.App.Device.Note("~ HUD \"" + status + "\"" + (success ? " ✓" : ""));
                         Dismiss();
                     }
                 }, (long)timeout.Value.TotalMilliseconds);

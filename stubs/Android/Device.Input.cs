@@ -128,6 +128,10 @@ namespace Android.App
                     return tab.Select;
                 case "refresh":
                     return Find<SwipeRefreshLayout>(args[0]).PerformRefresh;
+                case "seek":
+                    var bar = Find<SeekBar>(args[0]);
+                    var to = int.Parse(args[1], CultureInfo.InvariantCulture);
+                    return () => bar.Drag(to);
                 case "gps":
                     var lat = double.Parse(args[0], CultureInfo.InvariantCulture);
                     var lng = double.Parse(args[1], CultureInfo.InvariantCulture);
@@ -142,7 +146,7 @@ namespace Android.App
                 case "screen":
                     return () => { };
                 default:
-                    throw new CommandException("unknown command '" + verb + "' (tap, type, done, back, menu, tab, refresh, gps, photo, wait, screen, quit)");
+                    throw new CommandException("unknown command '" + verb + "' (tap, type, done, back, menu, tab, refresh, seek, gps, photo, wait, screen, quit)");
             }
         }
 
@@ -259,6 +263,8 @@ namespace Android.App
             while (Now < end);
             return false;
         }
+
+        internal static void Note(string line) => events.Add(line);
 
         static string Events()
         {
@@ -402,6 +408,8 @@ namespace Android.App
                     return (label.Text.Length > 0 ? " " + Quote(label.Text) : "") + string.Concat(label.CompoundDrawables.Where(d => d != null).Select(d => " " + d));
                 case ImageView image when image.Drawable is Android.Graphics.Drawables.BitmapDrawable bitmap && bitmap.Source == null && bitmap.Bitmap != null:
                     return " bitmap " + bitmap.Bitmap.Width + "x" + bitmap.Bitmap.Height;
+                case ImageView image when image.Drawable is Android.Graphics.Drawables.ClipDrawable clip:
+                    return " " + ImageName(clip.ToString()) + " level " + clip.Level;
                 case ImageView image:
                     return image.Drawable == null ? "" : " " + ImageName(image.Drawable.ToString());
                 case Toolbar toolbar when (activity as AppCompatActivity)?.SupportActionBar?.Toolbar == toolbar:

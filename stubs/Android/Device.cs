@@ -293,7 +293,7 @@ namespace Android.App
 
         // Runs the loop until it is idle: no work due within 3 s, no HTTP request in flight, and nothing run for
         // 150 ms (2.5 s while an async void method is still running, e.g. one awaiting a dialog); at most timeoutMillis.
-        static void RunUntilIdle(int timeoutMillis = 30000)
+        public static void RunUntilIdle(int timeoutMillis = 30000)
         {
             var end = Now + timeoutMillis;
             var last = Now;

@@ -227,6 +227,7 @@ public static class Server
 		return b.ToArray();
 	}
 
-	// About one second of silence: 38 MPEG-1 Layer III frames (128 kbit/s, 44.1 kHz, mono) with empty side info.
-	static readonly byte[] Mp3 = Enumerable.Range(0, 38).SelectMany(_ => new byte[] { 0xFF, 0xFB, 0x90, 0xC0 }.Concat(new byte[413])).ToArray();
+	// A minute and a half of silence, as long as a short audio guide: 2500 MPEG-2 Layer III frames (8 kbit/s, 16 kHz, mono,
+	// 36 bytes and 36 ms each) with empty side info.
+	static readonly byte[] Mp3 = Enumerable.Range(0, 2500).SelectMany(_ => new byte[] { 0xFF, 0xF3, 0x18, 0xC0 }.Concat(new byte[32])).ToArray();
 }

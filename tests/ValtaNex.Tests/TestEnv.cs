@@ -27,9 +27,13 @@ namespace ValtaNex.Tests
             server.StartAsync().GetAwaiter().GetResult();
             BaseUrl = server.Urls.First();
             Environment.SetEnvironmentVariable("VALTANEX_BASE_URL", BaseUrl);
-            // The app is booted as the launcher boots it, on a thread of its own so the test threads
-            // keep their own synchronization context.
-            var boot = new Thread(() => Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource)));
+            // The app is booted as the launcher boots it, and its first sync finishes, on a thread of
+            // its own so the test threads keep their own synchronization context.
+            var boot = new Thread(() =>
+            {
+                Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource));
+                Android.App.Device.RunUntilIdle();
+            });
             boot.Start();
             boot.Join();
         }
@@ -55,7 +59,7 @@ namespace ValtaNex.Tests
 
         protected static string Start()
         {
-            TestEnv.Db().GetAwaiter().GetResult();
+            Task.Run(TestEnv.Db).GetAwaiter().GetResult();
             Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource));
             return Android.App.Device.Screen();
         }

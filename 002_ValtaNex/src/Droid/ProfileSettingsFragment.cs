@@ -279,6 +279,7 @@ namespace ValtaNex.Droid
 				await Datalayer.Instance.UpdateUser(mEditName.Text, mEditEmail.Text, mEditPassword.Text, base64Image);
 
 				// Get new data
+				mUserInfo = null;
 				await Datalayer.Instance.GetUser();
 
 				AndroidHUD.AndHUD.Shared.ShowSuccess(Context, Resources.GetString(Resource.String.progress_success), AndroidHUD.MaskType.Clear, System.TimeSpan.FromSeconds(2));
