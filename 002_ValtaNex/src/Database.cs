@@ -454,8 +454,8 @@ namespace ValtaNex {
         public async Task<List<Bookmark>> GetBookmarks ()
         {
             // Bookmarks whose entity no longer exists as an Ingredient or Recipe are left out.
-            var ing_bookmarks = await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Ingredient AS i ON b.EntityID = i.ID WHERE b.Type = ?", "Ingredient");
-            var rec_bookmarks = await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Recipe AS r ON b.EntityID = r.ID WHERE b.Type = ?", "Recipe");
+            var ing_bookmarks = (await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Ingredient AS i ON b.EntityID = i.ID")).Where (b => b.Type == "Ingredient");
+            var rec_bookmarks = (await Connection.QueryAsync<Bookmark> ("SELECT b.* FROM Bookmark AS b JOIN Recipe AS r ON b.EntityID = r.ID")).Where (b => b.Type == "Recipe");
 
             // Newest first, assuming Bookmark IDs grow with insertion order.
             return ing_bookmarks.Concat (rec_bookmarks).OrderByDescending (o => o.ID).ToList ();

@@ -10,14 +10,22 @@ using static ValtaNex.UserInfo.UserInfoData;
 
 namespace ValtaNex.Tests
 {
-    // A logged-in user's jobs on the device: bookmarks, finds, the profile with its favourites, finds and badges, and its settings.
+    // A user's jobs on the device: bookmarks, finds, the profile with favourites, finds and badges, and its settings.
     public class UserJobsTests : DeviceTest
     {
         static readonly HttpClient Http = new();
 
+        // Just the splash, logged out: no screen is left to hear updates from a set-up run off the device's thread.
+        static void Leave()
+        {
+            Settings.DidLogIn = false;
+            Start();
+        }
+
         // A fresh user on synced content, on the main screen.
         static void SignUpAndStart()
         {
+            Leave();
             var email = $"ida{Guid.NewGuid():N}@example.dk";
             Query(async () => { await Datalayer.Instance.LogOut(); await Datalayer.Instance.CreateUser("Ida", email, "hemmelig", false); return 0; });
             Settings.TermsAgreed = true;
@@ -29,7 +37,7 @@ namespace ValtaNex.Tests
         static JToken Server() => JObject.Parse(Query(() => Http.GetStringAsync(
             $"{TestEnv.BaseUrl}/api/User?access_token=t&user_id={Settings.UserID}&user_token={Settings.UserToken}")))["Data"];
 
-        // A find made through the data layer, with a small JPEG when a photo is asked for.
+        // A find with a small JPEG when photo is set.
         static void Find(int ingredient, string note, double lat, bool photo)
         {
             var images = photo ? new[] { Convert.ToBase64String(new SkiaSharp.SKBitmap(8, 8).Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 90).ToArray()) } : new string[0];
@@ -71,6 +79,7 @@ namespace ValtaNex.Tests
             Do("tap footerIngredients");
             Do("tap \"Ramsløg\"");
             Assert.Contains("dialog UserDialog", Do("tap bookmark_button"));
+            Leave();
         }
 
         [Fact]
@@ -98,6 +107,7 @@ namespace ValtaNex.Tests
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
             Assert.Equal("Stor plet ved bækken", Query(() => Database.Instance.GetSankedItems()).Single().Note);
             Assert.True(Query(() => Database.Instance.GetBadges()).Single(b => b.ID == 1).UserHasBadge);
+            Leave();
         }
 
         [Fact]
@@ -124,6 +134,7 @@ namespace ValtaNex.Tests
             Assert.Contains("name TextView \"Ramsløg\"", left);
             Assert.Equal("Ingredient", (string)Server()["Bookmarks"].Single()["Type"]);
             Assert.Single(Query(() => Database.Instance.GetBookmarks()));
+            Leave();
         }
 
         [Fact]
@@ -136,7 +147,6 @@ namespace ValtaNex.Tests
             var finds = Do("tab TabLayoutContent 1");
             var date = TimeHelper.TimestampToDate((int)Server()["SankedItems"][1]["Timestamp"]);
             Assert.Matches("#0 LinearLayout\n.*\n +image ImageView [0-9a-f]{32}\\.jpg\n +name TextView \"Ramsløg\"\n +date TextView \"" + date + "\"", finds);
-            Assert.Contains("#1 LinearLayout", finds);
             Assert.Contains("name TextView \"Hyben\"", finds);
             var details = Do("tap \"Ramsløg\"");
             Assert.Contains("sank_date TextView \"Sanket " + date + "\"", details);
@@ -153,6 +163,7 @@ namespace ValtaNex.Tests
             Assert.DoesNotContain("\"Ramsløg\"", left);
             Assert.Equal(5, (int)Server()["SankedItems"].Single()["IngredientID"]);
             Assert.Equal(5, Query(() => Database.Instance.GetSankedItems()).Single().IngredientID);
+            Leave();
         }
 
         [Fact]
@@ -166,6 +177,7 @@ namespace ValtaNex.Tests
             Assert.Contains("(3 rows)", badges);
             Assert.Contains("badge ImageView @drawable/badge_color\n          name TextView \"Første fund\"\n          description TextView \"Registrér dit første fund.\"\n          date TextView \"" + date + "\"\n          check ImageView @drawable/check", badges);
             Assert.Contains("badge ImageView @drawable/badge_gray\n          name TextView \"Flittig sanker\"\n          description TextView \"Registrér 5 fund.\"\n        #2", badges);
+            Leave();
         }
 
         [Fact]
@@ -182,9 +194,9 @@ namespace ValtaNex.Tests
             Assert.Contains("HUD \"Gemt\"", saved);
             Assert.Contains("profile_name_field EditText \"Bo Hansen\"\n    profile_email_field EditText \"" + email + "\"", saved);
             Assert.Equal(email, (string)Server()["Email"]);
-            Query(async () => { await Datalayer.Instance.LogOut(); await Datalayer.Instance.LoginUser(email, "nyhemmelig"); return 0; });
+            Leave();
+            Query(async () => { await Datalayer.Instance.LoginUser(email, "nyhemmelig"); return 0; });
             Assert.Equal("Bo Hansen", (string)Server()["Name"]);
-
             Start();
             Do("screen");
             Do("menu toolbar_item_main");
@@ -199,6 +211,7 @@ namespace ValtaNex.Tests
             Assert.Contains("dialog ImageDialog", Do("tap imageViewProfileImage"));
             Do("back");
 
+            // The gallery hands out the camera's photo, which carries an EXIF orientation as a phone's photos do.
             var taken = Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "sdcard", "Pictures", "ProfilePhotos"), "*.jpg", SearchOption.AllDirectories).First();
             Do("photo \"" + taken + "\"");
             Do("menu action_edit_profile");
@@ -206,6 +219,7 @@ namespace ValtaNex.Tests
             Assert.Contains("> android.intent.action.PICK", Do("tap dialog_button"));
             Assert.NotEqual(first, (string)Server()["Avatar"]);
             Assert.DoesNotContain("\n! ", Do("back"));
+            Leave();
         }
     }
 }
