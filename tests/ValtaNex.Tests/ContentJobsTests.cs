@@ -11,10 +11,18 @@ namespace ValtaNex.Tests
         // Logged out, intro done, content synced: the app starts on the home feed.
         static string Home()
         {
+            Leave();
             Query(async () => { await LoggedOutAndSynced(); return 0; });
             Settings.TermsAgreed = true;
             Start();
             return Do("screen");
+        }
+
+        // Only the splash is left, so no screen hears the set-up's database updates off the device's thread.
+        static void Leave()
+        {
+            Settings.DidLogIn = false;
+            Start();
         }
 
         static async Task LoggedOutAndSynced()
@@ -94,6 +102,7 @@ namespace ValtaNex.Tests
         [Fact]
         public void IngredientShowsSlideshowTabsWarningImageDialogAndStoredMarks()
         {
+            Leave();
             Query(async () =>
             {
                 await LoggedOutAndSynced();
