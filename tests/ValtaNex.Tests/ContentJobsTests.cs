@@ -18,12 +18,6 @@ namespace ValtaNex.Tests
             return Do("screen");
         }
 
-        // Only the splash is left, so no screen hears the set-up's database updates off the device's thread.
-        static void Leave()
-        {
-            Settings.DidLogIn = false;
-            Start();
-        }
 
         static async Task LoggedOutAndSynced()
         {

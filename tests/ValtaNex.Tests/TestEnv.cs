@@ -64,6 +64,14 @@ namespace ValtaNex.Tests
             return Android.App.Device.Screen();
         }
 
+        // Only the splash, logged out, is left open, so no screen hears database updates that a test's
+        // set-up makes off the device's thread.
+        protected static void Leave()
+        {
+            ValtaNex.Helpers.Settings.DidLogIn = false;
+            Start();
+        }
+
         protected static string Do(string command) => Android.App.Device.Command(command);
 
         protected static T Query<T>(Func<Task<T>> query) => Task.Run(query).GetAwaiter().GetResult();

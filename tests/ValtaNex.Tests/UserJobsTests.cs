@@ -15,12 +15,6 @@ namespace ValtaNex.Tests
     {
         static readonly HttpClient Http = new();
 
-        // Just the splash, logged out: no screen is left to hear updates from a set-up run off the device's thread.
-        static void Leave()
-        {
-            Settings.DidLogIn = false;
-            Start();
-        }
 
         // A fresh user on synced content, on the main screen.
         static void SignUpAndStart()
