@@ -35,6 +35,7 @@ namespace Android.App
         static long sequence;
         static int serviceStartId;
         static int uiThread;
+        static int restingPool;
         static int operations;
         static int requests;
         static bool watching;
@@ -147,6 +148,7 @@ namespace Android.App
             {
                 queue.Clear();
                 operations = 0;
+                restingPool = int.MaxValue;
             }
         }
 
@@ -292,7 +294,8 @@ namespace Android.App
         }
 
         // Runs the loop until it is idle: no work due within 3 s, no HTTP request in flight, and nothing run for
-        // 150 ms (2.5 s while an async void method is still running, e.g. one awaiting a dialog); at most timeoutMillis.
+        // 150 ms (3 s while the thread pool is busier than at rest, 2.5 s while an async void method is still running,
+        // e.g. one awaiting a dialog); at most timeoutMillis.
         public static void RunUntilIdle(int timeoutMillis = 30000)
         {
             var end = Now + timeoutMillis;
@@ -308,7 +311,7 @@ namespace Android.App
                 {
                     var now = Now;
                     var due = queue.Count == 0 ? long.MaxValue : queue.Min(w => w.Due);
-                    var quiet = requests > 0 || due - now < 3000 ? long.MaxValue : operations > 0 ? 2500 : 150;
+                    var quiet = requests > 0 || due - now < 3000 ? long.MaxValue : PoolBusy() ? 3000 : operations > 0 ? 2500 : 150;
                     if (now - last >= quiet)
                     {
                         return;
@@ -319,6 +322,16 @@ namespace Android.App
                     }
                 }
             }
+        }
+
+        // Whether the thread pool runs more work than the least seen since the start: work that the app awaits, such as
+        // a database write, is still running and will come back to the loop.
+        static bool PoolBusy()
+        {
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            ThreadPool.GetMaxThreads(out var max, out _);
+            restingPool = Math.Min(restingPool, max - available);
+            return max - available > restingPool;
         }
 
         internal static bool HasSystemFeature(string name) => name == Android.Content.PM.PackageManager.FeatureCamera;

@@ -27,15 +27,42 @@ namespace ValtaNex.Tests
             server.StartAsync().GetAwaiter().GetResult();
             BaseUrl = server.Urls.First();
             Environment.SetEnvironmentVariable("VALTANEX_BASE_URL", BaseUrl);
-            // The app is booted as the launcher boots it, and its first sync finishes, on a thread of
-            // its own so the test threads keep their own synchronization context.
-            var boot = new Thread(() =>
+            // The app is booted as the launcher boots it, and its first sync finishes; this thread then gets
+            // its own synchronization context back.
+            var context = SynchronizationContext.Current;
+            Database.Instance.Updated += (sender, e) => syncing &= SynchronizationContext.Current != device;
+            Boot();
+            Settle();
+            SynchronizationContext.SetSynchronizationContext(context);
+        }
+
+        // Whether the sync that the splash of the last start began on the UI loop is still running; it ends with the
+        // database's Updated event on that loop.
+        static volatile bool syncing;
+
+        static SynchronizationContext device;
+
+        // Starts the app afresh as the launcher does, on the calling thread, which becomes the UI thread.
+        public static void Boot()
+        {
+            Settle();
+            syncing = true;
+            Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource));
+            device = SynchronizationContext.Current;
+        }
+
+        // Runs the UI loop until the last start's sync has ended (at most 10 s): a new start drops the work queued on
+        // the loop, and a feed dropped between its truncate and its insert would stay empty under a stored hash.
+        static void Settle()
+        {
+            if (syncing)
             {
-                Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource));
-                Android.App.Device.RunUntilIdle();
-            });
-            boot.Start();
-            boot.Join();
+                SynchronizationContext.SetSynchronizationContext(device);
+            }
+            for (var end = Environment.TickCount64 + 10000; syncing && Environment.TickCount64 < end;)
+            {
+                Android.App.Device.RunUntilIdle(100);
+            }
         }
 
         // The season rows are seeded without being awaited when the database opens.
@@ -51,7 +78,7 @@ namespace ValtaNex.Tests
     }
 
     // A test that drives the app on the device from its own thread, which becomes the UI thread:
-    // Start boots the app afresh; Query reads the database off that thread; the test thread's own
+    // Start boots the app afresh once the last start's sync has ended; Query reads the database off that thread; the test thread's own
     // synchronization context comes back afterwards.
     public abstract class DeviceTest : IDisposable
     {
@@ -60,7 +87,7 @@ namespace ValtaNex.Tests
         protected static string Start()
         {
             Task.Run(TestEnv.Db).GetAwaiter().GetResult();
-            Android.App.Device.Start(typeof(ValtaNex.Droid.Resource).Assembly, typeof(ValtaNex.Droid.Resource));
+            TestEnv.Boot();
             return Android.App.Device.Screen();
         }
 
