@@ -32,13 +32,13 @@ namespace ValtaNex.Tests
         public void HomeShowsFeaturedRowsReloadsOnPullAndOpensEachType()
         {
             var home = Home();
-            Assert.Contains("recycler_view RecyclerView (6 rows)", home);
+            Assert.Contains("recycler_view RecyclerView (7 rows)", home);
             Assert.Contains("title TextView \"Ramsløg\"\n            subtitle TextView \"Sæson nu\"", home);
             Assert.Matches("image ImageView [0-9a-f]{32}\\.jpg", home);
 
             Query(async () => { await Database.Instance.TruncateFeaturedContent(); return 0; });
-            Assert.Contains("(6 rows)", Do("refresh refresh_layout"));
-            Assert.Equal(6, Query(() => Database.Instance.GetFeaturedContent()).Count);
+            Assert.Contains("(7 rows)", Do("refresh refresh_layout"));
+            Assert.Equal(7, Query(() => Database.Instance.GetFeaturedContent()).Count);
 
             Assert.Contains("toolbarTextViewId TextView \"Arrangement\"", Do("tap title 0"));
             Do("back");
@@ -76,6 +76,10 @@ namespace ValtaNex.Tests
             var web = Do("tap button");
             Assert.Contains("toolbarTextViewId TextView \"example.org\"", web);
             Assert.Contains("webView WebView https://example.org/sanketur", web);
+
+            Do("tap footerHome");
+            var paid = TimeHelper.UnixTimestampToDateTime(1787418000);
+            Assert.Contains($"eventDetails TextView \"{TimeHelper.DateTimeToFormattedLongDate(paid)} · pris 160 ,-\"", Do("tap \"Madlavning med vilde urter\""));
         }
 
         [Fact]
@@ -169,11 +173,13 @@ namespace ValtaNex.Tests
         }
 
         [Fact]
-        public void RulesOpenTheirPageInTheWebView()
+        public void RulesShowTheirTextAndOpenTheirPageInTheWebView()
         {
             Home();
             Do("tap footerMore");
-            Assert.Contains("toolbarTextViewId TextView \"Regler for sankning\"", Do("tap more_rules"));
+            var rules = Do("tap more_rules");
+            Assert.Contains("toolbarTextViewId TextView \"Regler for sankning\"", rules);
+            Assert.Contains("TextView \"Du må sanke bær, svampe, nødder og urter til eget forbrug", rules);
             var web = Do("tap terms_continue");
             Assert.Contains("toolbarTextViewId TextView \"naturstyrelsen.dk\"", web);
             Assert.Contains("webView WebView http://naturstyrelsen.dk/", web);

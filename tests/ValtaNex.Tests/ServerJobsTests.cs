@@ -39,7 +39,7 @@ namespace ValtaNex.Tests
             Assert.Equal(6, (await db.GetIngredients()).Count);
             Assert.Equal(3, (await db.GetRecipes()).Count);
             Assert.Equal(4, (await db.GetLeksikons()).Count);
-            Assert.Equal(6, (await db.GetFeaturedContent()).Count);
+            Assert.Equal(7, (await db.GetFeaturedContent()).Count);
             Assert.NotNull(await db.GetNews(1));
             Assert.True((await db.GetEvent(2)).Price > 0);
             Assert.NotEmpty(await db.GetRenvezaPlaceByBiotopId(1));
