@@ -294,7 +294,7 @@ namespace Android.App
         }
 
         // Runs the loop until it is idle: no work due within 3 s, no HTTP request in flight, and nothing run for
-        // 150 ms (3 s while the thread pool is busier than at rest, 2.5 s while an async void method is still running,
+        // 150 ms (10 s while the thread pool is busier than at rest, 2.5 s while an async void method is still running,
         // e.g. one awaiting a dialog); at most timeoutMillis.
         public static void RunUntilIdle(int timeoutMillis = 30000)
         {
@@ -311,7 +311,7 @@ namespace Android.App
                 {
                     var now = Now;
                     var due = queue.Count == 0 ? long.MaxValue : queue.Min(w => w.Due);
-                    var quiet = requests > 0 || due - now < 3000 ? long.MaxValue : PoolBusy() ? 3000 : operations > 0 ? 2500 : 150;
+                    var quiet = requests > 0 || due - now < 3000 ? long.MaxValue : PoolBusy() ? 10000 : operations > 0 ? 2500 : 150;
                     if (now - last >= quiet)
                     {
                         return;
