@@ -71,9 +71,9 @@ namespace ValtaNex {
             // DatabaseHelper is built and before any query runs.
             Connection = new SQLiteAsyncConnection (databasePath, true);
 
-            Connection.DropTableAsync<Season> ();
-            Connection.DropTableAsync<Bookmark> ();
-            Connection.DropTableAsync<RemoteContent> ();
+            Connection.DropTableAsync<Season> ().Wait ();
+            Connection.DropTableAsync<Bookmark> ().Wait ();
+            Connection.DropTableAsync<RemoteContent> ().Wait ();
 
             Connection.CreateTableAsync<Bookmark> ().Wait ();
 
