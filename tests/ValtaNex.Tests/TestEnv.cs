@@ -78,8 +78,8 @@ namespace ValtaNex.Tests
     }
 
     // A test that drives the app on the device from its own thread, which becomes the UI thread:
-    // Start boots the app afresh once the last start's sync has ended; Query reads the database off that thread; the test thread's own
-    // synchronization context comes back afterwards.
+    // Start boots the app afresh once the last start's sync has ended; Query reads the database off that
+    // thread; the test thread's own synchronization context comes back afterwards.
     public abstract class DeviceTest : IDisposable
     {
         readonly SynchronizationContext context = SynchronizationContext.Current;
