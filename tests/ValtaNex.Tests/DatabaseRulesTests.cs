@@ -9,8 +9,18 @@ using static ValtaNex.UserInfo.UserInfoData;
 
 namespace ValtaNex.Tests
 {
-    public class DatabaseRulesTests
+    public class DatabaseRulesTests : IAsyncLifetime
     {
+        public Task InitializeAsync() => Task.CompletedTask;
+
+        // The tables these tests fill by hand are imported afresh from the server afterwards, so the tests that run
+        // next find the seed's content and not these rows under the feeds' stored hashes.
+        public async Task DisposeAsync()
+        {
+            await Database.Instance.Truncate<ResponseHash>();
+            await Database.Instance.DatabaseHelper.CheckForNewData();
+        }
+
         static int NextMonth(int offset) => (DateTime.Now.Month - 1 + offset) % 12 + 1;
 
         // Ingredients with their seasons (months 1..12), replacing what the tables held.
