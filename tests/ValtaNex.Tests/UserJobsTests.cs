@@ -205,9 +205,10 @@ namespace ValtaNex.Tests
             Assert.Contains("dialog ImageDialog", Do("tap imageViewProfileImage"));
             Do("back");
 
-            // The gallery hands out the camera's photo, which carries an EXIF orientation as a phone's photos do.
-            var taken = Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "sdcard", "Pictures", "ProfilePhotos"), "*.jpg", SearchOption.AllDirectories).First();
-            Do("photo \"" + taken + "\"");
+            // The gallery hands out a JPEG without an EXIF orientation, as screenshots and saved pictures are.
+            var picked = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), $"{Guid.NewGuid():N}.jpg");
+            File.WriteAllBytes(picked, new SkiaSharp.SKBitmap(64, 48).Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 90).ToArray());
+            Do("photo \"" + picked + "\"");
             Do("menu action_edit_profile");
             Do("tap change_profile_image");
             Assert.Contains("> android.intent.action.PICK", Do("tap dialog_button"));

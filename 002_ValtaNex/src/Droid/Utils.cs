@@ -252,9 +252,8 @@ namespace ValtaNex.Droid
         public static Orientation GetOrientation(Java.IO.File file)
         {
             ExifInterface exif = new ExifInterface(file.Path);
-            // Parses the EXIF orientation text as the enum; a missing tag or non-numeric text
-            // throws here.
-            Orientation ret = (Orientation) Enum.Parse(typeof(Orientation), exif.GetAttribute(ExifInterface.TagOrientation));
+            // A picture without the tag is upright.
+            Orientation ret = (Orientation) exif.GetAttributeInt(ExifInterface.TagOrientation, (int) Orientation.Normal);
             
             if (!Enum.IsDefined(typeof(Orientation), ret) && !ret.ToString().Contains(","))
             {
