@@ -43,10 +43,10 @@ public static class Server
 
 	static void Map(WebApplication app, Store store)
 	{
-		// Every /api call (but the debug route) needs an access_token; params come from the query and, for forms, the body.
+		// Every /api call needs an access_token; params come from the query and, for forms, the body.
 		app.Use(async (c, next) =>
 		{
-			if (c.Request.Path.StartsWithSegments("/api") && !c.Request.Path.StartsWithSegments("/api/_debug"))
+			if (c.Request.Path.StartsWithSegments("/api"))
 			{
 				var p = new Dictionary<string, string>();
 				foreach (var kv in c.Request.Query) p[kv.Key] = kv.Value.ToString();
@@ -78,11 +78,7 @@ public static class Server
 				var content = Get(c, "contentrequested") ?? "adult";
 				if (content != "adult" && content != "child") return Error(400, "contentrequested skal være adult eller child.");
 				string data, hash;
-				lock (store.Gate)
-				{
-					store.LastContentRequested[feed] = store.LastContentRequested[""] = content;
-					(data, hash) = store.Feed(feed.ToLowerInvariant(), Base(c));
-				}
+				lock (store.Gate) (data, hash) = store.Feed(feed.ToLowerInvariant(), content, Base(c));
 				return Results.Text($"{{\"response_hash\":\"{hash}\",\"data\":{data}}}", "application/json; charset=utf-8");
 			});
 
@@ -91,16 +87,7 @@ public static class Server
 			var content = Get(c, "contentrequested") ?? "adult";
 			if (content != "adult" && content != "child") return Error(400, "contentrequested skal være adult eller child.");
 			lock (store.Gate)
-			{
-				store.LastContentRequested["Featured"] = store.LastContentRequested[""] = content;
-				return Results.Text($"{{\"data\":{store.Feed("featured", Base(c)).Data}}}", "application/json; charset=utf-8");
-			}
-		});
-
-		// Plain text: the contentrequested of the last feed request (or of the last request to ?feed=<name>), "" if none.
-		app.MapGet("/api/_debug/last-contentrequested", (string feed) =>
-		{
-			lock (store.Gate) return Results.Text(store.LastContentRequested.GetValueOrDefault(feed ?? "") ?? "");
+				return Results.Text($"{{\"data\":{store.Feed("featured", content, Base(c)).Data}}}", "application/json; charset=utf-8");
 		});
 
 		app.MapGet("/api/User", Authed((c, u) => Ok(store.UserInfo(u, Base(c)))));

@@ -44,7 +44,6 @@ public class Store
 	public readonly JsonObject Seed;
 	public readonly List<User> Users = new();
 	public readonly Dictionary<string, byte[]> Uploads = new();
-	public readonly Dictionary<string, string> LastContentRequested = new(StringComparer.OrdinalIgnoreCase);
 	int nextUser = 1, nextSank = 1, nextMark = 1;
 
 	public Store(string seedPath)
@@ -59,10 +58,13 @@ public class Store
 		Seed[seedKey].AsArray().Any(x => (int)x["id"] == id);
 
 	// Call under Gate: JsonNode materializes lazily, so even reads are not thread-safe.
-	// The seed array with every "/media/..." string made absolute; the hash is SHA-256 (hex) of exactly what is sent.
-	public (string Data, string Hash) Feed(string seedKey, string baseUrl)
+	// The seed array for the requested kind (content "adult" or "child") with every "/media/..." string made absolute: an entry
+	// whose "content" is the other kind is left out (an entry without it, or whose "content" is its body, goes to both).
+	// The hash is SHA-256 (hex) of exactly what is sent.
+	public (string Data, string Hash) Feed(string seedKey, string content, string baseUrl)
 	{
-		var data = Absolute(Seed[seedKey].DeepClone(), baseUrl).ToJsonString(Server.Json);
+		var entries = Seed[seedKey].AsArray().Where(e => !(e["content"] is JsonValue kind && (string)kind != content));
+		var data = Absolute(new JsonArray(entries.Select(e => e.DeepClone()).ToArray()), baseUrl).ToJsonString(Server.Json);
 		return (data, Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(data))));
 	}
 

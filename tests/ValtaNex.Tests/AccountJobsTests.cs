@@ -1,5 +1,4 @@
 using System;
-using System.Net.Http;
 using ValtaNex.Helpers;
 using ValtaNex.Models;
 using Xunit;
@@ -133,7 +132,6 @@ namespace ValtaNex.Tests
         [Fact]
         public void ChildSignsInAtSchoolGetsChildContentAndTakesTheQuiz()
         {
-            string Last() => Query(() => new HttpClient().GetStringAsync(TestEnv.BaseUrl + "/api/_debug/last-contentrequested"));
             LogOut();
             Settings.TermsAgreed = false;
             Settings.CompletedQuiz = false;
@@ -141,10 +139,8 @@ namespace ValtaNex.Tests
             {
                 Start();
                 Assert.StartsWith("ChooseAppActivity\n", Do("screen"));
-                Assert.Equal("adult", Last());
                 Assert.Contains("headline_textview TextView \"Hej sanker!\"", Do("tap child_app_layout"));
                 Assert.Equal(Settings.ContentTypes.CHILD, Settings.ContentType);
-                Assert.Equal("child", Last());
 
                 Assert.Contains("childready_doneButton Button", Do("tab intro_tablayout 3"));
                 Assert.Contains("quiz_headline TextView \"Spørgsmål 1/5\"", Do("tap childready_doneButton"));
@@ -159,7 +155,12 @@ namespace ValtaNex.Tests
                     Do("tap " + answer);
                 }
                 Assert.Contains("button_finish Button", Do("tap button_continue"));
-                Assert.StartsWith("MainActivity\n", Do("tap button_finish"));
+                // The child's home feed: the child row and none of the adult-only rows.
+                var home = Do("tap button_finish");
+                Assert.StartsWith("MainActivity\n", home);
+                Assert.Contains("title TextView \"Smag på brændenælden\"", home);
+                Assert.DoesNotContain("Madlavning med vilde urter", home);
+                Assert.DoesNotContain("Svampe A-Å", home);
                 Assert.True(Settings.CompletedQuiz);
             }
             finally

@@ -35,6 +35,8 @@ namespace ValtaNex.Tests
             Assert.Contains("recycler_view RecyclerView (7 rows)", home);
             Assert.Contains("title TextView \"Ramsløg\"\n            subtitle TextView \"Sæson nu\"", home);
             Assert.Matches("image ImageView [0-9a-f]{32}\\.jpg", home);
+            Assert.Contains("title TextView \"Madlavning med vilde urter\"", home);
+            Assert.DoesNotContain("Smag på brændenælden", home);
 
             Query(async () => { await Database.Instance.TruncateFeaturedContent(); return 0; });
             Assert.Contains("(7 rows)", Do("refresh refresh_layout"));
