@@ -32,11 +32,6 @@ namespace ValtaNex
         /// </summary>
         public static Seasons GetSeason(int month)
         {
-            if (month < 1 || month > 12)
-            {
-                throw new ArgumentOutOfRangeException(nameof(month), month, "Month must be 1 to 12");
-            }
-
             if (month >= 3 && month <= 5)
             {
                 return Seasons.SPRING;
@@ -62,10 +57,6 @@ namespace ValtaNex
         /// </summary>
         public static string ConvertIntToMonthName(int month)
         {
-            if (month < 1 || month > 12)
-            {
-                throw new ArgumentOutOfRangeException(nameof(month), month, "Month must be 1 to 12");
-            }
             return MonthNames[month - 1];
         }
 
@@ -114,10 +105,6 @@ namespace ValtaNex
         /// </summary>
         public static string SecondsToHHMM(int seconds)
         {
-            if (seconds < 0)
-            {
-                seconds = 0;
-            }
             return string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", seconds / 60, seconds % 60);
         }
     }

@@ -30,7 +30,7 @@ public class Mark
 public class User
 {
 	public int Id;
-	public string Name, Email, Salt, PasswordHash, Token, AvatarKey;
+	public string Name, Email, Password, Token, AvatarKey;
 	public bool Child, Newsletter;
 	public int FindsMade;
 	public List<Mark> Bookmarks = new();
@@ -84,7 +84,7 @@ public class Store
 
 	public User Authorized(string userId, string token) =>
 		int.TryParse(userId, out var id) && !string.IsNullOrEmpty(token)
-			? Users.FirstOrDefault(u => u.Id == id && CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(u.Token), Encoding.UTF8.GetBytes(token)))
+			? Users.FirstOrDefault(u => u.Id == id && u.Token == token)
 			: null;
 
 	public User AddUser(string name, string email, string password, bool child, bool newsletter)
@@ -96,15 +96,9 @@ public class Store
 		return u;
 	}
 
-	public static void SetPassword(User u, string password)
-	{
-		u.Salt = Convert.ToHexStringLower(RandomNumberGenerator.GetBytes(8));
-		u.PasswordHash = Hash(u.Salt, password);
-	}
+	public static void SetPassword(User u, string password) => u.Password = password;
 
-	public static bool CheckPassword(User u, string password) => u.PasswordHash == Hash(u.Salt, password ?? "");
-
-	static string Hash(string salt, string pw) => Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(salt + pw)));
+	public static bool CheckPassword(User u, string password) => u.Password == (password ?? "");
 
 	public Sank AddSank(User u, int ingredientId, byte[] image, string note, Loc loc)
 	{

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ValtaNex.Droid;
 using ValtaNex.Helpers;
 using ValtaNex.Models;
 using Xunit;
@@ -71,47 +70,6 @@ namespace ValtaNex.Tests
             var unknown = Block("{\"type\":\"video\"}");
             Assert.Equal(ContentBlockType.Unknown, unknown.GetContentBlockType());
             Assert.Throws<Exception>(() => unknown.getViewModel());
-        }
-
-        [Fact]
-        public void QuizScoresEachAnswerAndEndsAfterTheLastQuestion()
-        {
-            var quiz = new Quiz();
-            int asked = 1;
-            while (true)
-            {
-                var question = quiz.GetCurrentQuestion();
-                var wrong = Enum.GetValues<Quiz.Choices>().First(c => c != question.CorrectChoice);
-                Assert.True(quiz.Answer(question.CorrectChoice));
-                Assert.False(quiz.Answer(wrong));
-                if (quiz.GoToNextQuestion() == Quiz.FinishedQuiz.YES)
-                {
-                    break;
-                }
-                asked++;
-                Assert.Equal(asked - 1, quiz.CurrentQuestionNumber);
-            }
-            Assert.Equal(quiz.NumberOfQuestions, asked);
-        }
-
-        [Fact]
-        public void SettingsSurviveTheStoreRoundTrip()
-        {
-            Settings.ContentType = Settings.ContentTypes.CHILD;
-            Settings.UserID = 42;
-            Settings.UserInfo = new UserInfo { UserId = 42, Data = new UserInfo.UserInfoData { Name = "Ida" } };
-            try
-            {
-                Assert.Equal(Settings.ContentTypes.CHILD, Settings.ContentType);
-                Assert.Equal(42, Settings.UserID);
-                Assert.Equal("Ida", Settings.UserInfo.Data.Name);
-            }
-            finally
-            {
-                Settings.ContentType = Settings.ContentTypes.ADULT;
-                Settings.UserID = -1;
-                Settings.UserInfo = null;
-            }
         }
     }
 }

@@ -123,6 +123,8 @@ namespace ValtaNex.Tests
         public void PreloadOnWifiFillsTheCacheUnderMd5NamesEmptiesTheQueueAndScreensUseIt()
         {
             var folder = Path.Combine(TestEnv.Home, "Documents", "preload");
+            // A preload that an earlier sync began ends before its folder is emptied.
+            Do("screen");
             if (Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Web;
 
 namespace ValtaNex.Droid
 {
@@ -29,10 +29,9 @@ namespace ValtaNex.Droid
 				return false;
 			}
 
-			var query = ParseQuery (uri.Query);
+			var query = HttpUtility.ParseQueryString (uri.Query);
 			int userId;
-			return query.ContainsKey ("user_id") && int.TryParse (query ["user_id"], out userId)
-				&& query.ContainsKey ("user_token") && !string.IsNullOrEmpty (query ["user_token"]);
+			return int.TryParse (query ["user_id"], out userId) && !string.IsNullOrEmpty (query ["user_token"]);
 		}
 
 		/// <summary>
@@ -40,28 +39,8 @@ namespace ValtaNex.Droid
 		/// </summary>
 		public static Tuple<int, string> ExtractUserInfoFromUrl (string url)
 		{
-			var query = ParseQuery (new System.Uri (url).Query);
+			var query = HttpUtility.ParseQueryString (new System.Uri (url).Query);
 			return Tuple.Create (int.Parse (query ["user_id"]), query ["user_token"]);
-		}
-
-		static Dictionary<string, string> ParseQuery (string query)
-		{
-			var result = new Dictionary<string, string> ();
-			foreach (var part in query.TrimStart ('?').Split ('&')) {
-				if (part.Length == 0) {
-					continue;
-				}
-				int equals = part.IndexOf ('=');
-				string key = equals < 0 ? part : part.Substring (0, equals);
-				string value = equals < 0 ? "" : part.Substring (equals + 1);
-				result [Decode (key)] = Decode (value);
-			}
-			return result;
-		}
-
-		static string Decode (string value)
-		{
-			return System.Uri.UnescapeDataString (value.Replace ('+', ' '));
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace ValtaNex.Helpers
 
         /// <summary>
         /// The status code (null without a response) and the message: the body's "errorMessage"
-        /// or "message" when the body is a JSON object holding one, otherwise null.
+        /// when the body is a JSON object holding one, otherwise null.
         /// </summary>
         public static Tuple<int?, string> ParseError(FlurlHttpException ex)
         {
@@ -32,10 +32,6 @@ namespace ValtaNex.Helpers
                     if (json != null)
                     {
                         message = (string)json["errorMessage"];
-                        if (string.IsNullOrWhiteSpace(message))
-                        {
-                            message = (string)json["message"];
-                        }
                     }
                 }
             }
