@@ -111,10 +111,6 @@ namespace Android.App
         {
         }
 
-        public Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
         public Intent Intent { get; set; }
 
         public Window Window => window ?? (window = new Window(this));
@@ -197,10 +193,8 @@ namespace Android.App
 
         public virtual void OnBackPressed()
         {
-            if (!FragmentManager.PopBackStackImmediate())
-            {
-                Finish();
-            }
+            FragmentManager.ExecutePendingTransactions();
+            Finish();
         }
 
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
@@ -404,63 +398,9 @@ namespace Android.App
         }
     }
 
-    [Register("android/app/Fragment", DoNotGenerateAcw = true)]
-    public class Fragment : Java.Lang.Object
+    // The lifecycle callbacks of the platform and the support fragments, which their managers call.
+    public abstract class FragmentLifecycle : Java.Lang.Object
     {
-        FragmentManager childFragmentManager;
-
-        public Fragment()
-        {
-        }
-
-        public Fragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
-        public Activity Activity { get; internal set; }
-
-        public Context Context => Activity;
-
-        public Bundle Arguments { get; set; }
-
-        public View View { get; internal set; }
-
-        public FragmentManager FragmentManager { get; internal set; }
-
-        public FragmentManager ChildFragmentManager => childFragmentManager ?? (childFragmentManager = new FragmentManager(Activity, this));
-
-        public Fragment ParentFragment { get; internal set; }
-
-        public string Tag { get; internal set; }
-
-        public int Id { get; internal set; }
-
-        public bool IsAdded => Activity != null && !IsRemoving;
-
-        public bool IsRemoving { get; internal set; }
-
-        public bool IsResumed { get; internal set; }
-
-        internal bool IsStarted { get; set; }
-
-        public bool HasOptionsMenu { get; set; }
-
-        public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.Content.Res.Resources.System;
-
-        public string GetString(int resId) => Resources.GetString(resId);
-
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-
-        public void StartActivity(Intent intent)
-        {
-            Activity.StartActivity(intent);
-        }
-
-        public void StartActivityForResult(Intent intent, int requestCode)
-        {
-            Device.StartActivity(Activity, intent, requestCode, this);
-        }
-
         public virtual void OnAttach(Context context)
         {
         }
@@ -506,6 +446,54 @@ namespace Android.App
         public virtual void OnDetach()
         {
         }
+    }
+
+    [Register("android/app/Fragment", DoNotGenerateAcw = true)]
+    public class Fragment : FragmentLifecycle
+    {
+        public Fragment()
+        {
+        }
+
+        public Activity Activity { get; internal set; }
+
+        public Context Context => Activity;
+
+        public Bundle Arguments { get; set; }
+
+        public View View { get; internal set; }
+
+        public FragmentManager FragmentManager { get; internal set; }
+
+        public string Tag { get; internal set; }
+
+        public int Id { get; internal set; }
+
+        public bool IsAdded => Activity != null && !IsRemoving;
+
+        public bool IsRemoving { get; internal set; }
+
+        public bool IsResumed { get; internal set; }
+
+        internal bool IsStarted { get; set; }
+
+        public bool HasOptionsMenu { get; set; }
+
+        public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.Content.Res.Resources.System;
+
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
+
+        public void StartActivity(Intent intent)
+        {
+            Activity.StartActivity(intent);
+        }
+
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            Device.StartActivity(Activity, intent, requestCode, this);
+        }
 
         public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
@@ -522,10 +510,6 @@ namespace Android.App
     public class DialogFragment : Fragment
     {
         public DialogFragment()
-        {
-        }
-
-        public DialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
@@ -553,8 +537,6 @@ namespace Android.App
     [Register("android/app/FragmentManager", DoNotGenerateAcw = true)]
     public class FragmentManager : Java.Lang.Object
     {
-        public const int PopBackStackInclusive = 1;
-
         enum HostState
         {
             Created,
@@ -564,24 +546,17 @@ namespace Android.App
         }
 
         readonly Activity activity;
-        readonly Fragment parent;
         readonly List<Fragment> added = new List<Fragment>();
-        readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
         readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
         HostState state;
 
-        internal FragmentManager(Activity activity, Fragment parent = null)
+        internal FragmentManager(Activity activity)
         {
             this.activity = activity;
-            this.parent = parent;
-            bool started = parent != null ? parent.IsStarted : activity != null && activity.IsStarted;
-            bool resumed = parent != null ? parent.IsResumed : activity != null && activity.IsResumed;
+            bool started = activity != null && activity.IsStarted;
+            bool resumed = activity != null && activity.IsResumed;
             state = resumed ? HostState.Resumed : started ? HostState.Started : HostState.Created;
         }
-
-        Activity Host => parent != null ? parent.Activity : activity;
-
-        public int BackStackEntryCount => backStack.Count;
 
         internal IList<Fragment> Fragments => added;
 
@@ -596,120 +571,31 @@ namespace Android.App
             {
                 var t = pending[0];
                 pending.RemoveAt(0);
-                Run(t, false);
+                Run(t);
             }
             return any;
-        }
-
-        public void PopBackStack()
-        {
-            Device.Post(() => PopBackStackImmediate());
-        }
-
-        public void PopBackStack(string name, int flags)
-        {
-            Device.Post(() => PopBackStackImmediate(name, flags));
-        }
-
-        public bool PopBackStackImmediate()
-        {
-            ExecutePendingTransactions();
-            if (backStack.Count == 0)
-            {
-                return false;
-            }
-            var t = backStack[backStack.Count - 1];
-            backStack.RemoveAt(backStack.Count - 1);
-            Run(t, true);
-            return true;
-        }
-
-        public bool PopBackStackImmediate(string name, int flags)
-        {
-            ExecutePendingTransactions();
-            int index = backStack.FindLastIndex(t => t.BackStackName == name);
-            if (name == null)
-            {
-                index = (flags & PopBackStackInclusive) != 0 ? 0 : backStack.Count;
-            }
-            else if (index < 0)
-            {
-                return false;
-            }
-            else if ((flags & PopBackStackInclusive) == 0)
-            {
-                index++;
-            }
-            bool popped = false;
-            while (backStack.Count > index)
-            {
-                popped |= PopBackStackImmediate();
-            }
-            return popped;
         }
 
         internal int Enqueue(FragmentTransaction t)
         {
             pending.Add(t);
             Device.Post(() => ExecutePendingTransactions());
-            return backStack.Count;
+            return 0;
         }
 
-        void Run(FragmentTransaction t, bool reverse)
+        void Run(FragmentTransaction t)
         {
-            var ops = new List<FragmentTransaction.Op>(t.Ops);
-            if (reverse)
-            {
-                ops.Reverse();
-            }
-            foreach (var op in ops)
+            foreach (var op in t.Ops)
             {
                 switch (op.Kind)
                 {
                     case FragmentTransaction.OpKind.Add:
-                        if (reverse)
-                        {
-                            RemoveFragment(op.Fragment);
-                        }
-                        else
-                        {
-                            AddFragment(op.Fragment, op.ContainerId, op.Tag);
-                        }
-                        break;
-                    case FragmentTransaction.OpKind.Replace:
-                        if (reverse)
-                        {
-                            RemoveFragment(op.Fragment);
-                            foreach (var old in op.Replaced)
-                            {
-                                AddFragment(old, old.Id, old.Tag);
-                            }
-                        }
-                        else
-                        {
-                            op.Replaced = added.FindAll(f => f.Id == op.ContainerId);
-                            foreach (var old in op.Replaced)
-                            {
-                                RemoveFragment(old);
-                            }
-                            AddFragment(op.Fragment, op.ContainerId, op.Tag);
-                        }
+                        AddFragment(op.Fragment, op.ContainerId, op.Tag);
                         break;
                     case FragmentTransaction.OpKind.Remove:
-                        if (reverse)
-                        {
-                            AddFragment(op.Fragment, op.Fragment.Id, op.Fragment.Tag);
-                        }
-                        else
-                        {
-                            RemoveFragment(op.Fragment);
-                        }
+                        RemoveFragment(op.Fragment);
                         break;
                 }
-            }
-            if (!reverse && t.BackStackName != null)
-            {
-                backStack.Add(t);
             }
         }
 
@@ -720,10 +606,9 @@ namespace Android.App
                 return;
             }
             added.Add(f);
-            var host = Host;
+            var host = activity;
             f.Activity = host;
             f.FragmentManager = this;
-            f.ParentFragment = parent;
             f.Id = containerId;
             f.Tag = tag;
             f.IsRemoving = false;
@@ -756,7 +641,7 @@ namespace Android.App
                 ViewGroup container = null;
                 if (containerId != 0)
                 {
-                    container = parent != null ? parent.View?.FindViewById<ViewGroup>(containerId) : host.FindViewById<ViewGroup>(containerId);
+                    container = host.FindViewById<ViewGroup>(containerId);
                 }
                 var view = f.OnCreateView(inflater, container, null);
                 f.View = view;
@@ -817,14 +702,12 @@ namespace Android.App
             {
                 df.Dialog.Show();
             }
-            f.ChildFragmentManager.DispatchStart();
         }
 
         static void Resume(Fragment f)
         {
             f.IsResumed = true;
             f.OnResume();
-            f.ChildFragmentManager.DispatchResume();
         }
 
         internal void DispatchStart()
@@ -850,7 +733,6 @@ namespace Android.App
             state = HostState.Started;
             foreach (var f in added.ToArray())
             {
-                f.ChildFragmentManager.DispatchPause();
                 f.IsResumed = false;
                 f.OnPause();
             }
@@ -861,7 +743,6 @@ namespace Android.App
             state = HostState.Created;
             foreach (var f in added.ToArray())
             {
-                f.ChildFragmentManager.DispatchStop();
                 f.IsStarted = false;
                 f.OnStop();
             }
@@ -872,7 +753,6 @@ namespace Android.App
             state = HostState.Destroyed;
             foreach (var f in added.ToArray())
             {
-                f.ChildFragmentManager.DispatchDestroy();
                 if (f.View != null)
                 {
                     f.OnDestroyView();
@@ -890,7 +770,6 @@ namespace Android.App
         internal enum OpKind
         {
             Add,
-            Replace,
             Remove,
         }
 
@@ -900,7 +779,6 @@ namespace Android.App
             public int ContainerId;
             public Fragment Fragment;
             public string Tag;
-            public List<Fragment> Replaced = new List<Fragment>();
         }
 
         readonly FragmentManager manager;
@@ -912,8 +790,6 @@ namespace Android.App
 
         internal List<Op> Ops { get; } = new List<Op>();
 
-        internal string BackStackName { get; private set; }
-
         public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
 
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
@@ -924,33 +800,9 @@ namespace Android.App
             return this;
         }
 
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-        {
-            Ops.Add(new Op { Kind = OpKind.Replace, ContainerId = containerViewId, Fragment = fragment, Tag = tag });
-            return this;
-        }
-
         public FragmentTransaction Remove(Fragment fragment)
         {
             Ops.Add(new Op { Kind = OpKind.Remove, Fragment = fragment });
-            return this;
-        }
-
-        public FragmentTransaction AddToBackStack(string name)
-        {
-            BackStackName = name ?? "";
-            return this;
-        }
-
-        public FragmentTransaction SetCustomAnimations(int enter, int exit)
-        {
-            return this;
-        }
-
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit)
-        {
             return this;
         }
 

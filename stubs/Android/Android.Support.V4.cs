@@ -18,7 +18,7 @@ namespace Android.Support.V4.App
     using View = global::Android.Views.View;
 
     [Register("android/support/v4/app/Fragment", DoNotGenerateAcw = true)]
-    public class Fragment : Java.Lang.Object
+    public class Fragment : global::Android.App.FragmentLifecycle
     {
         internal const int Initializing = 0;
         internal const int Created = 1;
@@ -94,52 +94,6 @@ namespace Android.Support.V4.App
         internal void ClearChildFragmentManager()
         {
             childFragmentManager = null;
-        }
-
-        public virtual void OnAttach(Context context)
-        {
-        }
-
-        public virtual void OnCreate(Bundle savedInstanceState)
-        {
-        }
-
-        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnActivityCreated(Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnStart()
-        {
-        }
-
-        public virtual void OnResume()
-        {
-        }
-
-        public virtual void OnPause()
-        {
-        }
-
-        public virtual void OnStop()
-        {
-        }
-
-        public virtual void OnDestroyView()
-        {
-        }
-
-        public virtual void OnDestroy()
-        {
-        }
-
-        public virtual void OnDetach()
-        {
         }
 
         public virtual Animation OnCreateAnimation(int transit, bool enter, int nextAnim) => null;

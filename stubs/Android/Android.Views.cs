@@ -60,10 +60,6 @@ namespace Android.Views
         public ContextThemeWrapper(Context @base) : base(@base)
         {
         }
-
-        public ContextThemeWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
     }
 
     [Register("android/view/View", DoNotGenerateAcw = true)]
@@ -78,14 +74,6 @@ namespace Android.Views
         }
 
         public View(Context context, IAttributeSet attrs) : this(context)
-        {
-        }
-
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs)
-        {
-        }
-
-        public View(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
@@ -264,14 +252,6 @@ namespace Android.Views
         }
 
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public ViewGroup(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 

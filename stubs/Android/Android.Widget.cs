@@ -26,14 +26,6 @@ namespace Android.Widget
         {
         }
 
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
         public string Text
         {
             get => text;
@@ -124,14 +116,6 @@ namespace Android.Widget
         {
         }
 
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public EditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
     }
 
     [Register("android/widget/Button", DoNotGenerateAcw = true)]
@@ -142,14 +126,6 @@ namespace Android.Widget
         }
 
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public Button(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
     }
@@ -202,14 +178,6 @@ namespace Android.Widget
         {
         }
 
-        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public ImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
         public Drawable Drawable { get; private set; }
 
         public virtual void SetImageDrawable(Drawable drawable)
@@ -244,14 +212,6 @@ namespace Android.Widget
         public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public ImageButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
     }
 
     [Register("android/widget/LinearLayout", DoNotGenerateAcw = true)]
@@ -262,14 +222,6 @@ namespace Android.Widget
         }
 
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public LinearLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
     }
@@ -285,14 +237,6 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public FrameLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
     }
 
     [Register("android/widget/RelativeLayout", DoNotGenerateAcw = true)]
@@ -303,14 +247,6 @@ namespace Android.Widget
         }
 
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public RelativeLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
     }
@@ -325,10 +261,6 @@ namespace Android.Widget
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
     }
 
     [Register("android/widget/HorizontalScrollView", DoNotGenerateAcw = true)]
@@ -339,14 +271,6 @@ namespace Android.Widget
         }
 
         public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public HorizontalScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public HorizontalScrollView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
     }
@@ -361,10 +285,6 @@ namespace Android.Widget
         }
 
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
 
