@@ -9,37 +9,22 @@ namespace Calligraphy
     {
         CalligraphyConfig(Builder builder)
         {
-            FontPath = builder.FontPath;
-            AttrId = builder.AttrId;
         }
-
-        internal static CalligraphyConfig Default { get; private set; }
-
-        internal string FontPath { get; }
-
-        internal int AttrId { get; }
 
         public static void InitDefault(CalligraphyConfig calligraphyConfig)
         {
-            Default = calligraphyConfig;
         }
 
         [Register("uk/co/chrisjenx/calligraphy/CalligraphyConfig$Builder", DoNotGenerateAcw = true)]
         public class Builder : Java.Lang.Object
         {
-            internal string FontPath { get; private set; }
-
-            internal int AttrId { get; private set; }
-
             public Builder SetDefaultFontPath(string defaultFontAssetPath)
             {
-                FontPath = defaultFontAssetPath;
                 return this;
             }
 
             public Builder SetFontAttrId(int fontAssetAttrId)
             {
-                AttrId = fontAssetAttrId;
                 return this;
             }
 

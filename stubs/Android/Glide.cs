@@ -47,12 +47,6 @@ namespace Com.Bumptech.Glide
             this.model = model;
         }
 
-        internal int AnimationId { get; private set; }
-
-        internal bool AnimationDisabled { get; private set; }
-
-        internal Load.IKey SignatureKey { get; private set; }
-
         public DrawableRequestBuilder Listener(IRequestListener requestListener)
         {
             listener = requestListener;
@@ -61,14 +55,11 @@ namespace Com.Bumptech.Glide
 
         public DrawableRequestBuilder DontAnimate()
         {
-            AnimationDisabled = true;
             return this;
         }
 
         public DrawableRequestBuilder Animate(int animationId)
         {
-            AnimationId = animationId;
-            AnimationDisabled = false;
             return this;
         }
 
@@ -80,7 +71,7 @@ namespace Com.Bumptech.Glide
 
         public DrawableRequestBuilder Signature(Load.IKey signature)
         {
-            SignatureKey = signature ?? throw new Java.Lang.NullPointerException("Signature must not be null");
+            _ = signature ?? throw new Java.Lang.NullPointerException("Signature must not be null");
             return this;
         }
 

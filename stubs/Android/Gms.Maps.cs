@@ -78,43 +78,28 @@ namespace Android.Gms.Maps
     [Register("com/google/android/gms/maps/GoogleMapOptions", DoNotGenerateAcw = true)]
     public sealed class GoogleMapOptions : Java.Lang.Object
     {
-        internal CameraPosition Camera { get; private set; }
-
-        internal bool ScrollGesturesEnabled { get; private set; } = true;
-
-        internal bool ZoomGesturesEnabled { get; private set; } = true;
-
-        internal bool RotateGesturesEnabled { get; private set; } = true;
-
-        internal bool TiltGesturesEnabled { get; private set; } = true;
-
         public GoogleMapOptions InvokeCamera(CameraPosition camera)
         {
-            Camera = camera;
             return this;
         }
 
         public GoogleMapOptions InvokeScrollGesturesEnabled(bool enabled)
         {
-            ScrollGesturesEnabled = enabled;
             return this;
         }
 
         public GoogleMapOptions InvokeZoomGesturesEnabled(bool enabled)
         {
-            ZoomGesturesEnabled = enabled;
             return this;
         }
 
         public GoogleMapOptions InvokeRotateGesturesEnabled(bool enabled)
         {
-            RotateGesturesEnabled = enabled;
             return this;
         }
 
         public GoogleMapOptions InvokeTiltGesturesEnabled(bool enabled)
         {
-            TiltGesturesEnabled = enabled;
             return this;
         }
     }
@@ -126,10 +111,7 @@ namespace Android.Gms.Maps
 
         internal GoogleMap(GoogleMapOptions options)
         {
-            Options = options;
         }
-
-        internal GoogleMapOptions Options { get; }
 
         internal IList<Marker> Markers => markers;
 
@@ -171,19 +153,8 @@ namespace Android.Gms.Maps.Model
     {
         public CameraPosition(LatLng target, float zoom, float tilt, float bearing)
         {
-            Target = target ?? throw new Java.Lang.NullPointerException("null camera target");
-            Zoom = zoom;
-            Tilt = tilt;
-            Bearing = bearing;
+            _ = target ?? throw new Java.Lang.NullPointerException("null camera target");
         }
-
-        internal LatLng Target { get; }
-
-        internal float Zoom { get; }
-
-        internal float Tilt { get; }
-
-        internal float Bearing { get; }
     }
 
     [Register("com/google/android/gms/maps/model/MarkerOptions", DoNotGenerateAcw = true)]

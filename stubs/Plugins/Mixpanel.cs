@@ -24,11 +24,8 @@ namespace Mixpanel
 
 	public class MixpanelClient : IMixpanelClient
 	{
-		readonly string token;
-
 		public MixpanelClient(string token)
 		{
-			this.token = token;
 		}
 
 		public Task<bool> TrackAsync(string @event, object properties)
