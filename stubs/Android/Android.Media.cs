@@ -213,7 +213,7 @@ namespace Android.Media
         HasAudio = 16,
     }
 
-    // Reads what the file's headers say (MP3 frames, WAV header); null for what it cannot tell, as on Android.
+    // Reads what the file's headers say (MP3 frames); null for what it cannot tell, as on Android.
     [Register("android/media/MediaMetadataRetriever", DoNotGenerateAcw = true)]
     public class MediaMetadataRetriever : Java.Lang.Object
     {
@@ -253,25 +253,13 @@ namespace Android.Media
 
     static class AudioProbe
     {
-        static readonly int[] Mpeg1Layer3 = { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320, 0 };
         static readonly int[] Mpeg2Layer3 = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
-        static readonly int[] Mpeg1Rates = { 44100, 48000, 32000, 0 };
 
-        // (mime type, duration in ms) or null when the file is neither MP3 nor WAV.
+        // (mime type, duration in ms) or null when the file is not MPEG-2 Layer III.
         public static Tuple<string, long> Read(string path)
         {
             var d = File.ReadAllBytes(path);
-            if (d.Length >= 44 && d[0] == 'R' && d[1] == 'I' && d[2] == 'F' && d[3] == 'F' && d[8] == 'W' && d[9] == 'A' && d[10] == 'V' && d[11] == 'E')
-            {
-                int byteRate = BitConverter.ToInt32(d, 28);
-                return Tuple.Create("audio/x-wav", byteRate > 0 ? (d.Length - 44) * 1000L / byteRate : 0L);
-            }
-            int p = 0;
-            if (d.Length > 10 && d[0] == 'I' && d[1] == 'D' && d[2] == '3')
-            {
-                p = 10 + (d[6] << 21 | d[7] << 14 | d[8] << 7 | d[9]);
-            }
-            for (; p + 4 <= d.Length; p++)
+            for (int p = 0; p + 4 <= d.Length; p++)
             {
                 if (d[p] != 0xFF || (d[p + 1] & 0xE0) != 0xE0)
                 {
@@ -281,27 +269,15 @@ namespace Android.Media
                 int layer = (d[p + 1] >> 1) & 3;
                 int bitrateIndex = d[p + 2] >> 4;
                 int rateIndex = (d[p + 2] >> 2) & 3;
-                if (layer != 1 || version == 1 || bitrateIndex == 0 || bitrateIndex == 15 || rateIndex == 3)
+                if (layer != 1 || version != 2 || bitrateIndex == 0 || bitrateIndex == 15 || rateIndex == 3)
                 {
                     continue;
                 }
-                bool mpeg1 = version == 3;
-                int bitrate = (mpeg1 ? Mpeg1Layer3 : Mpeg2Layer3)[bitrateIndex] * 1000;
-                int sampleRate = Mpeg1Rates[rateIndex] / (mpeg1 ? 1 : version == 2 ? 2 : 4);
-                int samplesPerFrame = mpeg1 ? 1152 : 576;
-                bool mono = (d[p + 3] >> 6) == 3;
-                int xing = p + 4 + (mpeg1 ? (mono ? 17 : 32) : (mono ? 9 : 17));
-                if (xing + 12 <= d.Length && (Tag(d, xing, "Xing") || Tag(d, xing, "Info")) && (d[xing + 7] & 1) != 0)
-                {
-                    long frames = (long)d[xing + 8] << 24 | (long)d[xing + 9] << 16 | (long)d[xing + 10] << 8 | d[xing + 11];
-                    return Tuple.Create("audio/mpeg", frames * samplesPerFrame * 1000L / sampleRate);
-                }
+                int bitrate = Mpeg2Layer3[bitrateIndex] * 1000;
                 return Tuple.Create("audio/mpeg", (d.Length - p) * 8000L / bitrate);
             }
             return null;
         }
-
-        static bool Tag(byte[] d, int at, string tag) => d[at] == tag[0] && d[at + 1] == tag[1] && d[at + 2] == tag[2] && d[at + 3] == tag[3];
     }
 
     public enum MediaError
