@@ -36,39 +36,20 @@ namespace Android.App
     {
         public string Label { get; set; }
         public string Icon { get; set; }
-        public string Theme { get; set; }
-        public string Name { get; set; }
         public bool MainLauncher { get; set; }
-        public bool NoHistory { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
-        public ConfigChanges ConfigurationChanges { get; set; }
-        public LaunchMode LaunchMode { get; set; }
-    }
-
-    public enum LaunchMode
-    {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3,
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public sealed class ApplicationAttribute : Attribute
     {
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
-        public bool Debuggable { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public sealed class ServiceAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Name { get; set; }
-        public bool Exported { get; set; }
     }
 
     [Register("android/app/Application", DoNotGenerateAcw = true)]
@@ -121,8 +102,6 @@ namespace Android.App
 
         public virtual MenuInflater MenuInflater => new MenuInflater(this);
 
-        public Application Application => Application.Context as Application;
-
         public bool IsFinishing { get; private set; }
 
         public bool IsDestroyed { get; private set; }
@@ -148,19 +127,9 @@ namespace Android.App
             Window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
         }
 
-        public virtual void SetContentView(View view)
-        {
-            Window.SetContentView(view);
-        }
-
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
 
         public View FindViewById(int id) => Window.FindViewById<View>(id);
-
-        public void SetResult(Result resultCode)
-        {
-            SetResult(resultCode, null);
-        }
 
         public void SetResult(Result resultCode, Intent data)
         {
@@ -200,10 +169,6 @@ namespace Android.App
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
-        {
-        }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -364,8 +329,6 @@ namespace Android.App
 
         public T FindViewById<T>(int id) where T : View => window.FindViewById<T>(id);
 
-        public View FindViewById(int id) => window.FindViewById<View>(id);
-
         public virtual void Show()
         {
             if (IsShowing)
@@ -459,8 +422,6 @@ namespace Android.App
 
         public Context Context => Activity;
 
-        public Bundle Arguments { get; set; }
-
         public View View { get; internal set; }
 
         public FragmentManager FragmentManager { get; internal set; }
@@ -469,21 +430,13 @@ namespace Android.App
 
         public int Id { get; internal set; }
 
-        public bool IsAdded => Activity != null && !IsRemoving;
-
         public bool IsRemoving { get; internal set; }
 
         public bool IsResumed { get; internal set; }
 
         internal bool IsStarted { get; set; }
 
-        public bool HasOptionsMenu { get; set; }
-
         public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.Content.Res.Resources.System;
-
-        public string GetString(int resId) => Resources.GetString(resId);
-
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
         public void StartActivity(Intent intent)
         {
@@ -498,12 +451,6 @@ namespace Android.App
         public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
         }
-
-        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
-        {
-        }
-
-        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
     }
 
     [Register("android/app/DialogFragment", DoNotGenerateAcw = true)]
@@ -561,8 +508,6 @@ namespace Android.App
         internal IList<Fragment> Fragments => added;
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-
-        public Fragment FindFragmentByTag(string tag) => added.FindLast(f => f.Tag == tag);
 
         public bool ExecutePendingTransactions()
         {

@@ -15,13 +15,9 @@ namespace Android.Content
     [Register("android/content/Context", DoNotGenerateAcw = true)]
     public partial class Context : Java.Lang.Object
     {
-        public const string AudioService = "audio";
         public const string ConnectivityService = "connectivity";
-        public const string InputMethodService = "input_method";
         public const string LayoutInflaterService = "layout_inflater";
         public const string LocationService = "location";
-        public const string NotificationService = "notification";
-        public const string WindowService = "window";
 
         public Context()
         {
@@ -44,8 +40,6 @@ namespace Android.Content
         public virtual ContentResolver ContentResolver => ContentResolver.Instance;
 
         public string GetString(int resId) => Resources.GetString(resId);
-
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
         public virtual Java.Lang.Object GetSystemService(string name) => Device.GetSystemService(this, name);
 
@@ -89,8 +83,6 @@ namespace Android.Content
         public ContextWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
-
-        public Context BaseContext => baseContext;
 
         public override Resources Resources => baseContext?.Resources ?? base.Resources;
 
@@ -195,12 +187,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
-
         public Intent PutExtra(string name, string value)
         {
             extras.PutString(name, value);
@@ -213,21 +199,9 @@ namespace Android.Content
             return this;
         }
 
-        public Intent PutExtra(string name, long value)
-        {
-            extras.PutLong(name, value);
-            return this;
-        }
-
         public Intent PutExtra(string name, bool value)
         {
             extras.PutBoolean(name, value);
-            return this;
-        }
-
-        public Intent PutExtra(string name, double value)
-        {
-            extras.PutDouble(name, value);
             return this;
         }
 
@@ -242,8 +216,6 @@ namespace Android.Content
         public int GetIntExtra(string name, int defaultValue) => extras.GetInt(name, defaultValue);
 
         public bool GetBooleanExtra(string name, bool defaultValue) => extras.GetBoolean(name, defaultValue);
-
-        public Java.Lang.Object GetParcelableExtra(string name) => extras.GetParcelable(name);
     }
 
     [Register("android/content/ComponentName", DoNotGenerateAcw = true)]
@@ -258,18 +230,12 @@ namespace Android.Content
         public string PackageName { get; }
 
         public Type Type { get; }
-
-        public string ClassName => Type?.FullName;
     }
 
     [Register("android/content/IntentFilter", DoNotGenerateAcw = true)]
     public class IntentFilter : Java.Lang.Object
     {
         readonly List<string> actions = new List<string>();
-
-        public IntentFilter()
-        {
-        }
 
         public IntentFilter(string action)
         {
@@ -290,7 +256,6 @@ namespace Android.Content
     {
         public bool Enabled { get; set; }
         public bool Exported { get; set; }
-        public string Name { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -302,10 +267,6 @@ namespace Android.Content
         }
 
         public string[] Actions { get; }
-        public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
-        public string DataHost { get; set; }
-        public int Priority { get; set; }
     }
 
     public interface IDialogInterface : IJavaObject
@@ -351,20 +312,6 @@ namespace Android.Content.PM
         Unspecified = -1,
         Landscape = 0,
         Portrait = 1,
-    }
-
-    [Flags]
-    public enum ConfigChanges
-    {
-        Orientation = 0x80,
-        KeyboardHidden = 0x20,
-        ScreenSize = 0x400,
-    }
-
-    public enum Permission
-    {
-        Denied = -1,
-        Granted = 0,
     }
 
     [Flags]
@@ -426,12 +373,6 @@ namespace Android.Content.Res
 
         public virtual string GetString(int id) => Device.Resources.GetString(id);
 
-        public string GetString(int id, params Java.Lang.Object[] formatArgs)
-        {
-            var format = GetString(id);
-            return JavaFormat.Format(format, formatArgs);
-        }
-
         public int GetInteger(int id) => Device.Resources.GetInteger(id);
 
         public float GetDimension(int id) => Device.Resources.GetDimension(id);
@@ -456,16 +397,6 @@ namespace Android.Content.Res
     {
         internal static readonly AssetManager Instance = new AssetManager();
 
-        public System.IO.Stream Open(string fileName)
-        {
-            var path = Device.AssetPath(fileName);
-            if (!System.IO.File.Exists(path))
-            {
-                throw new Java.IO.FileNotFoundException(fileName);
-            }
-            return System.IO.File.OpenRead(path);
-        }
-
         public AssetFileDescriptor OpenFd(string fileName)
         {
             var path = Device.AssetPath(fileName);
@@ -474,22 +405,6 @@ namespace Android.Content.Res
                 throw new Java.IO.FileNotFoundException(fileName);
             }
             return new AssetFileDescriptor(new Java.IO.FileDescriptor(path), 0, new System.IO.FileInfo(path).Length);
-        }
-
-        public string[] List(string path)
-        {
-            var dir = Device.AssetPath(path);
-            if (!System.IO.Directory.Exists(dir))
-            {
-                return new string[0];
-            }
-            var names = new List<string>();
-            foreach (var e in System.IO.Directory.EnumerateFileSystemEntries(dir))
-            {
-                names.Add(System.IO.Path.GetFileName(e));
-            }
-            names.Sort(StringComparer.Ordinal);
-            return names.ToArray();
         }
     }
 
@@ -508,60 +423,5 @@ namespace Android.Content.Res
         public long StartOffset { get; }
 
         public long Length { get; }
-
-        public void Close()
-        {
-        }
-    }
-
-    static class JavaFormat
-    {
-        // Turns %s, %d, %1$s... into a string.Format call.
-        public static string Format(string format, Java.Lang.Object[] args)
-        {
-            var sb = new global::System.Text.StringBuilder();
-            int next = 0;
-            for (int i = 0; i < format.Length; i++)
-            {
-                char c = format[i];
-                if (c != '%' || i + 1 >= format.Length)
-                {
-                    sb.Append(c);
-                    continue;
-                }
-                int j = i + 1;
-                if (format[j] == '%')
-                {
-                    sb.Append('%');
-                    i = j;
-                    continue;
-                }
-                int index = -1;
-                int k = j;
-                while (k < format.Length && char.IsDigit(format[k]))
-                {
-                    k++;
-                }
-                if (k < format.Length && format[k] == '$' && k > j)
-                {
-                    index = int.Parse(format.Substring(j, k - j)) - 1;
-                    j = k + 1;
-                }
-                while (j < format.Length && !char.IsLetter(format[j]))
-                {
-                    j++;
-                }
-                if (index < 0)
-                {
-                    index = next++;
-                }
-                if (args != null && index < args.Length)
-                {
-                    sb.Append(args[index]?.ToString() ?? "null");
-                }
-                i = j;
-            }
-            return sb.ToString();
-        }
     }
 }

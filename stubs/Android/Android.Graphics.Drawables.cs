@@ -58,10 +58,6 @@ namespace Android.Graphics.Drawables
     [Register("android/graphics/drawable/ColorDrawable", DoNotGenerateAcw = true)]
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable()
-        {
-        }
-
         public ColorDrawable(Color color)
         {
             Color = color;

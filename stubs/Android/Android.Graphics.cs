@@ -16,27 +16,9 @@ namespace Android.Graphics
             this.argb = argb;
         }
 
-        public Color(int r, int g, int b) : this(r, g, b, 255)
-        {
-        }
-
-        public Color(int r, int g, int b, int a)
-        {
-            argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
-        }
-
-        public byte A => (byte)(argb >> 24);
-        public byte R => (byte)(argb >> 16);
-        public byte G => (byte)(argb >> 8);
-        public byte B => (byte)argb;
-
         public int ToArgb() => argb;
 
         public static implicit operator int(Color c) => c.argb;
-
-        public static bool operator ==(Color a, Color b) => a.argb == b.argb;
-
-        public static bool operator !=(Color a, Color b) => a.argb != b.argb;
 
         public bool Equals(Color other) => argb == other.argb;
 
@@ -46,7 +28,7 @@ namespace Android.Graphics
 
         public override string ToString() => "#" + ((uint)argb).ToString("X8");
 
-        // Android's Color.parseColor: #RRGGBB, #AARRGGBB or a colour name; anything else throws IllegalArgumentException.
+        // Android's Color.parseColor: #RRGGBB or #AARRGGBB; anything else throws IllegalArgumentException.
         public static Color ParseColor(string colorString)
         {
             if (string.IsNullOrEmpty(colorString))
@@ -66,36 +48,10 @@ namespace Android.Graphics
                 }
                 throw new Java.Lang.IllegalArgumentException("Unknown color");
             }
-            switch (colorString.ToLowerInvariant())
-            {
-                case "black": return Black;
-                case "darkgray": return DarkGray;
-                case "gray": return Gray;
-                case "lightgray": return LightGray;
-                case "white": return White;
-                case "red": return Red;
-                case "green": return Green;
-                case "blue": return Blue;
-                case "yellow": return Yellow;
-                case "cyan": return Cyan;
-                case "magenta": return Magenta;
-                case "transparent": return Transparent;
-                default: throw new Java.Lang.IllegalArgumentException("Unknown color");
-            }
+            throw new Java.Lang.IllegalArgumentException("Unknown color");
         }
 
-        public static Color Black => new Color(unchecked((int)0xFF000000));
-        public static Color DarkGray => new Color(unchecked((int)0xFF444444));
-        public static Color Gray => new Color(unchecked((int)0xFF888888));
-        public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
-        public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Green => new Color(unchecked((int)0xFF00FF00));
-        public static Color Blue => new Color(unchecked((int)0xFF0000FF));
-        public static Color Yellow => new Color(unchecked((int)0xFFFFFF00));
-        public static Color Cyan => new Color(unchecked((int)0xFF00FFFF));
-        public static Color Magenta => new Color(unchecked((int)0xFFFF00FF));
-        public static Color Transparent => new Color(0);
 
         internal SKColor ToSK() => new SKColor(unchecked((uint)argb));
     }

@@ -91,11 +91,6 @@ namespace Android.Media
             source = Device.PathOf(uri);
         }
 
-        public void SetDataSource(string path)
-        {
-            source = path;
-        }
-
         public void SetDataSource(Java.IO.FileDescriptor fd, long offset, long length)
         {
             source = fd.Path;

@@ -177,7 +177,6 @@ namespace Android.Provider
                 public static class InterfaceConsts
                 {
                     public const string Data = "_data";
-                    public const string DisplayName = "_display_name";
                 }
             }
         }

@@ -49,44 +49,16 @@ namespace Android.OS
         {
         }
 
-        public Bundle(Bundle b)
-        {
-            PutAll(b);
-        }
-
         public bool IsEmpty => values.Count == 0;
-
-        public bool ContainsKey(string key) => values.ContainsKey(key);
-
-        public void PutAll(Bundle bundle)
-        {
-            if (bundle == null)
-            {
-                return;
-            }
-            foreach (var kv in bundle.values)
-            {
-                values[kv.Key] = kv.Value;
-            }
-        }
 
         public void PutString(string key, string value) => values[key] = value;
         public void PutInt(string key, int value) => values[key] = value;
-        public void PutLong(string key, long value) => values[key] = value;
         public void PutBoolean(string key, bool value) => values[key] = value;
-        public void PutDouble(string key, double value) => values[key] = value;
         public void PutParcelable(string key, IParcelable value) => values[key] = value;
 
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
-        public string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public int GetInt(string key) => GetInt(key, 0);
         public int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public long GetLong(string key) => GetLong(key, 0);
-        public long GetLong(string key, long defaultValue) => values.TryGetValue(key, out var v) && v is long l ? l : defaultValue;
-        public bool GetBoolean(string key) => GetBoolean(key, false);
         public bool GetBoolean(string key, bool defaultValue) => values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
-        public double GetDouble(string key) => GetDouble(key, 0);
-        public double GetDouble(string key, double defaultValue) => values.TryGetValue(key, out var v) && v is double d ? d : defaultValue;
         public Java.Lang.Object GetParcelable(string key) => values.TryGetValue(key, out var v) ? v as Java.Lang.Object : null;
     }
 

@@ -34,26 +34,10 @@ namespace Android.Runtime
         public string Signature { get; set; }
         public string Connector { get; set; }
         public bool DoNotGenerateAcw { get; set; }
-        public int ApiSince { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers;
-        public bool Conditional;
-    }
-
-    public static class Extensions
-    {
-        public static TResult JavaCast<TResult>(this IJavaObject instance) where TResult : class, IJavaObject
-        {
-            return (TResult)instance;
-        }
     }
 }

@@ -13,10 +13,6 @@ namespace Android.Support.Design.Widget
     [Register("android/support/design/widget/CoordinatorLayout", DoNotGenerateAcw = true)]
     public class CoordinatorLayout : ViewGroup
     {
-        public CoordinatorLayout(Context context) : base(context)
-        {
-        }
-
         public CoordinatorLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

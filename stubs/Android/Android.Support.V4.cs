@@ -907,10 +907,6 @@ namespace Android.Support.V4.View
         PagerAdapter adapter;
         int currentItem;
 
-        public ViewPager(Context context) : base(context)
-        {
-        }
-
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -1039,10 +1035,6 @@ namespace Android.Support.V4.Widget
     [Register("android/support/v4/widget/SwipeRefreshLayout", DoNotGenerateAcw = true)]
     public class SwipeRefreshLayout : ViewGroup
     {
-        public SwipeRefreshLayout(Context context) : base(context)
-        {
-        }
-
         public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

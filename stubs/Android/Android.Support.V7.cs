@@ -66,10 +66,6 @@ namespace Android.Support.V7.Widget
     [Register("android/support/v7/widget/Toolbar", DoNotGenerateAcw = true)]
     public class Toolbar : ViewGroup
     {
-        public Toolbar(Context context) : base(context)
-        {
-        }
-
         public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -86,10 +82,6 @@ namespace Android.Support.V7.Widget
         Adapter adapter;
         LayoutManager layout;
         bool layoutRequested;
-
-        public RecyclerView(Context context) : base(context)
-        {
-        }
 
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -261,7 +253,6 @@ namespace Android.Support.V7.Widget
     [Register("android/support/v7/widget/LinearLayoutManager", DoNotGenerateAcw = true)]
     public class LinearLayoutManager : RecyclerView.LayoutManager
     {
-        public const int Horizontal = 0;
         public const int Vertical = 1;
 
         int firstPosition;

@@ -2,20 +2,6 @@
 using System;
 using Android.Widget;
 
-namespace Android.Text
-{
-    [Flags]
-    public enum InputTypes
-    {
-        Null = 0,
-        ClassText = 1,
-        ClassNumber = 2,
-        ClassPhone = 3,
-        TextVariationEmailAddress = 32,
-        TextVariationPassword = 128,
-    }
-}
-
 namespace Android.Text.Util
 {
     [Flags]

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -105,18 +104,6 @@ namespace Android.Views
 
         public bool HasFocus { get; private set; }
 
-        public int Left { get; set; }
-
-        public int Top { get; set; }
-
-        public int Right { get; set; }
-
-        public int Bottom { get; set; }
-
-        public int Width => Right - Left;
-
-        public int Height => Bottom - Top;
-
         public int MeasuredWidth { get; protected set; }
 
         public int MeasuredHeight { get; protected set; }
@@ -134,8 +121,6 @@ namespace Android.Views
         public Drawable Background { get; set; }
 
         public Android.Views.Animations.Animation Animation { get; private set; }
-
-        public Resources Resources => Context?.Resources;
 
         public event EventHandler Click;
 
@@ -192,31 +177,6 @@ namespace Android.Views
             MinimumHeight = minHeight;
         }
 
-        public void SetAlpha(float alpha)
-        {
-            Alpha = alpha;
-        }
-
-        public void Layout(int l, int t, int r, int b)
-        {
-            Left = l;
-            Top = t;
-            Right = r;
-            Bottom = b;
-        }
-
-        public bool Post(Action action)
-        {
-            Device.Post(action);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            Device.PostDelayed(action, delayMillis);
-            return true;
-        }
-
         public void StartAnimation(Android.Views.Animations.Animation animation)
         {
             Animation = animation;
@@ -267,16 +227,6 @@ namespace Android.Views
         public virtual void AddView(View child, int index)
         {
             AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
-        }
-
-        public virtual void AddView(View child, LayoutParams @params)
-        {
-            AddView(child, -1, @params);
-        }
-
-        public virtual void AddView(View child, int width, int height)
-        {
-            AddView(child, -1, new LayoutParams(width, height));
         }
 
         public virtual void AddView(View child, int index, LayoutParams @params)
@@ -337,7 +287,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)
@@ -406,8 +355,6 @@ namespace Android.Views
         {
             this.context = context;
         }
-
-        public Context Context => context;
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
@@ -524,8 +471,6 @@ namespace Android.Views
             decor = new FrameContent(context);
         }
 
-        public Context Context => context;
-
         public int StatusBarColor { get; private set; }
 
         public WindowManagerFlags Flags { get; private set; }
@@ -620,11 +565,6 @@ namespace Android.Views
     public class SurfaceView : View
     {
         readonly SurfaceHolder holder;
-
-        public SurfaceView(Context context) : base(context)
-        {
-            holder = new SurfaceHolder();
-        }
 
         public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs)
         {

@@ -76,10 +76,6 @@ namespace Android.Webkit
         WebViewClient client = new WebViewClient();
         int load;
 
-        public WebView(Context context) : base(context)
-        {
-        }
-
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

@@ -32,12 +32,6 @@ namespace Android.Widget
             set => text = value ?? "";
         }
 
-        public Java.Lang.ICharSequence TextFormatted
-        {
-            get => new Java.Lang.String(text);
-            set => Text = value?.ToString();
-        }
-
         public string Hint { get; set; }
 
         public GravityFlags Gravity { get; set; }
@@ -50,16 +44,6 @@ namespace Android.Widget
 
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
-        public void SetText(int resid)
-        {
-            Text = Context.GetString(resid);
-        }
-
-        public void SetTypeface(Typeface tf)
-        {
-            Typeface = tf;
-        }
-
         public void SetTypeface(Typeface tf, TypefaceStyle style)
         {
             Typeface = tf;
@@ -68,11 +52,6 @@ namespace Android.Widget
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
         {
             CompoundDrawables = new[] { Load(left), Load(top), Load(right), Load(bottom) };
-        }
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom)
-        {
-            CompoundDrawables = new[] { left, top, right, bottom };
         }
 
         Drawable Load(int id) => id == 0 ? null : Context.Resources.GetDrawable(id);
@@ -108,10 +87,6 @@ namespace Android.Widget
     [Register("android/widget/EditText", DoNotGenerateAcw = true)]
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context)
-        {
-        }
-
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -121,10 +96,6 @@ namespace Android.Widget
     [Register("android/widget/Button", DoNotGenerateAcw = true)]
     public class Button : TextView
     {
-        public Button(Context context) : base(context)
-        {
-        }
-
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -133,10 +104,6 @@ namespace Android.Widget
     [Register("android/widget/CompoundButton", DoNotGenerateAcw = true)]
     public abstract class CompoundButton : Button
     {
-        protected CompoundButton(Context context) : base(context)
-        {
-        }
-
         protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -158,10 +125,6 @@ namespace Android.Widget
     [Register("android/widget/CheckBox", DoNotGenerateAcw = true)]
     public class CheckBox : CompoundButton
     {
-        public CheckBox(Context context) : base(context)
-        {
-        }
-
         public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -205,10 +168,6 @@ namespace Android.Widget
     [Register("android/widget/ImageButton", DoNotGenerateAcw = true)]
     public class ImageButton : ImageView
     {
-        public ImageButton(Context context) : base(context)
-        {
-        }
-
         public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -242,23 +201,7 @@ namespace Android.Widget
     [Register("android/widget/RelativeLayout", DoNotGenerateAcw = true)]
     public class RelativeLayout : ViewGroup
     {
-        public RelativeLayout(Context context) : base(context)
-        {
-        }
-
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    [Register("android/widget/ScrollView", DoNotGenerateAcw = true)]
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context)
-        {
-        }
-
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }
@@ -279,10 +222,6 @@ namespace Android.Widget
     public class ProgressBar : View
     {
         int progress;
-
-        public ProgressBar(Context context) : base(context)
-        {
-        }
 
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -305,10 +244,6 @@ namespace Android.Widget
     [Register("android/widget/AbsSeekBar", DoNotGenerateAcw = true)]
     public abstract class AbsSeekBar : ProgressBar
     {
-        protected AbsSeekBar(Context context) : base(context)
-        {
-        }
-
         protected AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -320,10 +255,6 @@ namespace Android.Widget
     public class SeekBar : AbsSeekBar
     {
         IOnSeekBarChangeListener listener;
-
-        public SeekBar(Context context) : base(context)
-        {
-        }
 
         public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -359,10 +290,6 @@ namespace Android.Widget
     [Register("android/widget/VideoView", DoNotGenerateAcw = true)]
     public class VideoView : SurfaceView
     {
-        public VideoView(Context context) : base(context)
-        {
-        }
-
         public VideoView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

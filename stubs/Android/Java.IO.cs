@@ -28,8 +28,6 @@ namespace Java.IO
 
         public string AbsolutePath => System.IO.Path.GetFullPath(path);
 
-        public string Name => System.IO.Path.GetFileName(path);
-
         public bool Exists() => System.IO.File.Exists(path) || System.IO.Directory.Exists(path);
 
         public long LastModified() => Exists() ? new DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0;
@@ -44,21 +42,6 @@ namespace Java.IO
             }
             System.IO.Directory.CreateDirectory(path);
             return true;
-        }
-
-        public bool Delete()
-        {
-            if (System.IO.File.Exists(path))
-            {
-                System.IO.File.Delete(path);
-                return true;
-            }
-            if (System.IO.Directory.Exists(path) && System.IO.Directory.GetFileSystemEntries(path).Length == 0)
-            {
-                System.IO.Directory.Delete(path);
-                return true;
-            }
-            return false;
         }
 
         public override string ToString() => path;
@@ -90,10 +73,6 @@ namespace Java.IO
     [Register("java/io/IOException", DoNotGenerateAcw = true)]
     public class IOException : Java.Lang.Exception
     {
-        public IOException()
-        {
-        }
-
         public IOException(string message) : base(message)
         {
         }

@@ -33,12 +33,8 @@ namespace Java.Lang
         }
 
         public static implicit operator Object(int value) => new Integer(value);
-        public static implicit operator Object(bool value) => new Boolean(value);
-        public static implicit operator Object(string value) => value == null ? null : new String(value);
 
         public static explicit operator int(Object value) => ((Integer)value).IntValue();
-        public static explicit operator bool(Object value) => ((Boolean)value).BooleanValue();
-        public static explicit operator string(Object value) => value?.ToString();
     }
 
     public interface ICharSequence : IJavaObject, System.Collections.Generic.IEnumerable<char>
@@ -87,22 +83,6 @@ namespace Java.Lang
         public override string ToString() => value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         public override bool Equals(object obj) => obj is Integer i && i.value == value;
         public override int GetHashCode() => value;
-    }
-
-    [Register("java/lang/Boolean")]
-    public sealed class Boolean : Object
-    {
-        readonly bool value;
-
-        public Boolean(bool value)
-        {
-            this.value = value;
-        }
-
-        public bool BooleanValue() => value;
-        public override string ToString() => value ? "true" : "false";
-        public override bool Equals(object obj) => obj is Boolean b && b.value == value;
-        public override int GetHashCode() => value ? 1 : 0;
     }
 
     [Register("java/lang/Throwable")]
@@ -178,10 +158,6 @@ namespace Java.Lang
     [Register("java/lang/IllegalArgumentException")]
     public class IllegalArgumentException : RuntimeException
     {
-        public IllegalArgumentException()
-        {
-        }
-
         public IllegalArgumentException(string message) : base(message)
         {
         }
