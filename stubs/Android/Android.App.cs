@@ -36,39 +36,20 @@ namespace Android.App
     {
         public string Label { get; set; }
         public string Icon { get; set; }
-        public string Theme { get; set; }
-        public string Name { get; set; }
         public bool MainLauncher { get; set; }
-        public bool NoHistory { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
-        public ConfigChanges ConfigurationChanges { get; set; }
-        public LaunchMode LaunchMode { get; set; }
-    }
-
-    public enum LaunchMode
-    {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3,
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public sealed class ApplicationAttribute : Attribute
     {
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
-        public bool Debuggable { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public sealed class ServiceAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Name { get; set; }
-        public bool Exported { get; set; }
     }
 
     [Register("android/app/Application", DoNotGenerateAcw = true)]
@@ -111,10 +92,6 @@ namespace Android.App
         {
         }
 
-        public Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
         public Intent Intent { get; set; }
 
         public Window Window => window ?? (window = new Window(this));
@@ -124,8 +101,6 @@ namespace Android.App
         public LayoutInflater LayoutInflater => layoutInflater ?? (layoutInflater = LayoutInflater.From(this));
 
         public virtual MenuInflater MenuInflater => new MenuInflater(this);
-
-        public Application Application => Application.Context as Application;
 
         public bool IsFinishing { get; private set; }
 
@@ -152,19 +127,9 @@ namespace Android.App
             Window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
         }
 
-        public virtual void SetContentView(View view)
-        {
-            Window.SetContentView(view);
-        }
-
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
 
         public View FindViewById(int id) => Window.FindViewById<View>(id);
-
-        public void SetResult(Result resultCode)
-        {
-            SetResult(resultCode, null);
-        }
 
         public void SetResult(Result resultCode, Intent data)
         {
@@ -197,19 +162,13 @@ namespace Android.App
 
         public virtual void OnBackPressed()
         {
-            if (!FragmentManager.PopBackStackImmediate())
-            {
-                Finish();
-            }
+            FragmentManager.ExecutePendingTransactions();
+            Finish();
         }
 
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
-        {
-        }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -370,8 +329,6 @@ namespace Android.App
 
         public T FindViewById<T>(int id) where T : View => window.FindViewById<T>(id);
 
-        public View FindViewById(int id) => window.FindViewById<View>(id);
-
         public virtual void Show()
         {
             if (IsShowing)
@@ -404,63 +361,9 @@ namespace Android.App
         }
     }
 
-    [Register("android/app/Fragment", DoNotGenerateAcw = true)]
-    public class Fragment : Java.Lang.Object
+    // The lifecycle callbacks of the platform and the support fragments, which their managers call.
+    public abstract class FragmentLifecycle : Java.Lang.Object
     {
-        FragmentManager childFragmentManager;
-
-        public Fragment()
-        {
-        }
-
-        public Fragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
-        public Activity Activity { get; internal set; }
-
-        public Context Context => Activity;
-
-        public Bundle Arguments { get; set; }
-
-        public View View { get; internal set; }
-
-        public FragmentManager FragmentManager { get; internal set; }
-
-        public FragmentManager ChildFragmentManager => childFragmentManager ?? (childFragmentManager = new FragmentManager(Activity, this));
-
-        public Fragment ParentFragment { get; internal set; }
-
-        public string Tag { get; internal set; }
-
-        public int Id { get; internal set; }
-
-        public bool IsAdded => Activity != null && !IsRemoving;
-
-        public bool IsRemoving { get; internal set; }
-
-        public bool IsResumed { get; internal set; }
-
-        internal bool IsStarted { get; set; }
-
-        public bool HasOptionsMenu { get; set; }
-
-        public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.Content.Res.Resources.System;
-
-        public string GetString(int resId) => Resources.GetString(resId);
-
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-
-        public void StartActivity(Intent intent)
-        {
-            Activity.StartActivity(intent);
-        }
-
-        public void StartActivityForResult(Intent intent, int requestCode)
-        {
-            Device.StartActivity(Activity, intent, requestCode, this);
-        }
-
         public virtual void OnAttach(Context context)
         {
         }
@@ -506,26 +409,54 @@ namespace Android.App
         public virtual void OnDetach()
         {
         }
+    }
+
+    [Register("android/app/Fragment", DoNotGenerateAcw = true)]
+    public class Fragment : FragmentLifecycle
+    {
+        public Fragment()
+        {
+        }
+
+        public Activity Activity { get; internal set; }
+
+        public Context Context => Activity;
+
+        public View View { get; internal set; }
+
+        public FragmentManager FragmentManager { get; internal set; }
+
+        public string Tag { get; internal set; }
+
+        public int Id { get; internal set; }
+
+        public bool IsRemoving { get; internal set; }
+
+        public bool IsResumed { get; internal set; }
+
+        internal bool IsStarted { get; set; }
+
+        public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.Content.Res.Resources.System;
+
+        public void StartActivity(Intent intent)
+        {
+            Activity.StartActivity(intent);
+        }
+
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            Device.StartActivity(Activity, intent, requestCode, this);
+        }
 
         public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
         }
-
-        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
-        {
-        }
-
-        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
     }
 
     [Register("android/app/DialogFragment", DoNotGenerateAcw = true)]
     public class DialogFragment : Fragment
     {
         public DialogFragment()
-        {
-        }
-
-        public DialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
@@ -553,8 +484,6 @@ namespace Android.App
     [Register("android/app/FragmentManager", DoNotGenerateAcw = true)]
     public class FragmentManager : Java.Lang.Object
     {
-        public const int PopBackStackInclusive = 1;
-
         enum HostState
         {
             Created,
@@ -564,30 +493,21 @@ namespace Android.App
         }
 
         readonly Activity activity;
-        readonly Fragment parent;
         readonly List<Fragment> added = new List<Fragment>();
-        readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
         readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
         HostState state;
 
-        internal FragmentManager(Activity activity, Fragment parent = null)
+        internal FragmentManager(Activity activity)
         {
             this.activity = activity;
-            this.parent = parent;
-            bool started = parent != null ? parent.IsStarted : activity != null && activity.IsStarted;
-            bool resumed = parent != null ? parent.IsResumed : activity != null && activity.IsResumed;
+            bool started = activity != null && activity.IsStarted;
+            bool resumed = activity != null && activity.IsResumed;
             state = resumed ? HostState.Resumed : started ? HostState.Started : HostState.Created;
         }
-
-        Activity Host => parent != null ? parent.Activity : activity;
-
-        public int BackStackEntryCount => backStack.Count;
 
         internal IList<Fragment> Fragments => added;
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-
-        public Fragment FindFragmentByTag(string tag) => added.FindLast(f => f.Tag == tag);
 
         public bool ExecutePendingTransactions()
         {
@@ -596,120 +516,31 @@ namespace Android.App
             {
                 var t = pending[0];
                 pending.RemoveAt(0);
-                Run(t, false);
+                Run(t);
             }
             return any;
-        }
-
-        public void PopBackStack()
-        {
-            Device.Post(() => PopBackStackImmediate());
-        }
-
-        public void PopBackStack(string name, int flags)
-        {
-            Device.Post(() => PopBackStackImmediate(name, flags));
-        }
-
-        public bool PopBackStackImmediate()
-        {
-            ExecutePendingTransactions();
-            if (backStack.Count == 0)
-            {
-                return false;
-            }
-            var t = backStack[backStack.Count - 1];
-            backStack.RemoveAt(backStack.Count - 1);
-            Run(t, true);
-            return true;
-        }
-
-        public bool PopBackStackImmediate(string name, int flags)
-        {
-            ExecutePendingTransactions();
-            int index = backStack.FindLastIndex(t => t.BackStackName == name);
-            if (name == null)
-            {
-                index = (flags & PopBackStackInclusive) != 0 ? 0 : backStack.Count;
-            }
-            else if (index < 0)
-            {
-                return false;
-            }
-            else if ((flags & PopBackStackInclusive) == 0)
-            {
-                index++;
-            }
-            bool popped = false;
-            while (backStack.Count > index)
-            {
-                popped |= PopBackStackImmediate();
-            }
-            return popped;
         }
 
         internal int Enqueue(FragmentTransaction t)
         {
             pending.Add(t);
             Device.Post(() => ExecutePendingTransactions());
-            return backStack.Count;
+            return 0;
         }
 
-        void Run(FragmentTransaction t, bool reverse)
+        void Run(FragmentTransaction t)
         {
-            var ops = new List<FragmentTransaction.Op>(t.Ops);
-            if (reverse)
-            {
-                ops.Reverse();
-            }
-            foreach (var op in ops)
+            foreach (var op in t.Ops)
             {
                 switch (op.Kind)
                 {
                     case FragmentTransaction.OpKind.Add:
-                        if (reverse)
-                        {
-                            RemoveFragment(op.Fragment);
-                        }
-                        else
-                        {
-                            AddFragment(op.Fragment, op.ContainerId, op.Tag);
-                        }
-                        break;
-                    case FragmentTransaction.OpKind.Replace:
-                        if (reverse)
-                        {
-                            RemoveFragment(op.Fragment);
-                            foreach (var old in op.Replaced)
-                            {
-                                AddFragment(old, old.Id, old.Tag);
-                            }
-                        }
-                        else
-                        {
-                            op.Replaced = added.FindAll(f => f.Id == op.ContainerId);
-                            foreach (var old in op.Replaced)
-                            {
-                                RemoveFragment(old);
-                            }
-                            AddFragment(op.Fragment, op.ContainerId, op.Tag);
-                        }
+                        AddFragment(op.Fragment, op.ContainerId, op.Tag);
                         break;
                     case FragmentTransaction.OpKind.Remove:
-                        if (reverse)
-                        {
-                            AddFragment(op.Fragment, op.Fragment.Id, op.Fragment.Tag);
-                        }
-                        else
-                        {
-                            RemoveFragment(op.Fragment);
-                        }
+                        RemoveFragment(op.Fragment);
                         break;
                 }
-            }
-            if (!reverse && t.BackStackName != null)
-            {
-                backStack.Add(t);
             }
         }
 
@@ -720,10 +551,9 @@ namespace Android.App
                 return;
             }
             added.Add(f);
-            var host = Host;
+            var host = activity;
             f.Activity = host;
             f.FragmentManager = this;
-            f.ParentFragment = parent;
             f.Id = containerId;
             f.Tag = tag;
             f.IsRemoving = false;
@@ -756,7 +586,7 @@ namespace Android.App
                 ViewGroup container = null;
                 if (containerId != 0)
                 {
-                    container = parent != null ? parent.View?.FindViewById<ViewGroup>(containerId) : host.FindViewById<ViewGroup>(containerId);
+                    container = host.FindViewById<ViewGroup>(containerId);
                 }
                 var view = f.OnCreateView(inflater, container, null);
                 f.View = view;
@@ -817,14 +647,12 @@ namespace Android.App
             {
                 df.Dialog.Show();
             }
-            f.ChildFragmentManager.DispatchStart();
         }
 
         static void Resume(Fragment f)
         {
             f.IsResumed = true;
             f.OnResume();
-            f.ChildFragmentManager.DispatchResume();
         }
 
         internal void DispatchStart()
@@ -850,7 +678,6 @@ namespace Android.App
             state = HostState.Started;
             foreach (var f in added.ToArray())
             {
-                f.ChildFragmentManager.DispatchPause();
                 f.IsResumed = false;
                 f.OnPause();
             }
@@ -861,7 +688,6 @@ namespace Android.App
             state = HostState.Created;
             foreach (var f in added.ToArray())
             {
-                f.ChildFragmentManager.DispatchStop();
                 f.IsStarted = false;
                 f.OnStop();
             }
@@ -872,7 +698,6 @@ namespace Android.App
             state = HostState.Destroyed;
             foreach (var f in added.ToArray())
             {
-                f.ChildFragmentManager.DispatchDestroy();
                 if (f.View != null)
                 {
                     f.OnDestroyView();
@@ -890,7 +715,6 @@ namespace Android.App
         internal enum OpKind
         {
             Add,
-            Replace,
             Remove,
         }
 
@@ -900,7 +724,6 @@ namespace Android.App
             public int ContainerId;
             public Fragment Fragment;
             public string Tag;
-            public List<Fragment> Replaced = new List<Fragment>();
         }
 
         readonly FragmentManager manager;
@@ -912,8 +735,6 @@ namespace Android.App
 
         internal List<Op> Ops { get; } = new List<Op>();
 
-        internal string BackStackName { get; private set; }
-
         public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
 
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
@@ -924,33 +745,9 @@ namespace Android.App
             return this;
         }
 
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-        {
-            Ops.Add(new Op { Kind = OpKind.Replace, ContainerId = containerViewId, Fragment = fragment, Tag = tag });
-            return this;
-        }
-
         public FragmentTransaction Remove(Fragment fragment)
         {
             Ops.Add(new Op { Kind = OpKind.Remove, Fragment = fragment });
-            return this;
-        }
-
-        public FragmentTransaction AddToBackStack(string name)
-        {
-            BackStackName = name ?? "";
-            return this;
-        }
-
-        public FragmentTransaction SetCustomAnimations(int enter, int exit)
-        {
-            return this;
-        }
-
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit)
-        {
             return this;
         }
 

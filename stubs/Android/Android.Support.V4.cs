@@ -18,7 +18,7 @@ namespace Android.Support.V4.App
     using View = global::Android.Views.View;
 
     [Register("android/support/v4/app/Fragment", DoNotGenerateAcw = true)]
-    public class Fragment : Java.Lang.Object
+    public class Fragment : global::Android.App.FragmentLifecycle
     {
         internal const int Initializing = 0;
         internal const int Created = 1;
@@ -94,52 +94,6 @@ namespace Android.Support.V4.App
         internal void ClearChildFragmentManager()
         {
             childFragmentManager = null;
-        }
-
-        public virtual void OnAttach(Context context)
-        {
-        }
-
-        public virtual void OnCreate(Bundle savedInstanceState)
-        {
-        }
-
-        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnActivityCreated(Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnStart()
-        {
-        }
-
-        public virtual void OnResume()
-        {
-        }
-
-        public virtual void OnPause()
-        {
-        }
-
-        public virtual void OnStop()
-        {
-        }
-
-        public virtual void OnDestroyView()
-        {
-        }
-
-        public virtual void OnDestroy()
-        {
-        }
-
-        public virtual void OnDetach()
-        {
         }
 
         public virtual Animation OnCreateAnimation(int transit, bool enter, int nextAnim) => null;
@@ -953,10 +907,6 @@ namespace Android.Support.V4.View
         PagerAdapter adapter;
         int currentItem;
 
-        public ViewPager(Context context) : base(context)
-        {
-        }
-
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -1085,10 +1035,6 @@ namespace Android.Support.V4.Widget
     [Register("android/support/v4/widget/SwipeRefreshLayout", DoNotGenerateAcw = true)]
     public class SwipeRefreshLayout : ViewGroup
     {
-        public SwipeRefreshLayout(Context context) : base(context)
-        {
-        }
-
         public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

@@ -26,24 +26,10 @@ namespace Android.Widget
         {
         }
 
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
         public string Text
         {
             get => text;
             set => text = value ?? "";
-        }
-
-        public Java.Lang.ICharSequence TextFormatted
-        {
-            get => new Java.Lang.String(text);
-            set => Text = value?.ToString();
         }
 
         public string Hint { get; set; }
@@ -58,16 +44,6 @@ namespace Android.Widget
 
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
-        public void SetText(int resid)
-        {
-            Text = Context.GetString(resid);
-        }
-
-        public void SetTypeface(Typeface tf)
-        {
-            Typeface = tf;
-        }
-
         public void SetTypeface(Typeface tf, TypefaceStyle style)
         {
             Typeface = tf;
@@ -76,11 +52,6 @@ namespace Android.Widget
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
         {
             CompoundDrawables = new[] { Load(left), Load(top), Load(right), Load(bottom) };
-        }
-
-        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom)
-        {
-            CompoundDrawables = new[] { left, top, right, bottom };
         }
 
         Drawable Load(int id) => id == 0 ? null : Context.Resources.GetDrawable(id);
@@ -116,19 +87,7 @@ namespace Android.Widget
     [Register("android/widget/EditText", DoNotGenerateAcw = true)]
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context)
-        {
-        }
-
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public EditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
@@ -137,19 +96,7 @@ namespace Android.Widget
     [Register("android/widget/Button", DoNotGenerateAcw = true)]
     public class Button : TextView
     {
-        public Button(Context context) : base(context)
-        {
-        }
-
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public Button(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
     }
@@ -157,10 +104,6 @@ namespace Android.Widget
     [Register("android/widget/CompoundButton", DoNotGenerateAcw = true)]
     public abstract class CompoundButton : Button
     {
-        protected CompoundButton(Context context) : base(context)
-        {
-        }
-
         protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -182,10 +125,6 @@ namespace Android.Widget
     [Register("android/widget/CheckBox", DoNotGenerateAcw = true)]
     public class CheckBox : CompoundButton
     {
-        public CheckBox(Context context) : base(context)
-        {
-        }
-
         public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -199,14 +138,6 @@ namespace Android.Widget
         }
 
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public ImageView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
@@ -237,19 +168,7 @@ namespace Android.Widget
     [Register("android/widget/ImageButton", DoNotGenerateAcw = true)]
     public class ImageButton : ImageView
     {
-        public ImageButton(Context context) : base(context)
-        {
-        }
-
         public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public ImageButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
     }
@@ -262,14 +181,6 @@ namespace Android.Widget
         }
 
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public LinearLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
     }
@@ -285,48 +196,12 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public FrameLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
     }
 
     [Register("android/widget/RelativeLayout", DoNotGenerateAcw = true)]
     public class RelativeLayout : ViewGroup
     {
-        public RelativeLayout(Context context) : base(context)
-        {
-        }
-
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public RelativeLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-    }
-
-    [Register("android/widget/ScrollView", DoNotGenerateAcw = true)]
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context)
-        {
-        }
-
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
     }
@@ -341,14 +216,6 @@ namespace Android.Widget
         public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public HorizontalScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public HorizontalScrollView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
     }
 
     [Register("android/widget/ProgressBar", DoNotGenerateAcw = true)]
@@ -356,15 +223,7 @@ namespace Android.Widget
     {
         int progress;
 
-        public ProgressBar(Context context) : base(context)
-        {
-        }
-
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
 
@@ -385,10 +244,6 @@ namespace Android.Widget
     [Register("android/widget/AbsSeekBar", DoNotGenerateAcw = true)]
     public abstract class AbsSeekBar : ProgressBar
     {
-        protected AbsSeekBar(Context context) : base(context)
-        {
-        }
-
         protected AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -400,10 +255,6 @@ namespace Android.Widget
     public class SeekBar : AbsSeekBar
     {
         IOnSeekBarChangeListener listener;
-
-        public SeekBar(Context context) : base(context)
-        {
-        }
 
         public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -439,10 +290,6 @@ namespace Android.Widget
     [Register("android/widget/VideoView", DoNotGenerateAcw = true)]
     public class VideoView : SurfaceView
     {
-        public VideoView(Context context) : base(context)
-        {
-        }
-
         public VideoView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
