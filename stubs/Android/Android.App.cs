@@ -426,12 +426,6 @@ namespace Android.App
 
         public FragmentManager FragmentManager { get; internal set; }
 
-        public string Tag { get; internal set; }
-
-        public int Id { get; internal set; }
-
-        public bool IsRemoving { get; internal set; }
-
         public bool IsResumed { get; internal set; }
 
         internal bool IsStarted { get; set; }
@@ -535,7 +529,7 @@ namespace Android.App
                 switch (op.Kind)
                 {
                     case FragmentTransaction.OpKind.Add:
-                        AddFragment(op.Fragment, op.ContainerId, op.Tag);
+                        AddFragment(op.Fragment, op.ContainerId);
                         break;
                     case FragmentTransaction.OpKind.Remove:
                         RemoveFragment(op.Fragment);
@@ -544,22 +538,18 @@ namespace Android.App
             }
         }
 
-        void AddFragment(Fragment f, int containerId, string tag)
+        void AddFragment(Fragment f, int containerId)
         {
             if (added.Contains(f))
             {
                 return;
             }
             added.Add(f);
-            var host = activity;
-            f.Activity = host;
+            f.Activity = activity;
             f.FragmentManager = this;
-            f.Id = containerId;
-            f.Tag = tag;
-            f.IsRemoving = false;
-            f.OnAttach(host);
+            f.OnAttach(activity);
             f.OnCreate(null);
-            var inflater = LayoutInflater.From(host);
+            var inflater = LayoutInflater.From(activity);
             var dialogFragment = f as DialogFragment;
             if (dialogFragment != null && dialogFragment.ShowsDialog)
             {
@@ -586,7 +576,7 @@ namespace Android.App
                 ViewGroup container = null;
                 if (containerId != 0)
                 {
-                    container = host.FindViewById<ViewGroup>(containerId);
+                    container = activity.FindViewById<ViewGroup>(containerId);
                 }
                 var view = f.OnCreateView(inflater, container, null);
                 f.View = view;
@@ -613,7 +603,6 @@ namespace Android.App
             {
                 return;
             }
-            f.IsRemoving = true;
             if (f.IsResumed)
             {
                 f.IsResumed = false;
@@ -723,7 +712,6 @@ namespace Android.App
             public OpKind Kind;
             public int ContainerId;
             public Fragment Fragment;
-            public string Tag;
         }
 
         readonly FragmentManager manager;
@@ -741,7 +729,7 @@ namespace Android.App
 
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
         {
-            Ops.Add(new Op { Kind = OpKind.Add, ContainerId = containerViewId, Fragment = fragment, Tag = tag });
+            Ops.Add(new Op { Kind = OpKind.Add, ContainerId = containerViewId, Fragment = fragment });
             return this;
         }
 
