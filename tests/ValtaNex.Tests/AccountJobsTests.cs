@@ -36,7 +36,7 @@ namespace ValtaNex.Tests
             // A feed whose stored hash is unchanged is not imported again; the splash's sync below imports it afresh.
             Query(async () => { await Database.Instance.Truncate<Ingredient>(); await Datalayer.Instance.GetIngredients(); return 0; });
             Assert.Empty(Query(() => Database.Instance.GetIngredients()));
-            Query(async () => { await Database.Instance.Truncate<Ingredient>(); await Database.Instance.Truncate<ResponseHash>(); return 0; });
+            Query(async () => { await Database.Instance.Truncate<ResponseHash>(); return 0; });
             Assert.StartsWith("SplashActivity\n", Start());
             var choose = Do("tap splashlayout");
             Assert.StartsWith("ChooseAppActivity\n", choose);
