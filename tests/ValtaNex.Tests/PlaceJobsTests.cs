@@ -123,17 +123,24 @@ namespace ValtaNex.Tests
         public void PreloadOnWifiFillsTheCacheUnderMd5NamesEmptiesTheQueueAndScreensUseIt()
         {
             var folder = Path.Combine(TestEnv.Home, "Documents", "preload");
-            // A preload that an earlier sync began ends before its folder is emptied.
+            // Drives the loop until the preload queue is empty: each entry leaves it only after its file is written.
+            void WaitForPreload()
+            {
+                for (int i = 0; i < 50 && Query(() => Database.Instance.GetRemoteContent()).Count > 0; i++)
+                {
+                    Do("screen");
+                }
+            }
+
+            // A sync that an earlier start began ends, then the preload it began, before the folder is emptied.
             Do("screen");
+            WaitForPreload();
             if (Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);
             }
             Home();
-            for (int i = 0; i < 50 && Query(() => Database.Instance.GetRemoteContent()).Count > 0; i++)
-            {
-                Do("screen");
-            }
+            WaitForPreload();
 
             Assert.Empty(Query(() => Database.Instance.GetRemoteContent()));
             foreach (var path in new[] { "/media/strandeng.mp3", "/media/strandeng-1.jpg", "/media/strandeng-3.jpg", "/media/ikon-skov.jpg" })
