@@ -294,8 +294,8 @@ namespace Android.App
         }
 
         // Runs the loop until it is idle: no work due within 3 s, no HTTP request in flight, and nothing run for
-        // 150 ms (10 s while the thread pool is busier than at rest, 2.5 s while an async void method is still running,
-        // e.g. one awaiting a dialog); at most timeoutMillis.
+        // 150 ms (10 s while the thread pool is busier than at rest or holds queued work, 2.5 s while an async void
+        // method is still running, e.g. one awaiting a dialog); at most timeoutMillis.
         public static void RunUntilIdle(int timeoutMillis = 30000)
         {
             var end = Now + timeoutMillis;
@@ -324,14 +324,15 @@ namespace Android.App
             }
         }
 
-        // Whether the thread pool runs more work than the least seen since the start: work that the app awaits, such as
-        // a database write, is still running and will come back to the loop.
+        // Whether the thread pool runs more work than the least seen since the start, or holds queued work items that
+        // no thread has taken yet (when the UI thread is itself a pool thread, work that it queues can wait in its
+        // local queue): work that the app awaits, such as a database write, is still to run and will come back to the loop.
         static bool PoolBusy()
         {
             ThreadPool.GetAvailableThreads(out var available, out _);
             ThreadPool.GetMaxThreads(out var max, out _);
             restingPool = Math.Min(restingPool, max - available);
-            return max - available > restingPool;
+            return max - available > restingPool || ThreadPool.PendingWorkItemCount > 0;
         }
 
         internal static bool HasSystemFeature(string name) => name == Android.Content.PM.PackageManager.FeatureCamera;

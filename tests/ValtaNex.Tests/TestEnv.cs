@@ -21,6 +21,11 @@ namespace ValtaNex.Tests
         [ModuleInitializer]
         internal static void Init()
         {
+            // The device's UI loop runs on the test's thread, a pool thread, and the test host's message loop holds
+            // another for the whole run (the launcher's UI thread is its own): the pool's minimum counts both, so that
+            // timers and awaited work do not wait up to a second for the pool to add a thread.
+            ThreadPool.GetMinThreads(out var workers, out var ports);
+            ThreadPool.SetMinThreads(workers + 2, ports);
             Home = Directory.CreateTempSubdirectory("valtanex-home").FullName;
             Environment.SetEnvironmentVariable("HOME", Home);
             var server = ForagingApi.Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
@@ -53,7 +58,7 @@ namespace ValtaNex.Tests
 
         // Runs the UI loop until the last start's sync has ended (at most 10 s): a new start drops the work queued on
         // the loop, and a feed dropped between its truncate and its insert would stay empty under a stored hash.
-        static void Settle()
+        internal static void Settle()
         {
             if (syncing)
             {
@@ -92,11 +97,13 @@ namespace ValtaNex.Tests
         }
 
         // Only the splash, logged out, is left open, so no screen hears database updates that a test's
-        // set-up makes off the device's thread.
+        // set-up makes off the device's thread; it returns once the splash's sync has ended, so that no such
+        // set-up runs beside it.
         protected static void Leave()
         {
             ValtaNex.Helpers.Settings.DidLogIn = false;
             Start();
+            TestEnv.Settle();
         }
 
         protected static string Do(string command) => Android.App.Device.Command(command);
