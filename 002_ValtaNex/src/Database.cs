@@ -69,7 +69,8 @@ namespace ValtaNex {
 
             // Each call to CreateTableAsync is waited on, so every table exists before
             // DatabaseHelper is built and before any query runs.
-            Connection = new SQLiteAsyncConnection (databasePath, true);
+            // Without FullMutex, sqlite-net locks each write and transaction, so the feeds' concurrent imports cannot read each other's row IDs.
+            Connection = new SQLiteAsyncConnection (databasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true);
 
             Connection.DropTableAsync<Season> ().Wait ();
             Connection.DropTableAsync<Bookmark> ().Wait ();
