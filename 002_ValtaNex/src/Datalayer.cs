@@ -74,7 +74,7 @@ namespace ValtaNex
 							c.Timeout = TimeSpan.FromSeconds(30);
 
 							// Throw by default at all non-2xx responses
-							c.AllowedHttpStatusRange = "199-201";
+							c.AllowedHttpStatusRange = "200-299";
 							c.HttpClientFactory = new ModernHttpClientFactory();
 						});
 					}
@@ -277,9 +277,10 @@ namespace ValtaNex
 					new ParameterModel ("app_id", AppInfoHelper.GetAppVersion())
 				});
 
-				var url = ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/User/Create", parameters);
+				// The parameters, password included, go in the form body, not in the URL.
+				var url = $"{ApiBaseUrl}" + $"/User/Create";
 
-				var firstJson = await $"{url}".PostStringAsync("").ReceiveJson();
+				var firstJson = await url.PostAsync(new BigFormUrlEncodedContent(parameters.Select(p => new KeyValuePair<string, string>(p.Parameter, p.Value)))).ReceiveJson();
 
 				IDictionary<string, object> data = firstJson;
 				if (data.ContainsKey("userId")) {
@@ -417,6 +418,7 @@ namespace ValtaNex
 							Place.Biotope = (int) (place ["biotope"]);
 
 							tran.Insert (Place);
+							places.Add (Place);
 
 							if (place ["slideshow_images"] != null) {
 								foreach (var slideshow in place["slideshow_images"])
@@ -812,9 +814,10 @@ namespace ValtaNex
 					new ParameterModel("password", password),
 				});
 
-				var url = ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/User/Login", parameters);
+				// Posted as a form, so the credentials are not in the URL.
+				var url = $"{ApiBaseUrl}" + $"/User/Login";
 
-				string searchResultText = await url.GetStringAsync();
+				string searchResultText = await url.PostAsync(new BigFormUrlEncodedContent(parameters.Select(p => new KeyValuePair<string, string>(p.Parameter, p.Value)))).ReceiveString();
 
 				JObject jsonObject = JObject.Parse(searchResultText);
 				if (jsonObject ["userId"] != null) {
@@ -943,6 +946,8 @@ namespace ValtaNex
 					shouldUpdate = await DatabaseHelper.ShouldUpdate(responseKey, responseHash);
 				} catch (FlurlHttpException ex) {
 					Logger.p (ex.Message);
+					// Without an answer the stored events and their hash are kept.
+					shouldUpdate = false;
 				}
 				if (shouldUpdate) {
 					await Database.Instance.Truncate<Event>(); // events

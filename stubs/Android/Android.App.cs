@@ -315,6 +315,8 @@ namespace Android.App
 
         public event EventHandler DismissEvent;
 
+        public event EventHandler CancelEvent;
+
         public bool RequestWindowFeature(int featureId) => true;
 
         public void SetContentView(int layoutResID)
@@ -352,6 +354,10 @@ namespace Android.App
 
         public virtual void Cancel()
         {
+            if (IsShowing)
+            {
+                CancelEvent?.Invoke(this, EventArgs.Empty);
+            }
             Dismiss();
         }
 

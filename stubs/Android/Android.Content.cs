@@ -423,5 +423,9 @@ namespace Android.Content.Res
         public long StartOffset { get; }
 
         public long Length { get; }
+
+        public void Close()
+        {
+        }
     }
 }

@@ -161,6 +161,11 @@ namespace Android.Media
             }
         }
 
+        public void Release()
+        {
+            Reset();
+        }
+
         public void Reset()
         {
             IsPlaying = false;
@@ -243,6 +248,10 @@ namespace Android.Media
                 case MetadataKey.Duration: return durationMillis?.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 default: return null;
             }
+        }
+
+        public void Release()
+        {
         }
     }
 

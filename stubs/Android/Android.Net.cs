@@ -96,6 +96,7 @@ namespace Android.Database
         int GetColumnIndexOrThrow(string columnName);
         bool MoveToFirst();
         string GetString(int columnIndex);
+        void Close();
     }
 
     // A cursor over rows held in memory (what android.database.MatrixCursor is).
@@ -139,6 +140,12 @@ namespace Android.Database
                 throw new CursorIndexOutOfBoundsException("Index " + position + " requested, with a size of " + rows.Count);
             }
             return rows[position][columnIndex]?.ToString();
+        }
+
+        public void Close()
+        {
+            rows.Clear();
+            position = -1;
         }
     }
 

@@ -59,6 +59,9 @@ namespace Android.Support.V4.App
 
         public View View { get; internal set; }
 
+        // Added to its manager and not detached, as Android's isAdded().
+        public bool IsAdded => Activity != null && FragmentManager != null && FragmentManager.Added.Contains(this);
+
         public FragmentManager FragmentManager { get; internal set; }
 
         public FragmentManager ChildFragmentManager => childFragmentManager ?? (childFragmentManager = new FragmentManager(this));

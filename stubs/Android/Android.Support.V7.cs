@@ -231,6 +231,8 @@ namespace Android.Support.V7.Widget
 
             internal int Position { get; set; } = NoPosition;
 
+            public int AdapterPosition => Position;
+
             internal int ItemViewType { get; set; }
 
             internal long ItemId { get; set; } = NoId;

@@ -404,15 +404,16 @@ namespace Android.App
         }
 
         // The device's camera and gallery: the camera writes a JPEG (the `photo` file, or a plain picture) to the
-        // intent's output; the gallery hands out the `photo` file as a content URI, or is cancelled without one.
+        // intent's output, and is cancelled when the output's folder does not exist; the gallery hands out the `photo`
+        // file as a content URI, or is cancelled without one.
         static void Answer(Activity caller, Intent intent, int requestCode, Fragment fragment)
         {
             var result = Result.Canceled;
             Intent data = null;
-            if (intent.Action == Android.Provider.MediaStore.ActionImageCapture && intent.Extras?.GetParcelable(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output)
+            if (intent.Action == Android.Provider.MediaStore.ActionImageCapture && intent.Extras?.GetParcelable(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output
+                && Directory.Exists(System.IO.Path.GetDirectoryName(PathOf(output))))
             {
                 var path = PathOf(output);
-                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
                 if (photo != null && (photo.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || photo.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase)))
                 {
                     File.Copy(photo, path, true);

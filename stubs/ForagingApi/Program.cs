@@ -92,7 +92,7 @@ public static class Server
 
 		app.MapGet("/api/User", Authed((c, u) => Ok(store.UserInfo(u, Base(c)))));
 
-		app.MapGet("/api/User/Login", (HttpContext c) =>
+		app.MapPost("/api/User/Login", (HttpContext c) =>
 		{
 			lock (store.Gate)
 			{

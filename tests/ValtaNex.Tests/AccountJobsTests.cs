@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Concurrent;
+using System.IO;
+using Flurl.Http;
 using ValtaNex.Helpers;
 using ValtaNex.Models;
 using Xunit;
@@ -86,6 +89,24 @@ namespace ValtaNex.Tests
         [Fact]
         public void ForgotPasswordThenWrongAndRightPasswordLogIn()
         {
+            // Every URL the app asks for; the password goes in the request body, never in a URL.
+            var urls = new ConcurrentQueue<string>();
+            FlurlHttp.GlobalSettings.BeforeCall = call => urls.Enqueue(call.FlurlRequest.Url.ToString());
+            try
+            {
+                LogInAfterForgettingThePassword();
+            }
+            finally
+            {
+                FlurlHttp.GlobalSettings.BeforeCall = null;
+            }
+            Assert.Contains(urls, u => u.Contains("/User/Create"));
+            Assert.Contains(urls, u => u.Contains("/User/Login"));
+            Assert.DoesNotContain(urls, u => u.Contains("hemmelig"));
+        }
+
+        static void LogInAfterForgettingThePassword()
+        {
             var email = NewEmail();
             SignUp(email);
             UserChoice();
@@ -109,6 +130,8 @@ namespace ValtaNex.Tests
             Assert.StartsWith("MainActivity\n", Do("done password"));
             Assert.True(Settings.DidLogIn);
             Assert.Equal("Ida", Settings.UserInfo.Data.Name);
+            // The app's stored settings hold no password.
+            Assert.DoesNotContain("hemmelig", File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "settings.json")));
             LogOut();
         }
 

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using Flurl.Http;
 using ValtaNex.Helpers;
+using ValtaNex.Models;
 using Xunit;
 
 namespace ValtaNex.Tests
@@ -68,6 +71,20 @@ namespace ValtaNex.Tests
         public void EventShowsDatesFreeAndImageAndItsButtonOpensTheLink()
         {
             Home();
+            // The server answers the events request with an error: the stored events and their hash are kept.
+            var hash = Query(() => Database.Instance.GetResponseHash("Events")).Hash;
+            FlurlHttp.GlobalSettings.BeforeCall = call => call.FlurlRequest.Url = new Flurl.Url(call.FlurlRequest.Url.ToString().Replace("/Events?", "/Events?contentrequested=none&"));
+            try
+            {
+                Query(() => Datalayer.Instance.GetEvents());
+            }
+            finally
+            {
+                FlurlHttp.GlobalSettings.BeforeCall = null;
+            }
+            Assert.Equal(2, Query(() => Database.Instance.Connection.Table<Event>().CountAsync()));
+            Assert.Equal(hash, Query(() => Database.Instance.GetResponseHash("Events")).Hash);
+
             var ev = Do("tap \"Sanketur i Bøgeskoven\"");
             var time = TimeHelper.UnixTimestampToDateTime(1781431200);
             Assert.Contains($"date TextView \"{TimeHelper.DateTimeToFormattedDate(time)}\"", ev);
@@ -147,6 +164,15 @@ namespace ValtaNex.Tests
             Assert.Contains("textview_content_image_headline TextView \"Brændenælde\"", recipe);
             Assert.Equal(Query(async () => await (await Database.Instance.GetIngredient(3)).InSeason()), recipe.Contains("textview_in_season"));
             Assert.Contains("ingredient_title TextView \"Brændenælde\"", Do("tap image 1"));
+
+            // A sync updates the ingredients, then the recipes, just as each page is left while it reloads.
+            Database.Instance.NotifyTypesUpdated(new HashSet<Type> { typeof(Ingredient) });
+            var left = Do("back");
+            Assert.Contains("textview_content_image_headline TextView \"Nældesuppe\"", left);
+            Database.Instance.NotifyTypesUpdated(new HashSet<Type> { typeof(Recipe) });
+            left += Do("back");
+            Assert.Contains("toolbarTextViewId TextView \"Opskrifter\"", left);
+            NoCrash(left);
         }
 
         [Fact]

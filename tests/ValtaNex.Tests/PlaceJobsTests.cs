@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -64,7 +65,16 @@ namespace ValtaNex.Tests
 
             var first = Regex.Match(ingredients, "textview_content_image_headline TextView (\"\\w+\")").Groups[1].Value;
             Assert.Contains("ingredient_title TextView " + first, Do("tap image 0"));
-            Assert.DoesNotContain("\n! ", biotopes + biotope + place + ingredients);
+
+            // A sync updates the places just as the place page, then the biotope page, is left while it reloads.
+            Do("back");
+            Database.Instance.NotifyTypesUpdated(new HashSet<Type> { typeof(RenvezaPlace) });
+            var left = Do("back");
+            Assert.Contains("coverBar CustomTabLayout tabs: [Bøgeskoven]", left);
+            Database.Instance.NotifyTypesUpdated(new HashSet<Type> { typeof(RenvezaPlace) });
+            left += Do("back");
+            Assert.Contains("recyclerView RecyclerView (4 rows)", left);
+            Assert.DoesNotContain("\n! ", biotopes + biotope + place + ingredients + left);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -180,7 +181,15 @@ namespace ValtaNex.Tests
             SignUpAndStart();
             var email = $"bo{Guid.NewGuid():N}@example.dk";
             Do("menu toolbar_item_main");
-            Do("menu action_edit_profile");
+            Assert.Contains("profile_name TextView \"Ida\"", Do("menu action_edit_profile"));
+            // The name changes on the server meanwhile; back in the app, the user data is fetched again.
+            Query(() => Http.PostAsync($"{TestEnv.BaseUrl}/api/User/Update", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["access_token"] = "t", ["user_id"] = Settings.UserID.ToString(), ["user_token"] = Settings.UserToken,
+                ["name"] = "Ida Berg", ["email"] = Settings.UserInfo.Data.Email,
+            })));
+            Do("tap footerMore");
+            Assert.Contains("profile_name TextView \"Ida Berg\"", Do("back"));
             Do("type profile_name_field Bo Hansen");
             Do("type profile_email_field " + email);
             Do("type profile_password_field nyhemmelig");

@@ -75,8 +75,8 @@ namespace ValtaNex.Droid
                 string filepath = intent.GetStringExtra("FILEPATH");
 
                 // Broadcasts carry the path of the file being played, and are ignored unless it is
-                // this fragment's file.
-                if (mInstance.mAudioFile.Path.Equals(filepath))
+                // this fragment's file; while that file is loading, or failed to load, there is none.
+                if (mInstance.mAudioFile != null && mInstance.mAudioFile.Path.Equals(filepath))
                 {
                     if (intent.GetBooleanExtra("IS_PLAYING", false))
                         mInstance.mPlayPause.SetImageResource(Resource.Drawable.Generic_pause);
@@ -169,6 +169,7 @@ namespace ValtaNex.Droid
                 if (audioExists)
                 {
                     string durationString = meta.ExtractMetadata(MetadataKey.Duration);
+                    meta.Release();
                     // The metadata duration is in milliseconds, for example "185000" gives 185
                     // seconds.
                     mDurationInSeconds = int.Parse(durationString) / 1000;
@@ -178,6 +179,7 @@ namespace ValtaNex.Droid
                     mPlayerLayout.Visibility = ViewStates.Visible;
                     return;
                 }
+                meta.Release();
             }
 
             mProgress.Visibility = ViewStates.Gone;

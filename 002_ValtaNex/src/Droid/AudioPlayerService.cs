@@ -72,6 +72,8 @@ namespace ValtaNex.Droid
         {
             base.OnDestroy();
             mStopBroadcast = true;
+            // The service is done with its player; releasing it frees the native player.
+            player?.Release();
         }
 
         public override StartCommandResult
@@ -94,6 +96,8 @@ namespace ValtaNex.Droid
                         if ((mFilePath != null && !mFilePath.Equals(previousFilePath)) || player == null)
                         {
                             Stop();
+                            // The old file's player is released before a new one takes its place.
+                            player?.Release();
                             initPlayer();
                         }
                         PlayPause();

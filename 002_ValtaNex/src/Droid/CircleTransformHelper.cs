@@ -35,13 +35,6 @@ namespace ValtaNex.Droid
 
 			var squared = Bitmap.CreateBitmap(source, x, y, size, size);
 
-			// CreateBitmap may return the source itself when no crop is needed; only a distinct
-			// copy lets the source be recycled here.
-			if (squared != source)
-			{
-				source.Recycle();
-			}
-
 			var bitmap = Bitmap.CreateBitmap(size, size, Bitmap.Config.Argb8888);
 
 			var canvas = new Canvas(bitmap);
@@ -64,7 +57,12 @@ namespace ValtaNex.Droid
 			// keep the whole 10-pixel ring inside the bitmap.
 			canvas.DrawCircle(radius, radius, radius - (strokeWidth / 2), paint2);
 
-			squared.Recycle();
+			// CreateBitmap may return the source itself when no crop is needed. The source belongs
+			// to Glide, which recycles or reuses it, so only a distinct copy is recycled here.
+			if (squared != source)
+			{
+				squared.Recycle();
+			}
 
 			var resource = BitmapResource.Obtain(bitmap, bitmapPool);
 

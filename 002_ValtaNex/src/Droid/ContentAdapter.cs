@@ -47,9 +47,9 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// async void: each await hands control back to RecyclerView. If the holder has been
-        /// recycled for another position by the time the await completes, the later assignments
-        /// still write into it.
+        /// async void: each await hands control back to RecyclerView. An ingredient row whose
+        /// holder was rebound to another position by the time an await completes stops there, so
+        /// it leaves the holder to that position's bind.
         /// </summary>
         public async override void OnBindViewHolder(ViewHolder holder, int position)
         {
@@ -81,10 +81,11 @@ namespace ValtaNex.Droid
                     vh.mHeadline.Visibility = ViewStates.Gone;
                 }
 
-                // The icon is hidden when there is no URL, but it is never set Visible again. A
-                // recycled holder that lost its icon keeps it hidden.
+                // The icon is hidden when there is no URL and shown again when a recycled holder
+                // gets one.
                 if (!string.IsNullOrWhiteSpace(iconURL))
                 {
+                    vh.mIcon.Visibility = ViewStates.Visible;
                     await Utils.LoadRemoteImageUrl(vh.mIcon, mContext, iconURL);
                 }
                 else
@@ -196,6 +197,10 @@ namespace ValtaNex.Droid
                 IngredientContentBlock c = (mContent[position] as IngredientContentBlock);
                 vh.mTitle.Text = c.Ingredient.Title;
                 await Utils.LoadRemoteImageUrl(vh.mImage, mContext, c.Ingredient.TeaserImage);
+                if (holder.AdapterPosition != position)
+                {
+                    return;
+                }
 
                 // The top item hides its season divider, but with Invisible rather than Gone, so
                 // its space is kept.
@@ -211,8 +216,13 @@ namespace ValtaNex.Droid
                 if (c.ShowHeader)
                 {
                     vh.mSeasonHeader.Visibility = ViewStates.Visible;
-                    vh.mSeasonTitle.Text = await c.Ingredient.SeasonsNames();
+                    string seasonsNames = await c.Ingredient.SeasonsNames();
                     string imageString = await c.Ingredient.WhichSeason();
+                    if (holder.AdapterPosition != position)
+                    {
+                        return;
+                    }
+                    vh.mSeasonTitle.Text = seasonsNames;
                     int res = mContext.Resources.GetIdentifier(imageString, "drawable", mContext.PackageName);
                     // GetIdentifier returns 0 when no drawable has the given name, and in that
                     // case the previous image stays.
@@ -226,6 +236,10 @@ namespace ValtaNex.Droid
                 }
 
                 bool insSeason = await c.Ingredient.InSeason();
+                if (holder.AdapterPosition != position)
+                {
+                    return;
+                }
                 if (insSeason)
                 {
                     vh.mInSeason.Visibility = ViewStates.Visible;
@@ -244,6 +258,10 @@ namespace ValtaNex.Droid
 
                 await Utils.UpdateBookmarkButtonView(vh.mBookmark, c.Ingredient);
                 await Utils.UpdateSankButtonView(vh.mSank, c.Ingredient);
+                if (holder.AdapterPosition != position)
+                {
+                    return;
+                }
 
                 vh.BookmarkClick = delegate
                 {

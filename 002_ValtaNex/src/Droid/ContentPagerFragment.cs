@@ -32,8 +32,8 @@ namespace ValtaNex.Droid
 		LinearLayoutManager mLayoutManager;
 
 		/// <summary>
-		/// Content is passed through the constructor rather than arguments, so it is lost if the
-		/// system recreates the fragment.
+		/// Content is passed through the constructor rather than arguments; MainActivity lets the
+		/// system recreate no fragment.
 		/// </summary>
 		public ContentPagerFragment(List<IContentBlock> content, string title)
 		{

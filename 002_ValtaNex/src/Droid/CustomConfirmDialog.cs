@@ -33,8 +33,8 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// Completes with true on confirm and false on dismiss; the handlers are added on every
-        /// call, so call it once per dialog.
+        /// Completes with true on confirm and false on dismiss, or when the dialog is cancelled with
+        /// back or a tap outside it; the handlers are added on every call, so call it once per dialog.
         /// </summary>
         public Task<bool> Confirm()
         {
@@ -48,6 +48,10 @@ namespace ValtaNex.Droid
             mConfirmButton.Click += delegate {
                 Dismiss();
                 taskSource.SetResult(true);
+            };
+
+            CancelEvent += delegate {
+                taskSource.SetResult(false);
             };
 
             Show();

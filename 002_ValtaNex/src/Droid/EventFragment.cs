@@ -21,8 +21,8 @@ namespace ValtaNex.Droid
         Button mButton;
 
         /// <summary>
-        /// The event is held only in a field, not in arguments, so it is absent if the system
-        /// recreates the fragment.
+        /// The event is held only in a field, not in arguments; MainActivity lets the system
+        /// recreate no fragment.
         /// </summary>
         public static EventFragment NewInstance(Event e)
         {

@@ -23,8 +23,8 @@ namespace ValtaNex.Droid
 	public class IngredientFragment : BaseNavigationFragment, ViewPager.IOnPageChangeListener
 	{
 		/// <summary>
-		/// Set only through newInstance and not kept in a Bundle, so a fragment the system
-		/// recreates has it null and OnCreateView throws on it.
+		/// Set only through newInstance and not kept in a Bundle; MainActivity lets the system
+		/// recreate no fragment.
 		/// </summary>
 		public Ingredient mIngredient;
 
@@ -131,12 +131,15 @@ namespace ValtaNex.Droid
 		/// <summary>
 		/// Rebuilds every view from the database. It runs on each resume and each Ingredient
 		/// update, so both pager adapters are replaced each time. As async void its exceptions are
-		/// not observed by the caller.
+		/// not observed by the caller, so after the awaits it stops when the fragment is no longer
+		/// added, having been left meanwhile.
 		/// </summary>
 		public async void DataUpdated(Database db, EventArgs e)
 		{
 			await Utils.UpdateSankButtonView(mSankButton, mIngredient);
 			await Utils.UpdateBookmarkButtonView(mBookmarkButton, mIngredient);
+			if (!IsAdded)
+				return;
 
 			await Utils.LoadRemoteImageUrl(mImage, Context, mIngredient.ProfileImage);
 
@@ -159,6 +162,8 @@ namespace ValtaNex.Droid
 			{
 				fragments_slideshow.Add(SlideshowImageFragment.newInstance(image.Url));
 			}
+			if (!IsAdded)
+				return;
 			mAdapterSlideshow = new GenericFragmentPagerAdapter(ChildFragmentManager, fragments_slideshow);
 			mViewPagerSlideshow.Adapter = mAdapterSlideshow;
 

@@ -32,7 +32,9 @@ namespace ValtaNex.Droid
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
-			base.OnCreate(savedInstanceState);
+			// The pages keep their steps in fields, so the saved state is not handed on: the
+			// system restores no page fragment, and the pages below are built afresh.
+			base.OnCreate(null);
 
 			MixPanelClient.Instance.Track(MixPanelClient.OPENED_INTRO);
 

@@ -21,8 +21,8 @@ namespace ValtaNex.Droid
 		private IntroStep mStep;
 
 		/// <summary>
-		/// The step is held only in a field and not in arguments, so a fragment recreated by the
-		/// system has a null step.
+		/// The step is held only in a field and not in arguments; IntroActivity lets the system
+		/// recreate no page, so it always builds its pages through here.
 		/// </summary>
 		public static IntroStepFragment newInstance(IntroStep step)
 		{

@@ -74,13 +74,17 @@ namespace ValtaNex.Droid
 
         protected async override void OnCreate(Bundle savedInstanceState)
         {
-            base.OnCreate(savedInstanceState);
+            // The fragments keep their models in fields and mFragments cannot be restored, so the
+            // saved state is not handed on: the system restores no fragment, and the activity
+            // starts again at the home fragment.
+            base.OnCreate(null);
             SetContentView(Resource.Layout.activity_main);
             mToolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolBar);
             SetSupportActionBar(mToolbar);
             SupportActionBar.SetDisplayShowTitleEnabled(false);
             SupportActionBar.SetHomeAsUpIndicator(Resource.Drawable.ic_arrow_back);
-            SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+            // Hidden until FragmentChanged finds more than one fragment to pop.
+            SupportActionBar.SetDisplayHomeAsUpEnabled(false);
             mContent = FindViewById<FrameLayout>(Resource.Id.contentFrame);
 
             // image buttons in the footer

@@ -198,7 +198,8 @@ namespace ValtaNex.Droid
 			CreateDirectoryForPictures();
 
 			var intent = new Intent(MediaStore.ActionImageCapture);
-			mFile = new Java.IO.File(mDir, string.Format("profile_{0}.jpg", System.DateTime.Now));
+			// A fixed format, as the culture's date text may hold slashes and colons.
+			mFile = new Java.IO.File(mDir, string.Format("profile_{0:yyyyMMdd_HHmmss}.jpg", System.DateTime.Now));
 			intent.PutExtra(MediaStore.ExtraOutput, Android.Net.Uri.FromFile(mFile));
 			StartActivityForResult(intent, REQUEST_CODE_CAMERA);
 		}
@@ -241,9 +242,10 @@ namespace ValtaNex.Droid
 
 		public async Task Refresh()
 		{
-			// get userinfo
-			mUserInfo = mUserInfo ?? await Database.Instance.GetUser();
-			if (mUserInfo != null)
+			// get userinfo, afresh each time, so an update shows the new name, email and avatar
+			mUserInfo = await Database.Instance.GetUser();
+			// A page left while the user was read is no longer added, and has nothing left to fill.
+			if (mUserInfo != null && IsAdded)
 			{
 				mName.Text = mUserInfo.Data.Name;
 				mEditName.Text = mUserInfo.Data.Name;

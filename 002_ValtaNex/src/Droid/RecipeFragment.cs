@@ -49,7 +49,7 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// The recipe is set as a field, not in arguments, so it is lost if Android recreates the
+        /// The recipe is set as a field, not in arguments; MainActivity lets Android recreate no
         /// fragment.
         /// </summary>
         public static RecipeFragment newInstance(Recipe recipe)
@@ -100,12 +100,16 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// Async void: exceptions are not observed by callers, and after several awaits the
-        /// fragment may no longer be attached when the replace runs.
+        /// Async void: exceptions are not observed by callers, so after the awaits it stops when
+        /// the fragment is no longer added, having been left meanwhile.
         /// </summary>
         public async void DataUpdated(Database db, EventArgs e)
         {
             await mBookmarkButton.UpdateBookmarkButtonView(mRecipe);
+            if (!IsAdded)
+            {
+                return;
+            }
 
             await mImage.LoadRemoteImageUrl(Context, mRecipe.TeaserImage);
 
@@ -118,6 +122,10 @@ namespace ValtaNex.Droid
             {
                 IngredientContentBlock block = new IngredientContentBlock(ing, false);
                 content.Add(block);
+            }
+            if (!IsAdded)
+            {
+                return;
             }
 
             FragmentManager.BeginTransaction().SetTransition(FragmentTransaction.TransitFragmentFade).Replace(Resource.Id.recipeFragmentParentView, new ContentFragment(content, null)).Commit();

@@ -37,8 +37,8 @@ namespace ValtaNex.Droid
 		{
 			var f = new SankDetailsFragment();
 
-			// The item is held only in a field, not in fragment arguments, so it is not restored
-			// if the system recreates the fragment.
+			// The item is held only in a field, not in fragment arguments; MainActivity lets the
+			// system recreate no fragment.
 			f.mSankedItem = sankedItem;
 
 			return f;

@@ -191,9 +191,8 @@ namespace ValtaNex.Droid
 			CreateDirectoryForPictures();
 
 			var intent = new Intent(MediaStore.ActionImageCapture);
-			// DateTime.Now formatting depends on the current culture, so the file name may contain
-			// characters like spaces or colons.
-			mFile = new File(mDir, String.Format("sanked_{0}.jpg", DateTime.Now));
+			// A fixed format, as the culture's date text may hold slashes, spaces or colons.
+			mFile = new File(mDir, String.Format("sanked_{0:yyyyMMdd_HHmmss}.jpg", DateTime.Now));
 			intent.PutExtra(MediaStore.ExtraOutput, Android.Net.Uri.FromFile(mFile));
 			StartActivityForResult(intent, REQUEST_CODE_CAMERA);
 		}

@@ -68,8 +68,8 @@ namespace ValtaNex.Droid
 
         public static SankPlaceContentFragment newInstance(RenvezaPlace sankPlace, string title)
         {
-            // The place and title are kept in fields, not in arguments, so a fragment rebuilt by
-            // the system has neither.
+            // The place and title are kept in fields, not in arguments; MainActivity lets the
+            // system rebuild no fragment.
             var myFragment = new SankPlaceContentFragment() { mSankPlace = sankPlace, mTitle = title };
             return myFragment;
         }
@@ -120,11 +120,17 @@ namespace ValtaNex.Droid
         {
             // Audio
             var audio = await mSankPlace.Audio();
+            // A page left, or taken out of its pager, while the query ran is no longer added and
+            // is not filled; it is filled when it is added again.
+            if (!IsAdded)
+            {
+                return;
+            }
             if (audio.Count > 0)
             {
                 // Only the first audio entry gets a player; replacing the container means a reload
-                // never stacks a second player.
-                FragmentManager.BeginTransaction().SetTransition(Android.Support.V4.App.FragmentTransaction.TransitFragmentFade)
+                // never stacks a second player. The container is in this page's own view.
+                ChildFragmentManager.BeginTransaction().SetTransition(Android.Support.V4.App.FragmentTransaction.TransitFragmentFade)
                                .Replace(Resource.Id.audioPlayer, AudioPlayerFragment.newInstance(audio.First())).Commit();
             }
 
@@ -132,11 +138,10 @@ namespace ValtaNex.Droid
             if (!string.IsNullOrWhiteSpace(mSankPlace.Description))
             {
                 mDescription.Text = mSankPlace.Description;
+                mDescription.Visibility = ViewStates.Visible;
             }
             else
             {
-                // Once hidden, the description stays hidden even if a later reload brings text,
-                // since this branch never makes it visible again.
                 mDescription.Visibility = ViewStates.Gone;
             }
 
@@ -151,9 +156,13 @@ namespace ValtaNex.Droid
             {
                 fragments_slideshow.Add(SlideshowImageFragment.newInstance(i.Url));
             }
+            if (!IsAdded)
+            {
+                return;
+            }
 
-            // The dot indicator is pointless with one image or none, so it is hidden; like the
-            // description, it is not shown again on later reloads.
+            // The dot indicator is pointless with one image or none, so it is hidden; it is not
+            // shown again on later reloads.
             if (fragments_slideshow.Count <= 1)
             {
                 mTabLayoutSlideshow.Visibility = ViewStates.Gone;

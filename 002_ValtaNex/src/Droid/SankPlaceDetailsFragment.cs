@@ -50,7 +50,8 @@ namespace ValtaNex.Droid
         {
             base.OnCreate(savedInstanceState);
             // Subscribed for the whole fragment lifetime, so a database update can arrive while
-            // the view is gone; the handler then uses views from the last OnCreateView.
+            // the view is gone; DataUpdated then stops after its first query once the fragment is
+            // no longer added.
             Database.Instance.UpdatedWithTypes += Instance_UpdatedWithTypes;
         }
         
@@ -61,8 +62,8 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// The place and biotop are kept in fields, not in arguments, so they are null if the
-        /// system recreates this fragment on its own.
+        /// The place and biotop are kept in fields, not in arguments; MainActivity lets the
+        /// system recreate no fragment on its own.
         /// </summary>
         public static SankPlaceDetailsFragment newInstance(Biotop biotop, RenvezaPlace sankPlace)
         {
@@ -102,9 +103,14 @@ namespace ValtaNex.Droid
             var sankPlaceContentFragment = SankPlaceContentFragment.newInstance(mSankPlace, Resources.GetString(Resource.String.text_sankeplace));
             fragments_content.Add(sankPlaceContentFragment);
             
-            // With zero ingredients the details line keeps showing only the biotop title set in
+            // With zero ingredients the details line shows only the biotop title, as set in
             // OnCreateView.
             var ingredients = await Database.Instance.GetIngredientsBySankPlace(mSankPlace);
+            // A page left while the query ran is no longer added, and has nothing left to fill.
+            if (!IsAdded)
+            {
+                return;
+            }
             if (ingredients.Count > 0)
             {
                 var text = Resource.String.text_key_ingredient_found;
@@ -116,8 +122,16 @@ namespace ValtaNex.Droid
                 // lowercased plural label; exactly one uses the singular label.
                 mDetailsText.Text = mBiotop.Title + " • " + ingredients.Count + " " + Resources.GetString(text).ToLower();
             }
+            else
+            {
+                mDetailsText.Text = mBiotop.Title;
+            }
 
             List<Tuple<Season, List<Ingredient>>> groupedIngredients = await GroupingHelper.GroupIngredientsBySeason(mSankPlace);
+            if (!IsAdded)
+            {
+                return;
+            }
             string current = TimeHelper.GetCurrentMonthName();
             if (groupedIngredients.Count > 0)
             {

@@ -137,6 +137,11 @@ namespace ValtaNex.Droid
 		{
 			//Here we populate the list of Sank Places if we have a biotop (which we should)
 			var sankPlacesList = await Database.Instance.GetRenvezaPlaceByBiotopId(mBiotop.BiotopID);
+			// A page left while the query ran is no longer added, and has nothing left to fill.
+			if (!IsAdded)
+			{
+				return;
+			}
 		
 			List<GenericPagerFragment> frags = new List<GenericPagerFragment>();
 

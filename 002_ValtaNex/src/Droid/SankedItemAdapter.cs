@@ -66,6 +66,12 @@ namespace ValtaNex.Droid
                 vh.Image.SetImageURI(null);
 			}
 
+			// A holder given another item while the image loaded is left to that item's bind.
+			if (vh.SankedItem != sankedItem)
+			{
+				return;
+			}
+
 			// Name
 			vh.Name.Text = ingredient.Title;
 

@@ -37,8 +37,8 @@ namespace ValtaNex.Droid
 		public static SlideshowImageFragment newInstance(string url)
 		{
 			SlideshowImageFragment fragment = new SlideshowImageFragment();
-			// Like the ingredient fragment, the URL lives only in a field and is not restored when
-			// the system recreates the fragment.
+			// Like the ingredient fragment, the URL lives only in a field; MainActivity lets the
+			// system recreate no fragment.
 			fragment.mBitmapUrl = url;
 			return fragment;
 		}

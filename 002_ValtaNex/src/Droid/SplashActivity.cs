@@ -68,7 +68,15 @@ namespace ValtaNex.Droid
                 var video = this.Assets.OpenFd("Videos/" + filename);
                 if (video != null)
                 {
-                    mPlayer.SetDataSource(video.FileDescriptor, video.StartOffset, video.Length);
+                    try
+                    {
+                        mPlayer.SetDataSource(video.FileDescriptor, video.StartOffset, video.Length);
+                    }
+                    finally
+                    {
+                        // The player holds its own copy of the descriptor.
+                        video.Close();
+                    }
                     mPlayer.SetVolume(0, 0);
                     mPlayer.SetOnCompletionListener(this);
 
@@ -114,6 +122,12 @@ namespace ValtaNex.Droid
             intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
             StartActivity(intent);
             OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            mPlayer.Release();
         }
 
         public void OnCompletion(MediaPlayer mp)

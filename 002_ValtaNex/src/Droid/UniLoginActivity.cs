@@ -23,10 +23,9 @@ namespace ValtaNex.Droid
 
 		Toolbar mToolbar;
 		/// <summary>
-		/// Static so the nested WebViewClient can hide it; it keeps a reference to the view past
-		/// the activity.
+		/// The nested WebViewClient hides it through its activity.
 		/// </summary>
-		static WebView mWebView;
+		WebView mWebView;
 		protected override void OnCreate (Bundle savedInstanceState)
 		{
 			base.OnCreate (savedInstanceState);
@@ -106,7 +105,7 @@ namespace ValtaNex.Droid
 				// finishes loading normally.
 				if (UniLoginHelper.CheckForUniLoginSucces (url)) {
 					mActivity.UniLogin(UniLoginHelper.ExtractUserInfoFromUrl(url));
-					mWebView.Visibility = ViewStates.Invisible;
+					mActivity.mWebView.Visibility = ViewStates.Invisible;
 					return;
 				}
 

@@ -147,14 +147,21 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// Downloads first and loads the local file through Glide; when the download fails the view
-        /// is left unchanged.
+        /// The URL each image view was asked for last. Glide keeps its request in the view's tag,
+        /// so this is held apart, and weakly, so it keeps no view alive.
+        /// </summary>
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ImageView, string> RequestedUrls = new System.Runtime.CompilerServices.ConditionalWeakTable<ImageView, string>();
+
+        /// <summary>
+        /// Downloads first and loads the local file through Glide; when the download fails, or the
+        /// view was asked for another URL meanwhile, the view is left unchanged.
         /// </summary>
         public static async Task LoadRemoteImageUrl(this ImageView imageView, Context context, string url)
         {
+            RequestedUrls.AddOrUpdate(imageView, url);
             Java.IO.File f = await RemoteContentHelper.GetFileFromUrl(url);
 
-            if (f != null)
+            if (f != null && RequestedUrls.TryGetValue(imageView, out var requested) && requested == url)
             {
                 Glide.With(context)
                     .Load(f)
@@ -167,9 +174,10 @@ namespace ValtaNex.Droid
 
         public static async Task LoadRemoteImageUrl(this ImageView imageView, Context context, string url, Drawable placeholder)
         {
+            RequestedUrls.AddOrUpdate(imageView, url);
             Java.IO.File f = await RemoteContentHelper.GetFileFromUrl(url);
 
-            if (f != null)
+            if (f != null && RequestedUrls.TryGetValue(imageView, out var requested) && requested == url)
             {
                 Glide.With(context)
                     .Load(f)
@@ -235,8 +243,8 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// Reads the file path column of the first row; the cursor is never closed and an empty
-        /// result throws.
+        /// Reads the file path column of the first row and closes the cursor; an empty result
+        /// throws.
         /// </summary>
         public static string GetRealPathFromURI(Context context,Android.Net.Uri contentUri)
         {
@@ -245,6 +253,7 @@ namespace ValtaNex.Droid
             var column_index = loader.GetColumnIndexOrThrow(MediaStore.Images.Media.InterfaceConsts.Data);
             loader.MoveToFirst();
             var res = loader.GetString(column_index);
+            loader.Close();
             return res;
         }
 

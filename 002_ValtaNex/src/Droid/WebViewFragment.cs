@@ -15,17 +15,16 @@ namespace ValtaNex.Droid
     public class WebViewFragment : BaseNavigationFragment
     {
         /// <summary>
-        /// These fields are static, so every WebViewFragment shares them and the most recently
-        /// constructed one sets the URL for all.
+        /// Each WebViewFragment keeps its own URL, activity and callback.
         /// </summary>
-        private static MainCallback mCallback;
-        private static Context mContext;
+        private MainCallback mCallback;
+        private Context mContext;
         private WebView mWebView;
-        private static string mURL;
+        private string mURL;
 
         /// <summary>
-        /// A fresh instance made by the platform on restore uses the parameterless path and does
-        /// not pass through here.
+        /// MainActivity lets the platform restore no fragment, so every instance passes through
+        /// here.
         /// </summary>
         public WebViewFragment(string url)
         {

@@ -9,7 +9,8 @@ namespace ValtaNex.Helpers
 public static class Settings
 {
   /// <summary>
-  /// All values are read from the platform store on every access; nothing is cached in memory.
+  /// All values but the password are read from the platform store on every access; nothing else
+  /// is cached in memory.
   /// </summary>
   private static ISettings AppSettings => CrossSettings.Current;
 
@@ -38,10 +39,16 @@ public static class Settings
     set => AppSettings.AddOrUpdateValue("email", value);
   }
 
+  static string password;
+
+  /// <summary>
+  /// Held in memory only, never in the platform store, where backups and device storage could
+  /// read it; setting it removes a copy that an earlier version stored there.
+  /// </summary>
   public static string Password
   {
-    get => AppSettings.GetValueOrDefault("password", (string)null);
-    set => AppSettings.AddOrUpdateValue("password", value);
+    get => password;
+    set { password = value; AppSettings.AddOrUpdateValue("password", (string)null); }
   }
 
   public static string UserToken

@@ -49,7 +49,7 @@ namespace ValtaNex.Models
 		public async Task<byte[]> DownloadFileToByteArray(string url)
 		{
 			// A 15-second timeout keeps one slow server from stalling a preload run.
-			var httpClient = new HttpClient
+			using var httpClient = new HttpClient
 			{
 				Timeout = TimeSpan.FromSeconds(15),
 			};
@@ -166,7 +166,8 @@ namespace ValtaNex.Models
 		{
 			var folder = await GetPreloadFolder();
 			string filename = ExtractFilenameFromUrl(url);
-			if (!string.IsNullOrWhiteSpace(filename))
+			// A URL that was never downloaded has no file to delete.
+			if (!string.IsNullOrWhiteSpace(filename) && await folder.CheckExistsAsync(filename) == ExistenceCheckResult.FileExists)
 			{
 				var file = await folder.GetFileAsync(filename);
 
