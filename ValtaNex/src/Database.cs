@@ -65,7 +65,7 @@ namespace ValtaNex {
 
         public Database (string databasePath)
         {
-            Logger.p ($"Opening database with path: {databasePath}");
+            Logger.Info ($"Opening database with path: {databasePath}");
 
             // Each call to CreateTableAsync is waited on, so every table exists before
             // DatabaseHelper is built and before any query runs.
@@ -138,10 +138,10 @@ namespace ValtaNex {
         /// <summary>
         /// Raised on the calling thread. Nothing happens if no listener is attached.
         /// </summary>
-        public void NotifyTypesUpdated (HashSet<Type> hashSet)
+        public void NotifyTypesUpdated (HashSet<Type> updatedTypes)
         {
             if (UpdatedWithTypes != null) {
-                UpdatedWithTypes (this, new DatabaseUpdatedEventArgs (hashSet));
+                UpdatedWithTypes (this, new DatabaseUpdatedEventArgs (updatedTypes));
             }
         }
 
@@ -179,11 +179,11 @@ namespace ValtaNex {
             // to April). This assumes twelve Season rows, one per month; with fewer, GetRange
             // throws.
             int currentMonth = DateTime.Now.Month - 1;
-            var seasons = fullseasons.GetRange (0, currentMonth);
-            var tmpList = fullseasons.GetRange (currentMonth, fullseasons.Count - currentMonth);
-            tmpList.AddRange (seasons);
+            var earlierMonths = fullseasons.GetRange (0, currentMonth);
+            var rotated = fullseasons.GetRange (currentMonth, fullseasons.Count - currentMonth);
+            rotated.AddRange (earlierMonths);
 
-            return tmpList;
+            return rotated;
         }
 
         public async Task<List<Leksikon>> GetLeksikons ()
@@ -534,7 +534,7 @@ namespace ValtaNex {
             try {
                 await Connection.InsertAllAsync (data);
             } catch (Exception ex) {
-                Logger.p ($"Failed to: {ex.Message}");
+                Logger.Info ($"Failed to: {ex.Message}");
             }
 
         }

@@ -212,10 +212,10 @@ namespace ValtaNex
 							}
 						).Aggregate(
 							new List<KeyValuePair<string, string>>(), 
-							(arg1, arg2) => 
+							(pairs, parameter) => 
 								{
-									arg1.Add(new KeyValuePair<string, string>(arg2.Parameter, arg2.Value));
-									return arg1;
+									pairs.Add(new KeyValuePair<string, string>(parameter.Parameter, parameter.Value));
+									return pairs;
 								}
 						)
 					);
@@ -247,10 +247,10 @@ namespace ValtaNex
 					var parameters = new BigFormUrlEncodedContent(
 						_params.Aggregate(
 							new List<KeyValuePair<string, string>>(), 
-							(arg1, arg2) => 
+							(pairs, parameter) => 
 								{
-									arg1.Add(new KeyValuePair<string, string>(arg2.Parameter, arg2.Value));
-									return arg1;
+									pairs.Add(new KeyValuePair<string, string>(parameter.Parameter, parameter.Value));
+									return pairs;
 								}
 						)
 					);
@@ -315,9 +315,9 @@ namespace ValtaNex
 
 			try
 			{
-				string searchResultText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Biotopes", BaseParameters).GetStringAsync();
+				string responseText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Biotopes", BaseParameters).GetStringAsync();
 
-				JObject jsonObject = JObject.Parse(searchResultText);
+				JObject jsonObject = JObject.Parse(responseText);
 
 				var responseKey = "Biotop";
 				var responseHash = (string) jsonObject["response_hash"];
@@ -395,9 +395,9 @@ namespace ValtaNex
 
 			try
 			{
-				string searchResultText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Sankelandskaber", BaseParameters).GetStringAsync();
+				string responseText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Sankelandskaber", BaseParameters).GetStringAsync();
 
-				JObject jsonObject = JObject.Parse(searchResultText);
+				JObject jsonObject = JObject.Parse(responseText);
 
 				var responseKey = "RenvezaPlaces";
 				var responseHash = (string) jsonObject["response_hash"];
@@ -457,11 +457,11 @@ namespace ValtaNex
 							}
 
 							foreach (var item_content in place["content"]) {
-								var largestContentBlockId = DatabaseHelper.HandleContentBlock ((JObject) item_content, tran);
+								var contentId = DatabaseHelper.HandleContentBlock ((JObject) item_content, tran);
 
 								var newContentBlock = new RenvezaPlaceContent ();
 								newContentBlock.RenvezaPlaceID = Place.ID;
-								newContentBlock.ContentID = largestContentBlockId;
+								newContentBlock.ContentID = contentId;
 
 								tran.Insert (newContentBlock);
 							}
@@ -483,9 +483,9 @@ namespace ValtaNex
 		{
 			try
 			{
-				string searchResultText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Recipes", BaseParameters).GetStringAsync();
+				string responseText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Recipes", BaseParameters).GetStringAsync();
 
-				JObject jsonObject = JObject.Parse(searchResultText);
+				JObject jsonObject = JObject.Parse(responseText);
 
 				var responseKey = "Recipes";
 				var responseHash = (string) jsonObject["response_hash"];
@@ -535,11 +535,11 @@ namespace ValtaNex
 							tran.InsertAll (ingredients, true);
 
 							foreach (var item_content in recipe ["content"]) {
-								var largestContentBlockId = DatabaseHelper.HandleContentBlock (item_content, tran);
+								var contentId = DatabaseHelper.HandleContentBlock (item_content, tran);
 
 								var newContentBlock = new RecipeContent ();
 								newContentBlock.RecipeID = Item.ID;
-								newContentBlock.ContentID = largestContentBlockId;
+								newContentBlock.ContentID = contentId;
 
 								tran.Insert (newContentBlock);
 							}
@@ -551,7 +551,7 @@ namespace ValtaNex
 			}
 			catch (Exception exception)
 			{
-				Logger.p("Exception happened: " + exception.Message);
+				Logger.Info("Exception happened: " + exception.Message);
 			}
 		}
 
@@ -561,9 +561,9 @@ namespace ValtaNex
 
 			try
 			{
-				string searchResultText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/News", BaseParameters).GetStringAsync();
+				string responseText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/News", BaseParameters).GetStringAsync();
 
-				JObject jsonObject = JObject.Parse(searchResultText);
+				JObject jsonObject = JObject.Parse(responseText);
 
 				var responseKey = "News";
 				var responseHash = (string) jsonObject["response_hash"];
@@ -585,11 +585,11 @@ namespace ValtaNex
 							allNews.Add (Item);
 
 							foreach (var item_content in news["content"]) {
-								var largestContentBlockId = DatabaseHelper.HandleContentBlock ((JObject) item_content, tran);
+								var contentId = DatabaseHelper.HandleContentBlock ((JObject) item_content, tran);
 
 								var newContentBlock = new NewsContent ();
 								newContentBlock.NewsID = Item.ID;
-								newContentBlock.ContentID = largestContentBlockId;
+								newContentBlock.ContentID = contentId;
 
 								tran.Insert (newContentBlock);
 							}
@@ -614,13 +614,13 @@ namespace ValtaNex
 
 		public async Task<List<FeaturedContent>> GetFeaturedContent()
 		{
-			var places = new List<FeaturedContent>();
+			var featuredContents = new List<FeaturedContent>();
 
 			try
 			{
-				string searchResultText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Featured", BaseParameters).GetStringAsync();
+				string responseText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Featured", BaseParameters).GetStringAsync();
 
-				var featuredContent = JsonConvert.DeserializeObject<FeaturedContentData>(searchResultText);
+				var featuredContent = JsonConvert.DeserializeObject<FeaturedContentData>(responseText);
 
 				await Database.Instance.Truncate<FeaturedContent>(); // featuredContent
 				foreach (var content in featuredContent.data)
@@ -633,7 +633,7 @@ namespace ValtaNex
 					tempFeaturedContent.Type = content.Type;
 
 					await Database.Instance.Connection.InsertAsync (tempFeaturedContent);
-					places.Add (tempFeaturedContent);
+					featuredContents.Add (tempFeaturedContent);
 
 					Database.Instance.NotifyTypesUpdated (new HashSet<Type> { typeof (Models.FeaturedContent) });
 				}
@@ -643,16 +643,16 @@ namespace ValtaNex
 				Console.WriteLine("Exception happened: " + exception.Message);
 			}
 
-			return places;
+			return featuredContents;
 		}
 
 		public async Task GetLeksikons()
 		{
 			try
 			{
-				string searchResultText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Leksikon", BaseParameters).GetStringAsync();
+				string responseText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Leksikon", BaseParameters).GetStringAsync();
 
-				JObject jsonObject = JObject.Parse(searchResultText);
+				JObject jsonObject = JObject.Parse(responseText);
 
 				var responseKey = "Leksikons";
 				var responseHash = (string) jsonObject["response_hash"];
@@ -673,11 +673,11 @@ namespace ValtaNex
 							tran.Insert (Item);
 
 							foreach (var item_content in leksikon ["content"]) {
-								var largestContentBlockId = DatabaseHelper.HandleContentBlock (item_content, tran);
+								var contentId = DatabaseHelper.HandleContentBlock (item_content, tran);
 
 								var newContentBlock = new LeksikonContent ();
 								newContentBlock.LeksikonID = Item.ID;
-								newContentBlock.ContentID = largestContentBlockId;
+								newContentBlock.ContentID = contentId;
 
 								tran.Insert (newContentBlock);
 							}
@@ -690,7 +690,7 @@ namespace ValtaNex
 			}
 			catch (Exception exception)
 			{
-				Logger.p("Exception happened: " + exception.Message);
+				Logger.Info("Exception happened: " + exception.Message);
 			}
 		}
 
@@ -698,9 +698,9 @@ namespace ValtaNex
 		{
 			try
 			{
-				string searchResultText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Ingredients", BaseParameters).GetStringAsync();
+				string responseText = await ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/Ingredients", BaseParameters).GetStringAsync();
 
-				JObject jsonObject = JObject.Parse(searchResultText);
+				JObject jsonObject = JObject.Parse(responseText);
 
 				var responseKey = "Ingredients";
 				var responseHash = (string) jsonObject["response_hash"];
@@ -738,17 +738,17 @@ namespace ValtaNex
 							}
 							tran.InsertAll (seasons, true);
 
-							var ingredients = new List<IngredientRenvezaPlace> ();
+							var placeRelations = new List<IngredientRenvezaPlace> ();
 							foreach (var place in result ["sankelandskaber"]) {
 								var placeId = (string)place;
 								if (!string.IsNullOrWhiteSpace(placeId)) {
 									var InsertPlaceRelation = new IngredientRenvezaPlace ();
 									InsertPlaceRelation.IngredientId = Item.ID;
 									InsertPlaceRelation.RenvezaPlaceId = int.Parse (placeId);
-									ingredients.Add (InsertPlaceRelation);
+									placeRelations.Add (InsertPlaceRelation);
 								}
 							}
-							tran.InsertAll (ingredients, true);
+							tran.InsertAll (placeRelations, true);
 
 							if (result ["slideshow_images"] != null) {
 								foreach (var slideshow in result["slideshow_images"])
@@ -779,11 +779,11 @@ namespace ValtaNex
 								var curProp = (JProperty) item_content;
 
 								foreach (var block in curProp.Value) {
-									var biggestContentBlock = DatabaseHelper.HandleContentBlock (block, tran);
+									var contentId = DatabaseHelper.HandleContentBlock (block, tran);
 
 									var newContentBlock = new IngredientContent ();
 									newContentBlock.IngredientID = Item.ID;
-									newContentBlock.ContentID = biggestContentBlock;
+									newContentBlock.ContentID = contentId;
 									newContentBlock.Tab = curProp.Name;
 
 									tran.Insert (newContentBlock);
@@ -797,7 +797,7 @@ namespace ValtaNex
 			}
 			catch (Exception exception)
 			{
-				Logger.p("Exception happened: " + exception.Message);
+				Logger.Info("Exception happened: " + exception.Message);
 			}
 		}
 
@@ -817,9 +817,9 @@ namespace ValtaNex
 				// Posted as a form, so the credentials are not in the URL.
 				var url = $"{ApiBaseUrl}" + $"/User/Login";
 
-				string searchResultText = await url.PostAsync(new BigFormUrlEncodedContent(parameters.Select(p => new KeyValuePair<string, string>(p.Parameter, p.Value)))).ReceiveString();
+				string responseText = await url.PostAsync(new BigFormUrlEncodedContent(parameters.Select(p => new KeyValuePair<string, string>(p.Parameter, p.Value)))).ReceiveString();
 
-				JObject jsonObject = JObject.Parse(searchResultText);
+				JObject jsonObject = JObject.Parse(responseText);
 				if (jsonObject ["userId"] != null) {
 					Helpers.Settings.Email = email;
 					Helpers.Settings.Password = password;
@@ -853,7 +853,7 @@ namespace ValtaNex
 
 				var url = ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/User/ForgotPass", parameters);
 
-				string searchResultText = await url.GetStringAsync();
+				string responseText = await url.GetStringAsync();
 			});
 		}
 
@@ -938,14 +938,14 @@ namespace ValtaNex
 				JToken oData = new JObject ();
 
 				try {
-					string searchResultText = await url.GetStringAsync();
-					JObject jsonObject = JObject.Parse(searchResultText);
+					string responseText = await url.GetStringAsync();
+					JObject jsonObject = JObject.Parse(responseText);
 					oData = jsonObject ["data"];
 					responseHash = (string) jsonObject["response_hash"];
 
 					shouldUpdate = await DatabaseHelper.ShouldUpdate(responseKey, responseHash);
 				} catch (FlurlHttpException ex) {
-					Logger.p (ex.Message);
+					Logger.Info (ex.Message);
 					// Without an answer the stored events and their hash are kept.
 					shouldUpdate = false;
 				}
@@ -991,7 +991,7 @@ namespace ValtaNex
 			}
 			catch (Exception exception)
 			{
-				Logger.p("Exception happened: " + exception.Message);
+				Logger.Info("Exception happened: " + exception.Message);
 				return null;
 			}
 		}

@@ -8,7 +8,7 @@ namespace ValtaNex
     /// </summary>
     public static class Logger
     {
-        public static void p(string message)
+        public static void Info(string message)
         {
             Console.WriteLine(message);
             Debug.WriteLine(message);

@@ -103,7 +103,7 @@ namespace ValtaNex
         /// <summary>
         /// A duration in seconds as minutes and seconds, for example 75 gives "01:15".
         /// </summary>
-        public static string SecondsToHHMM(int seconds)
+        public static string SecondsToMMSS(int seconds)
         {
             return string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", seconds / 60, seconds % 60);
         }

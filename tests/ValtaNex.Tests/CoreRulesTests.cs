@@ -29,7 +29,7 @@ namespace ValtaNex.Tests
             Assert.Equal("Maj", TimeHelper.ConvertIntToMonthName(5));
             Assert.Equal("December", TimeHelper.ConvertIntToMonthName(12));
             Assert.Equal(TimeHelper.ConvertIntToMonthName(DateTime.Now.Month), TimeHelper.GetCurrentMonthName());
-            Assert.Equal("01:15", TimeHelper.SecondsToHHMM(75));
+            Assert.Equal("01:15", TimeHelper.SecondsToMMSS(75));
             var date = TimeHelper.UnixTimestampToDateTime(1765630000);
             Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1765630000).LocalDateTime, date);
             Assert.Equal(date.ToString("dd.MM.yyyy"), TimeHelper.TimestampToDate(1765630000));

@@ -173,7 +173,7 @@ namespace ValtaNex.Droid
                     // The metadata duration is in milliseconds, for example "185000" gives 185
                     // seconds.
                     mDurationInSeconds = int.Parse(durationString) / 1000;
-                    mDuration.Text = TimeHelper.SecondsToHHMM(mDurationInSeconds);
+                    mDuration.Text = TimeHelper.SecondsToMMSS(mDurationInSeconds);
 
                     mProgress.Visibility = ViewStates.Gone;
                     mPlayerLayout.Visibility = ViewStates.Visible;
@@ -210,16 +210,16 @@ namespace ValtaNex.Droid
         /// The first argument is in permille (0-1000), not percent; force lets user drags through
         /// while interaction is active.
         /// </summary>
-        private void UpdateSeekBar(int percentage, int positionInSeconds, bool force)
+        private void UpdateSeekBar(int permille, int positionInSeconds, bool force)
         {
             // If there has been interaction with the seekBar, update position without possible injury from the audio manager.
             if(mSeekBarInteracting & force || !mSeekBarInteracting)
             {
                 // Level is 0-10000 is the designed input range for the drawable
-                int progress = percentage * 10;
+                int progress = permille * 10;
                 mSoundwaveWhiteClip.SetLevel(progress);
                 mSoundwaveBackgroundClip.SetLevel(progress);
-                mPosition.Text = TimeHelper.SecondsToHHMM(positionInSeconds);
+                mPosition.Text = TimeHelper.SecondsToMMSS(positionInSeconds);
             }
         }
 

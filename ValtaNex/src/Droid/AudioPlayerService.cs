@@ -51,7 +51,7 @@ namespace ValtaNex.Droid
                 {
                     if (player != null)
                     {
-                        Logger.p("Broadcasting audio player info...");
+                        Logger.Info("Broadcasting audio player info...");
                         var i = new Intent(this, typeof(AudioPlayerFragment.AudioBroadcastReceiver));
                         i.PutExtra("FILEPATH", mFilePath);
                         i.PutExtra("IS_PLAYING", player.IsPlaying);
@@ -79,7 +79,7 @@ namespace ValtaNex.Droid
         public override StartCommandResult
             OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
         {
-            Logger.p("Receiving command...");
+            Logger.Info("Receiving command...");
 
             var previousFilePath = mFilePath;
             // A command without a path keeps the current file, so seek or destroy commands need
@@ -144,7 +144,7 @@ namespace ValtaNex.Droid
 
             player.Error += (sender, args) =>
             {
-                Logger.p("Error in playback resetting: " + args.What);
+                Logger.Info("Error in playback resetting: " + args.What);
                 Stop();
             };
 
@@ -189,7 +189,7 @@ namespace ValtaNex.Droid
             }
             else
             {
-                Logger.p("Seeking to " + ConvertPermilleToPosition(permille));
+                Logger.Info("Seeking to " + ConvertPermilleToPosition(permille));
                 player.SeekTo(ConvertPermilleToPosition(permille));
             }
         }
@@ -204,10 +204,10 @@ namespace ValtaNex.Droid
         private void Play()
         {
             if (player == null) return;
-            Logger.p("Playing");
+            Logger.Info("Playing");
             if (mSeekToPermille != -1)
             {
-                Logger.p("Seek on start to " + ConvertPermilleToPosition(mSeekToPermille));
+                Logger.Info("Seek on start to " + ConvertPermilleToPosition(mSeekToPermille));
                 Seek(mSeekToPermille);
             }
             player.Start();
@@ -219,7 +219,7 @@ namespace ValtaNex.Droid
             if (player == null) return;
             if (player.IsPlaying)
             {
-                Logger.p("Stopping");
+                Logger.Info("Stopping");
                 player.Stop();
             }
         }
@@ -229,7 +229,7 @@ namespace ValtaNex.Droid
             if (player == null) return;
             if (player.IsPlaying)
             {
-                Logger.p("Pausing");
+                Logger.Info("Pausing");
                 player.Pause();
             }
         }
@@ -243,7 +243,7 @@ namespace ValtaNex.Droid
         private string GetDurationHHMM()
         {
             if (player == null) return null;
-            return TimeHelper.SecondsToHHMM(GetDuration() / 1000);
+            return TimeHelper.SecondsToMMSS(GetDuration() / 1000);
         }
 
         private int GetPosition()
@@ -255,7 +255,7 @@ namespace ValtaNex.Droid
         private string GetPositionHHMM()
         {
             if (player == null) return null;
-            return TimeHelper.SecondsToHHMM(GetPosition() / 1000);
+            return TimeHelper.SecondsToMMSS(GetPosition() / 1000);
         }
 
         private int GetPermillePlayed()

@@ -19,17 +19,17 @@ namespace ValtaNex.Droid
         public TextView Date { get; private set; }
 
         /// <summary>
-        /// FindViewByIdOrDie makes a layout without any of these views fail at construction, not at
+        /// FindViewByIdOrNull makes a layout without any of these views fail at construction, not at
         /// binding.
         /// </summary>
         public BadgeViewHolder(View itemView)
             : base(itemView)
         {
-            Name = Utils.FindViewByIdOrDie<TextView>(itemView, Resource.Id.name);
-            Description = Utils.FindViewByIdOrDie<TextView>(itemView, Resource.Id.description);
-            Date = Utils.FindViewByIdOrDie<TextView>(itemView, Resource.Id.date);
-            Badge = Utils.FindViewByIdOrDie<ImageView>(itemView, Resource.Id.badge);
-            Check = Utils.FindViewByIdOrDie<ImageView>(itemView, Resource.Id.check);
+            Name = Utils.FindViewByIdOrNull<TextView>(itemView, Resource.Id.name);
+            Description = Utils.FindViewByIdOrNull<TextView>(itemView, Resource.Id.description);
+            Date = Utils.FindViewByIdOrNull<TextView>(itemView, Resource.Id.date);
+            Badge = Utils.FindViewByIdOrNull<ImageView>(itemView, Resource.Id.badge);
+            Check = Utils.FindViewByIdOrNull<ImageView>(itemView, Resource.Id.check);
             Check.SetImageResource(Resource.Drawable.check);
         }
     }

@@ -42,11 +42,11 @@ namespace ValtaNex.Droid
 			}
 		}
 
-		protected override void AttachBaseContext(Context b)
+		protected override void AttachBaseContext(Context newBase)
 		{
 			// Wrapping here, before any view is inflated, is what lets Calligraphy apply fonts to
 			// every view.
-			base.AttachBaseContext(Calligraphy.CalligraphyContextWrapper.Wrap(b));
+			base.AttachBaseContext(Calligraphy.CalligraphyContextWrapper.Wrap(newBase));
 		}
 
 		public override void Finish()

@@ -22,10 +22,10 @@ namespace ValtaNex.Droid
             SetContentView(Resource.Layout.ConfirmDialog);
             Window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
-            TextView titleTextView = Utils.FindViewByIdOrDie<TextView>(this, Resource.Id.title);
-            TextView messageTextView = Utils.FindViewByIdOrDie<TextView>(this, Resource.Id.message);
-            mConfirmButton = Utils.FindViewByIdOrDie<Button>(this, Resource.Id.confirm_button);
-            mDismissButton = Utils.FindViewByIdOrDie<Button>(this, Resource.Id.dismiss_button);
+            TextView titleTextView = Utils.FindViewByIdOrNull<TextView>(this, Resource.Id.title);
+            TextView messageTextView = Utils.FindViewByIdOrNull<TextView>(this, Resource.Id.message);
+            mConfirmButton = Utils.FindViewByIdOrNull<Button>(this, Resource.Id.confirm_button);
+            mDismissButton = Utils.FindViewByIdOrNull<Button>(this, Resource.Id.dismiss_button);
 
             titleTextView.Text = title;
             messageTextView.Text = message;

@@ -14,9 +14,9 @@ namespace ValtaNex.Droid
         View mView;
         int mAnimation;
 
-        public GlideReadyAnimationListener(Context context, View row, int animation)
+        public GlideReadyAnimationListener(Context context, View view, int animation)
         {
-            mView = row;
+            mView = view;
             mContext = context;
             mAnimation = animation;
         }

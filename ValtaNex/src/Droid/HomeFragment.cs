@@ -139,7 +139,7 @@ namespace ValtaNex.Droid
 					if (news != null)
 					{
 						var contents = await news.Contents();
-						mCallback.AddFragmentToStack(new ContentFragment(Content.IConvert(contents), news.Title));
+						mCallback.AddFragmentToStack(new ContentFragment(Content.ToContentBlocks(contents), news.Title));
 					}
 					break;
 				case "recipe":
@@ -154,7 +154,7 @@ namespace ValtaNex.Droid
 					if (leksikon != null)
 					{
 						var leksikonContents = await leksikon.Contents();
-						mCallback.AddFragmentToStack(new ContentFragment(Content.IConvert(leksikonContents), leksikon.Title));
+						mCallback.AddFragmentToStack(new ContentFragment(Content.ToContentBlocks(leksikonContents), leksikon.Title));
 					}
 					else
 					{

@@ -269,7 +269,7 @@ namespace ValtaNex.Droid
 		private async void LeksikonClicked(Leksikon leksikon)
 		{
 			var contents = await leksikon.Contents();
-			mCallback.AddFragmentToStack(new ContentFragment(Content.IConvert(contents), leksikon.Title));
+			mCallback.AddFragmentToStack(new ContentFragment(Content.ToContentBlocks(contents), leksikon.Title));
 		}
 
 		public override string GetFragmentTitle(Context c)

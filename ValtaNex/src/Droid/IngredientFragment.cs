@@ -143,9 +143,9 @@ namespace ValtaNex.Droid
 
 			await Utils.LoadRemoteImageUrl(mImage, Context, mIngredient.ProfileImage);
 
-			List<IContentBlock> natureTab = Content.IConvert(await mIngredient.NatureContent());
-			List<IContentBlock> sensorikTab = Content.IConvert(await mIngredient.SensorikContent());
-			List<IContentBlock> kitchenTab = Content.IConvert(await mIngredient.KitchenContent());
+			List<IContentBlock> natureTab = Content.ToContentBlocks(await mIngredient.NatureContent());
+			List<IContentBlock> sensorikTab = Content.ToContentBlocks(await mIngredient.SensorikContent());
+			List<IContentBlock> kitchenTab = Content.ToContentBlocks(await mIngredient.KitchenContent());
 
 			// The same warning block is appended to the nature and kitchen tabs only, always as
 			// their last item; ContentPagerFragment relies on this to drop its bottom padding.

@@ -17,12 +17,12 @@ namespace ValtaNex.Droid
 
             SetContentView(Resource.Layout.dialog_photoselect);
             Window.SetLayout(WindowManagerLayoutParams.MatchParent, WindowManagerLayoutParams.WrapContent);
-            // FindViewByIdOrDie is used so a layout missing any of these ids fails immediately
+            // FindViewByIdOrNull is used so a layout missing any of these ids fails immediately
             // here.
-            var titleView = Utils.FindViewByIdOrDie<TextView>(this, Resource.Id.dialog_title);
-            var messageView = Utils.FindViewByIdOrDie<TextView>(this, Resource.Id.dialog_message);
-            var buttonLeft = Utils.FindViewByIdOrDie<Button>(this, Resource.Id.photodialog_button_left);
-            var buttonRight = Utils.FindViewByIdOrDie<Button>(this, Resource.Id.dialog_button);
+            var titleView = Utils.FindViewByIdOrNull<TextView>(this, Resource.Id.dialog_title);
+            var messageView = Utils.FindViewByIdOrNull<TextView>(this, Resource.Id.dialog_message);
+            var buttonLeft = Utils.FindViewByIdOrNull<Button>(this, Resource.Id.photodialog_button_left);
+            var buttonRight = Utils.FindViewByIdOrNull<Button>(this, Resource.Id.dialog_button);
             mListener = listener;
 
             titleView.Text = title;
@@ -38,7 +38,7 @@ namespace ValtaNex.Droid
             };
             buttonRight.Click += (object sender, System.EventArgs e) =>
             {
-                mListener.OnGalleySelected();
+                mListener.OnGallerySelected();
                 Dismiss();
             };
             // Message is start-aligned, unlike the layout's default for other dialogs.
@@ -48,7 +48,7 @@ namespace ValtaNex.Droid
         public interface IPhotoSelectDialogListener
         {
             void OnCameraSelected();
-            void OnGalleySelected();
+            void OnGallerySelected();
         }
 
     }

@@ -327,7 +327,7 @@ namespace ValtaNex.Droid
 			TakePicture();
 		}
 
-		public void OnGalleySelected()
+		public void OnGallerySelected()
 		{
 			Intent intent = new Intent(Intent.ActionPick, MediaStore.Images.Media.ExternalContentUri);
 			StartActivityForResult(intent, REQUEST_CODE_GALLERY);

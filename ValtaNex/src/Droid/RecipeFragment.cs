@@ -114,7 +114,7 @@ namespace ValtaNex.Droid
             await mImage.LoadRemoteImageUrl(Context, mRecipe.TeaserImage);
 
             List<Content> recipeContent = await mRecipe.Contents();
-            List<IContentBlock> content = Content.IConvert(recipeContent);
+            List<IContentBlock> content = Content.ToContentBlocks(recipeContent);
 
             List<Ingredient> ingredients = await Database.Instance.GetIngredientsByRecipe(mRecipe);
             // Ingredient blocks always come after the recipe's own content blocks.

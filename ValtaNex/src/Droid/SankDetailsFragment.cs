@@ -53,8 +53,8 @@ namespace ValtaNex.Droid
 			mImage = view.FindViewById<ImageView>(Resource.Id.ingredient_image);
 			mMapLayout = view.FindViewById<LinearLayout>(Resource.Id.map_layout);
 			mNoteLayout = view.FindViewById<LinearLayout>(Resource.Id.note_layout);
-			mNote = Utils.FindViewByIdOrDie<TextView>(view, Resource.Id.note);
-			mHereYouGathered = Utils.FindViewByIdOrDie<TextView>(view, Resource.Id.here_you_gathered_tea);
+			mNote = Utils.FindViewByIdOrNull<TextView>(view, Resource.Id.note);
+			mHereYouGathered = Utils.FindViewByIdOrNull<TextView>(view, Resource.Id.here_you_gathered_tea);
 
 			HasOptionsMenu = true;
 

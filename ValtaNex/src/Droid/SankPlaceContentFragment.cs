@@ -147,7 +147,7 @@ namespace ValtaNex.Droid
 
             // Content
             var _content = await mSankPlace.Contents();
-            List<IContentBlock> content = Content.IConvert(_content);
+            List<IContentBlock> content = Content.ToContentBlocks(_content);
 
             // Images
             var fragments_slideshow = new List<GenericPagerFragment>();

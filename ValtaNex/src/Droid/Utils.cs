@@ -134,14 +134,14 @@ namespace ValtaNex.Droid
         }
 
         /// <summary>
-        /// Despite the name this returns null when the id is absent, as FindViewById does.
+        /// Returns null when the id is absent, as FindViewById does.
         /// </summary>
-        public static T FindViewByIdOrDie<T>(this Dialog dialog, int resourceId) where T : View
+        public static T FindViewByIdOrNull<T>(this Dialog dialog, int resourceId) where T : View
         {
             return dialog.FindViewById<T>(resourceId);
         }
 
-        public static T FindViewByIdOrDie<T>(this View view, int resourceId) where T : View
+        public static T FindViewByIdOrNull<T>(this View view, int resourceId) where T : View
         {
             return view.FindViewById<T>(resourceId);
         }

@@ -86,7 +86,7 @@ namespace ValtaNex.Helpers
                 await Database.Truncate<ResponseHash>();
             }
 
-            var playathome = Datalayer.Instance.GetFeaturedContent();
+            var featuredContent = Datalayer.Instance.GetFeaturedContent();
             var ingredients = Datalayer.Instance.GetIngredients();
             var news = Datalayer.Instance.GetNews();
             var biotopes = Datalayer.Instance.GetBiotopes();
@@ -97,7 +97,7 @@ namespace ValtaNex.Helpers
 
             // The eight fetches run at the same time, and listeners are notified only after all of
             // them have finished.
-            await Task.WhenAll(playathome, ingredients, news, biotopes, sankplaces, recipes, leksikons, events);
+            await Task.WhenAll(featuredContent, ingredients, news, biotopes, sankplaces, recipes, leksikons, events);
 
             Database.NotifyUpdated();
             Settings.LastFetchedContentType = Settings.ContentType;
@@ -112,11 +112,11 @@ namespace ValtaNex.Helpers
         /// </summary>
         public static async Task<bool> ShouldUpdate(string key, string responseHash)
         {
-            ResponseHash obj = await ValtaNex.Database.Instance.GetResponseHash(key);
+            ResponseHash hash = await ValtaNex.Database.Instance.GetResponseHash(key);
 
-            if(obj != null)
+            if(hash != null)
             {
-                if(string.Equals(obj.Hash, responseHash, StringComparison.Ordinal))
+                if(string.Equals(hash.Hash, responseHash, StringComparison.Ordinal))
                 {
                     return false;
                 }
@@ -133,19 +133,19 @@ namespace ValtaNex.Helpers
         /// </summary>
         public static async Task UpdateResponseHash(string key, string responseHash)
         {
-            ResponseHash obj = await ValtaNex.Database.Instance.GetResponseHash(key);
+            ResponseHash hash = await ValtaNex.Database.Instance.GetResponseHash(key);
 
-            if(obj != null)
+            if(hash != null)
             {
-                obj.Hash = responseHash;
+                hash.Hash = responseHash;
 
-                await ValtaNex.Database.Instance.Connection.UpdateAsync(obj);
+                await ValtaNex.Database.Instance.Connection.UpdateAsync(hash);
             } else {
-                obj = new ResponseHash();
-                obj.RequestKey = key;
-                obj.Hash = responseHash;
+                hash = new ResponseHash();
+                hash.RequestKey = key;
+                hash.Hash = responseHash;
 
-                await ValtaNex.Database.Instance.Connection.InsertAsync(obj);
+                await ValtaNex.Database.Instance.Connection.InsertAsync(hash);
             }
         }
 
@@ -188,7 +188,7 @@ namespace ValtaNex.Helpers
             }
             catch (Exception e)
             {
-                Logger.p("AddPreloadContent exception: " + e.Message);
+                Logger.Info("AddPreloadContent exception: " + e.Message);
             }
         }
     }

@@ -324,7 +324,7 @@ namespace ValtaNex.Helpers
         /// </summary>
         public static async Task<List<Tuple<Season, List<Ingredient>>>> GroupIngredientsBySeason(RenvezaPlace sankplace)
         {
-            // Get all Ingredients and IngredientsSeason taken from database to speedup grouping
+            // Get this place's Ingredients and all IngredientsSeason taken from database to speedup grouping
             List<IngredientSeason> allIngredientSeasons = await ValtaNex.Database.Instance.GetIngredientSeasons();
             List<Ingredient> ingredients = await ValtaNex.Database.Instance.GetIngredientsBySankPlace(sankplace);
 
@@ -336,23 +336,22 @@ namespace ValtaNex.Helpers
             // Iterate through all seasons to create the needed groups
             foreach (Season season in seasons)
             {
-                List<Ingredient> ingrds = new List<Ingredient>();
-                // Iterate through all the products
+                List<Ingredient> seasonIngredients = new List<Ingredient>();
+                // Iterate through all the ingredients
                 foreach (Ingredient ingredient in ingredients)
                 {
-                    // Test if this product has connection to current season
+                    // Test if this ingredient has connection to current season
                     if (allIngredientSeasons.Any(x => x.SeasonId == season.ID && x.IngredientId == ingredient.ID))
                     {
-                        ingrds.Add(ingredient);                       
+                        seasonIngredients.Add(ingredient);                       
                     }
                 }
 
                 // Empty seasons are dropped, so the result holds only seasons with at least one
                 // ingredient.
-                if(ingrds.Count > 0)
+                if(seasonIngredients.Count > 0)
                 {
-                    Tuple<Season, List<Ingredient>> product = Tuple.Create(season, ingrds);
-                    sortedItemGroups.Add(product);
+                    sortedItemGroups.Add(Tuple.Create(season, seasonIngredients));
                 }
             }
 

@@ -74,7 +74,7 @@ namespace ValtaNex.Models
         /// <summary>
         /// Each Content is copied into a new list typed by the interface. A null list throws.
         /// </summary>
-        public static List<IContentBlock> IConvert(List<Content> list) {
+        public static List<IContentBlock> ToContentBlocks(List<Content> list) {
             var toReturn = new List<IContentBlock>();
             foreach(Content cont in list) {
                 toReturn.Add(cont);

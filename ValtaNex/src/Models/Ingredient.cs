@@ -61,13 +61,13 @@ namespace ValtaNex.Models
         /// </summary>
         public async Task<bool> InSeason()
         {
-            var values = await Database.Instance.GetSeasonsForIngredient(ID);
+            var ingredientSeasons = await Database.Instance.GetSeasonsForIngredient(ID);
 
-            if (values != null && values.Count != 0)
+            if (ingredientSeasons != null && ingredientSeasons.Count != 0)
             {
-                foreach (var d in values)
+                foreach (var ingredientSeason in ingredientSeasons)
                 {
-                    if (DateTime.Today.Month.Equals (d.SeasonId)) {
+                    if (DateTime.Today.Month.Equals (ingredientSeason.SeasonId)) {
                         return true;
                     }
                 }

@@ -30,18 +30,18 @@ namespace ValtaNex.Models
 				{
 					// If the save throws, SaveFileToDisk only logs it, so this still reports true.
 					await SaveFileToDisk(content, ExtractFilenameFromUrl(url));
-					Logger.p("Downloaded file: " + url);
+					Logger.Info("Downloaded file: " + url);
 					return true;
 				}
 				else
 				{
-					Logger.p("Failed to download: " + url);
+					Logger.Info("Failed to download: " + url);
 					return false;
 				}
 			}
 			else
 			{
-				Logger.p("File already downloaded: " + url + " to here: " + ExtractFilenameFromUrl(url));
+				Logger.Info("File already downloaded: " + url + " to here: " + ExtractFilenameFromUrl(url));
 				return true;
 			}
 		}
@@ -71,14 +71,14 @@ namespace ValtaNex.Models
 			}
 			catch (Exception e)
 			{
-				Logger.p("Download exception: " + e.Message);
+				Logger.Info("Download exception: " + e.Message);
 				return null;
 			}
 		}
 
 		public async Task SaveFileToDisk(byte[] fileData, string filename)
 		{
-			Logger.p("Saving file to disk: " + filename);
+			Logger.Info("Saving file to disk: " + filename);
 			try
 			{
 				IFolder folder = await GetPreloadFolder();
@@ -89,11 +89,11 @@ namespace ValtaNex.Models
 			}
 			catch (IOException iox)
 			{
-				Logger.p("IO Exception caught: " + iox.Message);
+				Logger.Info("IO Exception caught: " + iox.Message);
 			}
 			catch (Exception ex)
 			{
-				Logger.p("Exception caught: " + ex.Message);
+				Logger.Info("Exception caught: " + ex.Message);
 			}
 		}
 
@@ -158,7 +158,7 @@ namespace ValtaNex.Models
 			foreach (var file in files)
 			{
 				await file.DeleteAsync();
-				Logger.p("Deleted: " + file.Path);
+				Logger.Info("Deleted: " + file.Path);
 			}
 		}
 
@@ -172,7 +172,7 @@ namespace ValtaNex.Models
 				var file = await folder.GetFileAsync(filename);
 
 				await file.DeleteAsync();
-				Logger.p("Deleted: " + file.Path);
+				Logger.Info("Deleted: " + file.Path);
 			}
 		}
 

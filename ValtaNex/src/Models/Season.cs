@@ -15,17 +15,17 @@ namespace ValtaNex.Models
         public string Name { get; set; }
 
         public string WhichSeason(){
-			TimeHelper.Seasons seasonName = TimeHelper.GetSeason(Month + 1);
+			TimeHelper.Seasons season = TimeHelper.GetSeason(Month + 1);
 
-			if (seasonName == TimeHelper.Seasons.WINTER)
+			if (season == TimeHelper.Seasons.WINTER)
             {
                 return "winter_season_icon";
             }
-			else if (seasonName == TimeHelper.Seasons.SPRING)
+			else if (season == TimeHelper.Seasons.SPRING)
 			{
 				return "spring_season_icon";
 			}
-			else if (seasonName == TimeHelper.Seasons.SUMMER)
+			else if (season == TimeHelper.Seasons.SUMMER)
 			{
 				return "summer_season_icon";
 			}
