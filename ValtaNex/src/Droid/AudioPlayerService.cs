@@ -154,8 +154,8 @@ namespace ValtaNex.Droid
             player.Reset();
 
             // Set file path
-            var file = Android.Net.Uri.Parse(mFilePath);
-            player.SetDataSource(ApplicationContext, file);
+            var uri = Android.Net.Uri.Parse(mFilePath);
+            player.SetDataSource(ApplicationContext, uri);
 
             // Prepare is synchronous and blocks the calling thread until the file is ready.
             player.Prepare();

@@ -48,14 +48,14 @@ namespace ValtaNex.Droid
 			canvas.DrawCircle(radius, radius, radius, paint);
 
 			int strokeWidth = 10;
-			var paint2 = new Paint();
-			paint2.SetStyle(Paint.Style.Stroke);
-			paint2.StrokeWidth = strokeWidth;
-			paint2.Color = new Color(Android.Support.V4.Content.ContextCompat.GetColor(mContext, Resource.Color.white));
-			paint2.AntiAlias = true;
+			var strokePaint = new Paint();
+			strokePaint.SetStyle(Paint.Style.Stroke);
+			strokePaint.StrokeWidth = strokeWidth;
+			strokePaint.Color = new Color(Android.Support.V4.Content.ContextCompat.GetColor(mContext, Resource.Color.white));
+			strokePaint.AntiAlias = true;
 			// The stroke is centred on the path, so the radius is pulled in by half the width to
 			// keep the whole 10-pixel ring inside the bitmap.
-			canvas.DrawCircle(radius, radius, radius - (strokeWidth / 2), paint2);
+			canvas.DrawCircle(radius, radius, radius - (strokeWidth / 2), strokePaint);
 
 			// CreateBitmap may return the source itself when no crop is needed. The source belongs
 			// to Glide, which recycles or reuses it, so only a distinct copy is recycled here.

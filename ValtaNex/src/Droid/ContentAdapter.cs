@@ -60,9 +60,9 @@ namespace ValtaNex.Droid
             // Otherwise the cast yields null and the call throws.
             if (itemType == 7)
             {
-                ContentGenericTextViewHolder tf = holder as ContentGenericTextViewHolder;
+                ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 TextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as TextContent;
-                tf.mText.Text = c.GetText();
+                vh.mText.Text = c.GetText();
             }
             else if (itemType == 2)
             {
@@ -116,27 +116,27 @@ namespace ValtaNex.Droid
             } 
             else if (itemType == 6)
             {
-                ContentGenericTextViewHolder tf = holder as ContentGenericTextViewHolder;
+                ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 BulletTextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as BulletTextContent;
-                tf.mText.Text = c.GetText();
+                vh.mText.Text = c.GetText();
             }
             else if (itemType == 4)
             {
-                ContentGenericTextViewHolder tf = holder as ContentGenericTextViewHolder;
+                ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 ItalicTextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as ItalicTextContent;
-                tf.mText.Text = c.GetText();
+                vh.mText.Text = c.GetText();
             }
             else if (itemType == 5)
             {
-                ContentGenericTextViewHolder tf = holder as ContentGenericTextViewHolder;
+                ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 BoldTextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as BoldTextContent;
-                tf.mText.Text = c.GetText();
+                vh.mText.Text = c.GetText();
             } 
             else if (itemType == 3)
             {
-                ContentGenericTextViewHolder tf = holder as ContentGenericTextViewHolder;
+                ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 HeadlineContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as HeadlineContent;
-                tf.mText.Text = c.GetText();
+                vh.mText.Text = c.GetText();
             } 
             else if (itemType == 1)
             {
@@ -161,11 +161,11 @@ namespace ValtaNex.Droid
                 RecipeMethodContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as RecipeMethodContent;
                 vh.mHeadline.Text = c.GetHeadline();
                 
-                List<string> tuple = c.GetActions();
+                List<string> actions = c.GetActions();
                 // Rows added in an earlier bind are cleared first, because holders are recycled.
                 vh.mTexts.RemoveAllViews();
 
-                foreach (string text in tuple)
+                foreach (string text in actions)
                 {
                     // Inflated with a null parent, so layout parameters from the row's root
                     // element are ignored.
@@ -179,16 +179,16 @@ namespace ValtaNex.Droid
                 RecipeIngredientsContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as RecipeIngredientsContent;
                 vh.mHeadline.Text = c.GetHeadline();
 
-                List<Tuple<string,string>> tuple = c.GetIngredients();
+                List<Tuple<string,string>> ingredients = c.GetIngredients();
                 vh.mTexts.RemoveAllViews();
 
-                foreach (Tuple<string,string> text in tuple)
+                foreach (Tuple<string,string> ingredient in ingredients)
                 {
                     View v = LayoutInflater.From(mContext).Inflate(Resource.Layout.view_ingredients, null);
                     TextView left = v.FindViewById(Resource.Id.left) as TextView;
                     TextView right = v.FindViewById(Resource.Id.right) as TextView;
-                    left.Text = text.Item1;
-                    right.Text = text.Item2;
+                    left.Text = ingredient.Item1;
+                    right.Text = ingredient.Item2;
                     vh.mTexts.AddView(v);
                 }
             }else if (itemType == 10)
@@ -235,12 +235,12 @@ namespace ValtaNex.Droid
                     vh.mSeasonHeader.Visibility = ViewStates.Gone;
                 }
 
-                bool insSeason = await c.Ingredient.InSeason();
+                bool inSeason = await c.Ingredient.InSeason();
                 if (holder.AdapterPosition != position)
                 {
                     return;
                 }
-                if (insSeason)
+                if (inSeason)
                 {
                     vh.mInSeason.Visibility = ViewStates.Visible;
                 }

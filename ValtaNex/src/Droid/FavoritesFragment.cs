@@ -159,10 +159,10 @@ namespace ValtaNex.Droid
             }
             else if (bookmark.GetBookmarkType() == BookmarkType.Recipe)
             {
-                var ing = await Database.Instance.GetRecipe(bookmark.EntityID);
-                if (ing != null)
+                var recipe = await Database.Instance.GetRecipe(bookmark.EntityID);
+                if (recipe != null)
                 {
-                    mCallback.AddFragmentToStack(RecipeFragment.newInstance(ing));
+                    mCallback.AddFragmentToStack(RecipeFragment.newInstance(recipe));
                 }
             }
         }
@@ -229,12 +229,12 @@ namespace ValtaNex.Droid
             }
             else if (bookmark.GetBookmarkType() == BookmarkType.Recipe)
             {
-                var ing = await Database.Instance.GetRecipe(bookmark.EntityID);
-                if (ing != null)
+                var recipe = await Database.Instance.GetRecipe(bookmark.EntityID);
+                if (recipe != null)
                 {
-                    vh.Name.Text = ing.Title;
+                    vh.Name.Text = recipe.Title;
                     vh.Type.Text = mContext.Resources.GetString(Resource.String.recipe);
-                    await Utils.LoadRemoteImageUrl(vh.Image, mContext, ing.TeaserImage);
+                    await Utils.LoadRemoteImageUrl(vh.Image, mContext, recipe.TeaserImage);
                 }
                 else
                 {

@@ -121,10 +121,10 @@ namespace ValtaNex.Droid
 			switch (type)
 			{
 				case "event":
-					var t = await Database.Instance.GetEvent(item.TypeId);
-					if (t != null)
+					var eventEntry = await Database.Instance.GetEvent(item.TypeId);
+					if (eventEntry != null)
 					{
-						mCallback.AddFragmentToStack(EventFragment.NewInstance(t));
+						mCallback.AddFragmentToStack(EventFragment.NewInstance(eventEntry));
 					}
 					break;
 				case "ingredient":

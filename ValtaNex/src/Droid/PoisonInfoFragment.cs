@@ -25,13 +25,13 @@ namespace ValtaNex.Droid
 
             View view = inflater.Inflate(Resource.Layout.fragment_poisoninfo, container, false);
 
-            var CalltButton = view.FindViewById<Button>(Resource.Id.terms_continue);
+            var CallButton = view.FindViewById<Button>(Resource.Id.terms_continue);
             var textView = view.FindViewById<TextView>(Resource.Id.dialog_message);
             // Linkify must run after the text is set by the layout, turning numbers into dial
             // links.
             Linkify.AddLinks(textView, MatchOptions.PhoneNumbers);
 
-            CalltButton.Click += (object sender, System.EventArgs e) =>
+            CallButton.Click += (object sender, System.EventArgs e) =>
             {
                 // The page opens inside the app's fragment stack, not in an external browser.
                 mCallback.AddFragmentToStack(new WebViewFragment("https://www.bispebjerghospital.dk/giftlinjen/Sider/default.aspx"));

@@ -156,13 +156,13 @@ namespace ValtaNex.Droid
 
         private void setContentTabs()
         {
-            var fragment_0 = new BookmarkListFragment(Resources.GetString(Resource.String.text_key_bookmarks));
-            var fragment_1 = new BadgeListFragment(Resources.GetString(Resource.String.text_key_badges));
-            var fragment_2 = new SankedItemListFragment(Resources.GetString(Resource.String.text_key_sanked_items));
+            var bookmarksFragment = new BookmarkListFragment(Resources.GetString(Resource.String.text_key_bookmarks));
+            var badgesFragment = new BadgeListFragment(Resources.GetString(Resource.String.text_key_badges));
+            var sankedItemsFragment = new SankedItemListFragment(Resources.GetString(Resource.String.text_key_sanked_items));
             
             // The tab order is bookmarks, sanked items, badges; the icon indexes below must follow
             // this order, not the order of construction.
-            var fragments_content = new List<GenericPagerFragment>() { fragment_0, fragment_2, fragment_1 };
+            var fragments_content = new List<GenericPagerFragment>() { bookmarksFragment, sankedItemsFragment, badgesFragment };
             mAdapterContent = new GenericFragmentPagerAdapter(ChildFragmentManager, fragments_content);
             mViewPagerContent.Adapter = mAdapterContent;
 

@@ -95,14 +95,14 @@ namespace ValtaNex.Droid
 
 		public void ShowQuestion ()
 		{
-			Quiz.QuizQuestion xQuestion = AppQuiz.GetCurrentQuestion ();
+			Quiz.QuizQuestion question = AppQuiz.GetCurrentQuestion ();
 			// CurrentQuestionNumber is zero-based, so the first of 5 questions shows as "1/5".
 			mHeadline.Text = Resources.GetString (Resource.String.QuestionHeadline) +
 			" " + (AppQuiz.CurrentQuestionNumber + 1) + "/" + AppQuiz.NumberOfQuestions;
-			mQuestion.Text = xQuestion.Question;
-			mButton1.Text = xQuestion.Answers[Quiz.Choices.A].Answer;
-			mButton2.Text = xQuestion.Answers[Quiz.Choices.B].Answer;
-			mButton3.Text = xQuestion.Answers[Quiz.Choices.C].Answer;
+			mQuestion.Text = question.Question;
+			mButton1.Text = question.Answers[Quiz.Choices.A].Answer;
+			mButton2.Text = question.Answers[Quiz.Choices.B].Answer;
+			mButton3.Text = question.Answers[Quiz.Choices.C].Answer;
 			mResultLayout.Visibility = ViewStates.Gone;
 			mQuizLayout.Visibility = ViewStates.Visible;
 		}
@@ -123,16 +123,16 @@ namespace ValtaNex.Droid
 		public void ShowFailed ()
 		{
 			mResultHeadline.Text = Resources.GetString (Resource.String.WrongAnswer);
-			Quiz.QuizQuestion xQuestion = AppQuiz.GetCurrentQuestion ();
-			mResultText.Text = xQuestion.WrongText;
+			Quiz.QuizQuestion question = AppQuiz.GetCurrentQuestion ();
+			mResultText.Text = question.WrongText;
 			ShowResultLayout ();
 		}
 
 		public void ShowCorrect ()
 		{
 			mResultHeadline.Text = Resources.GetString(Resource.String.CorrectAnswer);
-			Quiz.QuizQuestion xQuestion = AppQuiz.GetCurrentQuestion ();
-			mResultText.Text = xQuestion.CorrectText;
+			Quiz.QuizQuestion question = AppQuiz.GetCurrentQuestion ();
+			mResultText.Text = question.CorrectText;
 			ShowResultLayout ();
 
 		}

@@ -116,11 +116,11 @@ namespace ValtaNex.Droid
 
 		private void TakeNote()
 		{
-			var transaction = Activity.FragmentManager;
+			var fragmentManager = Activity.FragmentManager;
 			// The note dialog is given this dialog's measured size so it opens at the same
 			// dimensions.
 			var noteDialog = NoteDialog.NewInstance(mNoteString, mOuterLayout.MeasuredWidth, mOuterLayout.MeasuredHeight, this);
-			noteDialog.Show(transaction, "note_dialog");
+			noteDialog.Show(fragmentManager, "note_dialog");
 		}
 
 		private void PictureTaken()

@@ -113,14 +113,14 @@ namespace ValtaNex.Droid
             }
             if (ingredients.Count > 0)
             {
-                var text = Resource.String.text_key_ingredient_found;
+                var labelId = Resource.String.text_key_ingredient_found;
                 if (ingredients.Count == 1)
                 {
-                    text = Resource.String.text_key_ingredient_found_singular;
+                    labelId = Resource.String.text_key_ingredient_found_singular;
                 }
                 // For example, three ingredients give "Biotop title • 3 " followed by the
                 // lowercased plural label; exactly one uses the singular label.
-                mDetailsText.Text = mBiotop.Title + " • " + ingredients.Count + " " + Resources.GetString(text).ToLower();
+                mDetailsText.Text = mBiotop.Title + " • " + ingredients.Count + " " + Resources.GetString(labelId).ToLower();
             }
             else
             {
@@ -141,12 +141,12 @@ namespace ValtaNex.Droid
 
                 foreach (Tuple<Season, List<Ingredient>> group in groupedIngredients)
                 {
-                    var sb = new SeasonContentBlock(group.Item1);
-                    content.Add(sb);
+                    var seasonBlock = new SeasonContentBlock(group.Item1);
+                    content.Add(seasonBlock);
                     // The season month is compared one higher, so a month of 0 matches the first
                     // month name; this assumes Season.Month is zero-based while the helper takes
                     // one-based months.
-                    if (current.Equals(TimeHelper.ConvertIntToMonthName(sb.Season.Month + 1)))
+                    if (current.Equals(TimeHelper.ConvertIntToMonthName(seasonBlock.Season.Month + 1)))
                     {
                         // The position counts season headers and ingredient rows alike, so it is
                         // the index of the header in the flat content list; with seasons of two
@@ -156,8 +156,8 @@ namespace ValtaNex.Droid
                     pos++;
                     foreach (Ingredient i in group.Item2)
                     {
-                        var cb = new IngredientContentBlock(i, false);
-                        content.Add(cb);
+                        var ingredientBlock = new IngredientContentBlock(i, false);
+                        content.Add(ingredientBlock);
                         pos++;
                     }
                 }

@@ -87,7 +87,7 @@ namespace ValtaNex.Droid
             System.Collections.Generic.List<UserInfoData.SankedItem> sankedItems = await Database.Instance.GetSankedItems();
 
             var ingredients = await Task.WhenAll(sankedItems.Select(sankedItem => Database.Instance.GetIngredient(sankedItem.IngredientID)));
-            System.Collections.Generic.IEnumerable<Tuple<UserInfoData.SankedItem, Ingredient>> zipped = sankedItems.Zip(ingredients, (a,b) => Tuple.Create(a,b));
+            System.Collections.Generic.IEnumerable<Tuple<UserInfoData.SankedItem, Ingredient>> zipped = sankedItems.Zip(ingredients, (sankedItem, ingredient) => Tuple.Create(sankedItem, ingredient));
 
             mAdapter.List = zipped.ToList();
             mAdapter.NotifyDataSetChanged();

@@ -58,9 +58,9 @@ namespace ValtaNex.Droid
 
 		private async Task LoadImage()
 		{
-			var stream = await RemoteContentHelper.GetFileFromUrl(mBitmapUrl);
+			var file = await RemoteContentHelper.GetFileFromUrl(mBitmapUrl);
 
-			Glide.With(Context).Load(stream).Listener(this).DontAnimate().Into(mImage);
+			Glide.With(Context).Load(file).Listener(this).DontAnimate().Into(mImage);
 		}
 
 		/// <summary>

@@ -249,11 +249,11 @@ namespace ValtaNex.Droid
         public static string GetRealPathFromURI(Context context,Android.Net.Uri contentUri)
         {
             string[] proj = { MediaStore.Images.Media.InterfaceConsts.Data };
-            var loader = context.ContentResolver.Query(contentUri, proj, null, null, null);
-            var column_index = loader.GetColumnIndexOrThrow(MediaStore.Images.Media.InterfaceConsts.Data);
-            loader.MoveToFirst();
-            var res = loader.GetString(column_index);
-            loader.Close();
+            var cursor = context.ContentResolver.Query(contentUri, proj, null, null, null);
+            var column_index = cursor.GetColumnIndexOrThrow(MediaStore.Images.Media.InterfaceConsts.Data);
+            cursor.MoveToFirst();
+            var res = cursor.GetString(column_index);
+            cursor.Close();
             return res;
         }
 
@@ -321,9 +321,9 @@ namespace ValtaNex.Droid
         /// </summary>
         public static async Task UpdateSankButtonView(this Button buttonView, Ingredient ingredient)
         {
-            bool isBookmarked = await Database.Instance.IsSanked(ingredient);
+            bool isSanked = await Database.Instance.IsSanked(ingredient);
 
-            if (isBookmarked)
+            if (isSanked)
             {
                 buttonView.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.single_h, 0, 0, 0);
             }
