@@ -155,14 +155,12 @@ namespace ValtaNex {
 
         public async Task<List<Ingredient>> GetIngredients ()
         {
-            var list = await Connection.Table<Ingredient> ().ToListAsync ();
-            return list;
+            return await Connection.Table<Ingredient> ().ToListAsync ();
         }
 
         public async Task<List<Season>> GetSeasons ()
         {
-            var list = await Connection.Table<Season> ().OrderBy (z => z.Month).ToListAsync ();
-            return list;
+            return await Connection.Table<Season> ().OrderBy (z => z.Month).ToListAsync ();
         }
 
         public async Task<List<Season>> GetSeasonsFromCurrentSeason ()
@@ -188,20 +186,17 @@ namespace ValtaNex {
 
         public async Task<List<Leksikon>> GetLeksikons ()
         {
-            var list = await Connection.Table<Leksikon> ().ToListAsync ();
-            return list;
+            return await Connection.Table<Leksikon> ().ToListAsync ();
         }
 
         public async Task<List<IngredientSeason>> GetIngredientSeasons ()
         {
-            var list = await Connection.Table<IngredientSeason> ().ToListAsync ();
-            return list;
+            return await Connection.Table<IngredientSeason> ().ToListAsync ();
         }
 
         public async Task<List<IngredientSeason>> GetSeasonsForIngredient (int id)
         {
-            var list = await Connection.QueryAsync<IngredientSeason> ("SELECT * FROM IngredientSeason WHERE IngredientSeason.IngredientId = ?", id);
-            return list;
+            return await Connection.QueryAsync<IngredientSeason> ("SELECT * FROM IngredientSeason WHERE IngredientSeason.IngredientId = ?", id);
         }
 
         /// <summary>
@@ -211,8 +206,7 @@ namespace ValtaNex {
         public async Task<Ingredient> GetIngredient (int id)
         {
             try {
-                var ingredient = await Connection.GetAsync<Ingredient> (id);
-                return ingredient;
+                return await Connection.GetAsync<Ingredient> (id);
             } catch (InvalidOperationException) {
                 return null;
             }
@@ -221,8 +215,7 @@ namespace ValtaNex {
         public async Task<Event> GetEvent (int id)
         {
             try {
-                var event_entry = await Connection.GetAsync<Event> (id);
-                return event_entry;
+                return await Connection.GetAsync<Event> (id);
             } catch (InvalidOperationException) {
                 return null;
             }
@@ -231,8 +224,7 @@ namespace ValtaNex {
         public async Task<News> GetNews (int id)
         {
             try {
-                var news = await Connection.GetAsync<News> (id);
-                return news;
+                return await Connection.GetAsync<News> (id);
             } catch (InvalidOperationException) {
                 return null;
             }
@@ -241,8 +233,7 @@ namespace ValtaNex {
         public async Task<Leksikon> GetLeksikon (int id)
         {
             try {
-                var leksikon = await Connection.GetAsync<Leksikon> (id);
-                return leksikon;
+                return await Connection.GetAsync<Leksikon> (id);
             } catch (InvalidOperationException) {
                 return null;
             }
@@ -253,27 +244,23 @@ namespace ValtaNex {
         /// </summary>
         public async Task<Season> GetSeason (int id)
         {
-            var season = await Connection.GetAsync<Season> (id);
-            return season;
+            return await Connection.GetAsync<Season> (id);
         }
 
         public async Task<List<Recipe>> GetRecipes ()
         {
-            var list = await Connection.Table<Recipe> ().ToListAsync ();
-            return list;
+            return await Connection.Table<Recipe> ().ToListAsync ();
         }
 
         public async Task<List<RecipeSeason>> GetRecipeSeasons ()
         {
-            var list = await Connection.Table<RecipeSeason> ().ToListAsync ();
-            return list;
+            return await Connection.Table<RecipeSeason> ().ToListAsync ();
         }
 
         public async Task<Recipe> GetRecipe (int id)
         {
             try {
-                var recipe = await Connection.GetAsync<Recipe> (id);
-                return recipe;
+                return await Connection.GetAsync<Recipe> (id);
             } catch (InvalidOperationException) {
                 return null;
             }
@@ -281,14 +268,12 @@ namespace ValtaNex {
 
         public async Task<List<Biotop>> GetBiotopes ()
         {
-            var list = await Connection.Table<Biotop> ().ToListAsync ();
-            return list;
+            return await Connection.Table<Biotop> ().ToListAsync ();
         }
 
         public async Task<List<FeaturedContent>> GetFeaturedContent ()
         {
-            var list = await Connection.Table<FeaturedContent> ().ToListAsync ();
-            return list;
+            return await Connection.Table<FeaturedContent> ().ToListAsync ();
         }
 
         public async Task TruncateFeaturedContent ()
@@ -298,52 +283,42 @@ namespace ValtaNex {
 
         public async Task<List<RenvezaPlace>> GetRenvezaPlaceByBiotopId (int biotopId)
         {
-            var list = await Connection.Table<RenvezaPlace> ().Where (v => v.Biotope == biotopId).ToListAsync ();
-            return list;
+            return await Connection.Table<RenvezaPlace> ().Where (v => v.Biotope == biotopId).ToListAsync ();
         }
 
       
         public async Task<List<IngredientImage>> GetIngredientImages (int ingredientID)
         {
             // Ordered by PhotoDistance so callers get the images in that order.
-            var list = await Connection.Table<IngredientImage> ().Where (v => v.IngredientId == ingredientID).OrderBy (v => v.PhotoDistance).ToListAsync ();
-
-            return list;
+            return await Connection.Table<IngredientImage> ().Where (v => v.IngredientId == ingredientID).OrderBy (v => v.PhotoDistance).ToListAsync ();
         }
 
         public async Task<List<RenvezaPlaceImage>> GetSankPlaceImages (int sankplaceID)
         {
-            var list = await Connection.Table<RenvezaPlaceImage> ().Where (v => v.RenvezaPlaceId == sankplaceID).ToListAsync ();
-
-            return list;
+            return await Connection.Table<RenvezaPlaceImage> ().Where (v => v.RenvezaPlaceId == sankplaceID).ToListAsync ();
         }
 
         public async Task<List<RenvezaPlaceAudio>> GetSankPlaceAudio (int sankplaceID)
         {
-            var list = await Connection.Table<RenvezaPlaceAudio> ().Where (v => v.RenvezaPlaceId == sankplaceID).ToListAsync ();
-
-            return list;
+            return await Connection.Table<RenvezaPlaceAudio> ().Where (v => v.RenvezaPlaceId == sankplaceID).ToListAsync ();
         }
 
         
         public async Task<List<Content>> GetContentByLeksikon (int leksikonId)
         {
-            var list = await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN LeksikonContent AS lc ON c.ID = lc.ContentID WHERE lc.LeksikonID = ?", leksikonId);
-            return list;
+            return await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN LeksikonContent AS lc ON c.ID = lc.ContentID WHERE lc.LeksikonID = ?", leksikonId);
         }
 
 
         public async Task<List<Content>> GetContentByRenvezaPlace (int renvezaPlaceId)
         {
-            var list = await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN RenvezaPlaceContent AS spc ON c.ID = spc.ContentID WHERE spc.RenvezaPlaceID = ?", renvezaPlaceId);
-            return list;
+            return await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN RenvezaPlaceContent AS spc ON c.ID = spc.ContentID WHERE spc.RenvezaPlaceID = ?", renvezaPlaceId);
         }
 
 
         public async Task<List<Content>> GetContentByNews (int newsId)
         {
-            var list = await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN NewsContent AS nc ON c.ID = nc.ContentID WHERE nc.NewsID = ?", newsId);
-            return list;
+            return await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN NewsContent AS nc ON c.ID = nc.ContentID WHERE nc.NewsID = ?", newsId);
         }
 
 
@@ -353,14 +328,12 @@ namespace ValtaNex {
         /// </summary>
         public async Task<List<Content>> GetContentByIngredientIdAndTab (int ingredientId, string tab)
         {
-            var list = await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN IngredientContent AS ic ON c.ID = ic.ContentID WHERE ic.IngredientID = ? AND ic.Tab = ?", ingredientId, tab);
-            return list;
+            return await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN IngredientContent AS ic ON c.ID = ic.ContentID WHERE ic.IngredientID = ? AND ic.Tab = ?", ingredientId, tab);
         }
 
         public async Task<List<Ingredient>> GetIngredientsBySeason (Season season)
         {
-            var list = await Connection.QueryAsync<Ingredient> ("SELECT ing.* FROM Ingredient AS ing JOIN IngredientSeason AS ings ON ing.ID = ings.IngredientID WHERE ings.SeasonId = ?", season.ID);
-            return list;
+            return await Connection.QueryAsync<Ingredient> ("SELECT ing.* FROM Ingredient AS ing JOIN IngredientSeason AS ings ON ing.ID = ings.IngredientID WHERE ings.SeasonId = ?", season.ID);
         }
 
      
@@ -368,29 +341,24 @@ namespace ValtaNex {
       
         public async Task<List<Ingredient>> GetIngredientsByRecipe (Recipe recipe)
         {
-            var list = await Connection.QueryAsync<Ingredient> ("SELECT i.* FROM Ingredient AS i JOIN RecipeIngredient AS ri ON i.ID = ri.IngredientID WHERE ri.RecipeId = ?", recipe.ID);
-            return list;
+            return await Connection.QueryAsync<Ingredient> ("SELECT i.* FROM Ingredient AS i JOIN RecipeIngredient AS ri ON i.ID = ri.IngredientID WHERE ri.RecipeId = ?", recipe.ID);
         }
 
      
         public async Task<List<Ingredient>> GetIngredientsBySankPlace (RenvezaPlace sankplace)
         {
-            var list = await Connection.QueryAsync<Ingredient> ("SELECT ing.* FROM Ingredient AS ing JOIN IngredientRenvezaPlace AS isp ON ing.ID = isp.IngredientID WHERE isp.RenvezaPlaceID = ?", sankplace.ID);
-            return list;
+            return await Connection.QueryAsync<Ingredient> ("SELECT ing.* FROM Ingredient AS ing JOIN IngredientRenvezaPlace AS isp ON ing.ID = isp.IngredientID WHERE isp.RenvezaPlaceID = ?", sankplace.ID);
         }
 
 
         public async Task<List<Recipe>> GetRecipesBySeason (Season season)
         {
-            var list = await Connection.QueryAsync<Recipe> ("SELECT res.* FROM Recipe AS res JOIN RecipeSeason AS ress ON res.ID = ress.RecipeID WHERE ress.SeasonId = ?", season.ID);
-
-            return list;
+            return await Connection.QueryAsync<Recipe> ("SELECT res.* FROM Recipe AS res JOIN RecipeSeason AS ress ON res.ID = ress.RecipeID WHERE ress.SeasonId = ?", season.ID);
         }
 
         public async Task<List<Content>> GetContentByRecipe (int recipeId)
         {
-            var list = await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN RecipeContent AS rc ON c.ID = rc.ContentID WHERE rc.RecipeID = ?", recipeId);
-            return list;
+            return await Connection.QueryAsync<Content> ("SELECT c.* FROM Content AS c JOIN RecipeContent AS rc ON c.ID = rc.ContentID WHERE rc.RecipeID = ?", recipeId);
         }
 
         /// <summary>
@@ -399,8 +367,7 @@ namespace ValtaNex {
         public async Task<ResponseHash> GetResponseHash (string key)
         {
             try {
-                var hash = await Connection.GetAsync<ResponseHash> (key);
-                return hash;
+                return await Connection.GetAsync<ResponseHash> (key);
             } catch (InvalidOperationException) {
                 return null;
             }
@@ -465,16 +432,12 @@ namespace ValtaNex {
         public async Task<List<UserInfo.UserInfoData.SankedItem>> GetSankedItems ()
         {
             // Only items whose ingredient still exists are returned, newest SankID first.
-            var list = await Connection.QueryAsync<UserInfo.UserInfoData.SankedItem> ("SELECT si.* FROM SankedItem AS si JOIN Ingredient AS i ON si.IngredientID = i.ID ORDER BY si.SankID DESC");
-
-            return list;
+            return await Connection.QueryAsync<UserInfo.UserInfoData.SankedItem> ("SELECT si.* FROM SankedItem AS si JOIN Ingredient AS i ON si.IngredientID = i.ID ORDER BY si.SankID DESC");
         }
 
         internal async Task<List<UserInfo.UserInfoData.Badge>> GetBadges ()
         {
-            var list = await Connection.Table<UserInfo.UserInfoData.Badge> ().ToListAsync ();
-
-            return list;
+            return await Connection.Table<UserInfo.UserInfoData.Badge> ().ToListAsync ();
         }
 
         /// <summary>

@@ -137,9 +137,7 @@ namespace ValtaNex
 
 		async Task<Output> TryApiRequest<Output> (Func<Task<Output>> apiRequester) {
 			try {
-				Output output = await apiRequester.Invoke();
-
-				return output;
+				return await apiRequester.Invoke();
 			} catch (FlurlHttpTimeoutException) {
 				// Flurl.Http.FlurlHttpTimeoutException: Call timed out after 10 seconds. ---> System.Threading.Tasks.TaskCanceledException:
 				// The task was canceled.
@@ -173,7 +171,7 @@ namespace ValtaNex
 			await TryApiRequest (async () => {
 				// Delete from API
 				var url = ParameterHelper.MakeUrlWithParameters ($"{ApiBaseUrl}" + $"/User/Sank/{sankedItem.SankId}", AuthorizedParameters);
-				await $"{url}".DeleteAsync ();
+				await url.DeleteAsync ();
 
 				// Delete from local DB
 				await Database.Instance.DeleteAsync (sankedItem);
@@ -853,7 +851,7 @@ namespace ValtaNex
 
 				var url = ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/User/ForgotPass", parameters);
 
-				string responseText = await url.GetStringAsync();
+				await url.GetStringAsync();
 			});
 		}
 
@@ -866,7 +864,7 @@ namespace ValtaNex
 
 				var url = ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/User/Bookmark", parameters);
 
-				await $"{url}".PostStringAsync("");
+				await url.PostStringAsync("");
 
 				var bookmark = new Bookmark () { EntityID = bookmarkable.BookmarkId (), Type = bookmarkable.BookmarkType (), Note = null };
 				await Database.Instance.Connection.InsertAsync (bookmark);
@@ -883,7 +881,7 @@ namespace ValtaNex
 
 				var url = ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/User/Bookmark", parameters);
 
-				await $"{url}".DeleteAsync();
+				await url.DeleteAsync();
 
 				var bookmark = await Database.Instance.GetBookmark (bookmarkable);
 				await Database.Instance.Connection.DeleteAsync (bookmark);
@@ -899,7 +897,7 @@ namespace ValtaNex
 				});
 
 				var url = ParameterHelper.MakeUrlWithParameters($"{ApiBaseUrl}" + $"/User/Bookmark", parameters);
-				await $"{url}".DeleteAsync();
+				await url.DeleteAsync();
 
 				await Database.Instance.Connection.DeleteAsync (b);
 				Database.Instance.NotifyTypesUpdated (new HashSet<Type> { typeof(Models.Bookmark) });
@@ -911,9 +909,7 @@ namespace ValtaNex
 				var userInfo = await TryApiRequest (async () => {
 					var url = ParameterHelper.MakeUrlWithParameters ($"{ApiBaseUrl}" + $"/User", AuthorizedParameters);
 
-					var user = await $"{url}".GetJsonAsync<UserInfo> ();
-
-					return user;
+					return await url.GetJsonAsync<UserInfo> ();
 				});
 
 				await Database.Instance.RefreshUser (userInfo);

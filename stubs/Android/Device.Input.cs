@@ -120,7 +120,7 @@ namespace Android.App
                 case "back":
                     var dialog = ShownDialogs().LastOrDefault();
                     var activity = TopActivity ?? throw new CommandException("no app on the screen");
-                    return dialog != null ? (Action)dialog.OnBackPressed : activity.OnBackPressed;
+                    return dialog != null ? dialog.OnBackPressed : activity.OnBackPressed;
                 case "menu":
                     return MenuAction(args[0]);
                 case "tab":

@@ -265,7 +265,7 @@ namespace ValtaNex.Droid
             // Rounded up, so any progress above zero shows at least 1 permille; a zero duration
             // gives a non-finite double whose int cast is not a Java exception, so the catch does
             // not cover it.
-            return (int)Math.Ceiling((double)GetPosition() / (double)GetDuration() * 1000);
+            return (int)Math.Ceiling((double)GetPosition() / GetDuration() * 1000);
             }
             catch (Java.Lang.Exception) { return 0; }
         }

@@ -64,9 +64,7 @@ namespace ValtaNex.Droid
 				squared.Recycle();
 			}
 
-			var resource = BitmapResource.Obtain(bitmap, bitmapPool);
-
-			return resource.Get();
+			return BitmapResource.Obtain(bitmap, bitmapPool).Get();
 		}
 	}
 }

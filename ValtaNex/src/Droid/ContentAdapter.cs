@@ -311,7 +311,7 @@ namespace ValtaNex.Droid
             {
                 ContentLinkButtonViewHolder vh = holder as ContentLinkButtonViewHolder;
                 LinkButtonContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as LinkButtonContent;
-                ((TextView)vh.mButton).Text = c.GetTitle();
+                vh.mButton.Text = c.GetTitle();
                 vh.ButtonClick = delegate
                 {
                     (mContext as MainCallback).AddFragmentToStack(new WebViewFragment(c.GetUrl()));

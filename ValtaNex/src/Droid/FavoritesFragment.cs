@@ -245,7 +245,7 @@ namespace ValtaNex.Droid
             {
                 // Unknown bookmark types only clear the image; name and type text keep whatever
                 // the holder last showed.
-                vh.Image.SetImageURI((Android.Net.Uri)null);
+                vh.Image.SetImageURI(null);
             }
         }
 

@@ -115,10 +115,7 @@ namespace ValtaNex.Droid
 		/// </summary>
 		public async void OnItemClicked(FeaturedContent item, ViewHolder holder)
 		{
-			var type = item.Type;
-
-
-			switch (type)
+			switch (item.Type)
 			{
 				case "event":
 					var eventEntry = await Database.Instance.GetEvent(item.TypeId);

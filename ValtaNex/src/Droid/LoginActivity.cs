@@ -76,7 +76,7 @@ namespace ValtaNex.Droid
             base.OnActivityResult(requestCode, resultCode, data);
             // Only an Ok result from the forgot-password screen copies its email back into the
             // field; cancelled results leave the field unchanged.
-            if ((int)resultCode == (int)Result.Ok && requestCode == FORGOT_PASS_RESULT)
+            if (resultCode == Result.Ok && requestCode == FORGOT_PASS_RESULT)
             {
                 mEmail.Text = data.GetStringExtra("EMAIL");
             }

@@ -452,8 +452,7 @@ namespace ValtaNex.Droid
             // A cancelled result is ignored. Only Ok carries data with "ITEM_SELECTED".
             if (resultCode == Result.Ok && requestCode == MORE_RESULT_CODE)
             {
-                MainFragments main = (MainFragments)data.GetIntExtra("ITEM_SELECTED", 0);
-                GoToFragment(main);
+                GoToFragment((MainFragments)data.GetIntExtra("ITEM_SELECTED", 0));
             }
         }
 

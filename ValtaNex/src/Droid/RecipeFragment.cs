@@ -54,9 +54,7 @@ namespace ValtaNex.Droid
         /// </summary>
         public static RecipeFragment newInstance(Recipe recipe)
         {
-            var myFragment = new RecipeFragment { mRecipe = recipe };
-
-            return myFragment;
+            return new RecipeFragment { mRecipe = recipe };
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -91,7 +91,7 @@ namespace ValtaNex.Droid
 			if (ingredient is Ingredient mIngredient)
 			{
 				mTitle.Text = mIngredient.Title;
-				mSankDate.Text = (string)Resources.GetString(Resource.String.gathered) + " " + TimeHelper.TimestampToDate(mSankedItem.Timestamp);
+				mSankDate.Text = Resources.GetString(Resource.String.gathered) + " " + TimeHelper.TimestampToDate(mSankedItem.Timestamp);
 
 				if (!string.IsNullOrWhiteSpace(mSankedItem.Note))
 				{
@@ -112,7 +112,7 @@ namespace ValtaNex.Droid
 				// section stays hidden.
 				if (mSankedItem.Location != null && mSankedItem.Location.Latitude != 0 && mSankedItem.Location.Longitude != 0)
 				{
-					mHereYouGathered.Text = string.Format((string)Resources.GetString(Resource.String.here_you_gathered_tea_x), mIngredient.Title);
+					mHereYouGathered.Text = string.Format(Resources.GetString(Resource.String.here_you_gathered_tea_x), mIngredient.Title);
 					mMapLayout.Visibility = ViewStates.Visible;
 					// Zoom 16 with all gestures disabled gives a fixed, non-interactive snapshot
 					// of the spot.

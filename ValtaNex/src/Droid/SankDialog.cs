@@ -168,7 +168,7 @@ namespace ValtaNex.Droid
 				mProgress.Visibility = ViewStates.Gone;
 				mAfterSankLayout.Visibility = ViewStates.Visible;
 
-				var user = await Datalayer.Instance.GetUser();
+				await Datalayer.Instance.GetUser();
 			}
 			catch (Datalayer.DatalayerException e)
 			{

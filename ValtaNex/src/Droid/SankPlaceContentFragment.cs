@@ -70,8 +70,7 @@ namespace ValtaNex.Droid
         {
             // The place and title are kept in fields, not in arguments; MainActivity lets the
             // system rebuild no fragment.
-            var myFragment = new SankPlaceContentFragment() { mSankPlace = sankPlace, mTitle = title };
-            return myFragment;
+            return new SankPlaceContentFragment() { mSankPlace = sankPlace, mTitle = title };
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,

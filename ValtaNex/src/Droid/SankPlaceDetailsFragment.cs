@@ -67,8 +67,7 @@ namespace ValtaNex.Droid
         /// </summary>
         public static SankPlaceDetailsFragment newInstance(Biotop biotop, RenvezaPlace sankPlace)
         {
-            var myFragment = new SankPlaceDetailsFragment() { mSankPlace = sankPlace, mBiotop = biotop };
-            return myFragment;
+            return new SankPlaceDetailsFragment() { mSankPlace = sankPlace, mBiotop = biotop };
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,

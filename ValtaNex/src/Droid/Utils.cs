@@ -213,8 +213,8 @@ namespace ValtaNex.Droid
             {
                 int width = image.Width;
                 int height = image.Height;
-                float ratioBitmap = (float)width / (float)height;
-                float ratioMax = (float)maxWidth / (float)maxHeight;
+                float ratioBitmap = (float)width / height;
+                float ratioMax = (float)maxWidth / maxHeight;
 
                 int finalWidth = maxWidth;
                 int finalHeight = maxHeight;
@@ -232,9 +232,7 @@ namespace ValtaNex.Droid
                 image = Bitmap.CreateScaledBitmap(image, finalWidth, finalHeight, true);
                 // Rotation runs after scaling, so the bounds apply to the unrotated width and
                 // height.
-                image = RotateBitmap(image, orientation);
-
-                return image;
+                return RotateBitmap(image, orientation);
             }
             else
             {

@@ -90,8 +90,7 @@ namespace ValtaNex.Droid
         {
             try
             {
-                var hostname = Utils.ExtractHostName(mURL);
-                return hostname;
+                return Utils.ExtractHostName(mURL);
             }
             catch
             {

@@ -85,7 +85,7 @@ namespace ValtaNex.Models
 				// ReplaceExisting overwrites a file left by an earlier download of the same URL.
 				IFile file = await folder.CreateFileAsync(filename, CreationCollisionOption.ReplaceExisting);
 				using (var s = await file.OpenAsync(FileAccess.ReadAndWrite))
-					await s.WriteAsync(fileData, 0, (int)fileData.Length);
+					await s.WriteAsync(fileData, 0, fileData.Length);
 			}
 			catch (IOException iox)
 			{
