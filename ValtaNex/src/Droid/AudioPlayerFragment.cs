@@ -133,7 +133,7 @@ namespace ValtaNex.Droid
             // comes back.
             mButtonLayout.Click += delegate
             {
-                Intent audioIntent = new Intent("PLAY_PAUSE");
+                Intent audioIntent = new Intent(AudioPlayerService.ActionPlayPause);
                 audioIntent.PutExtra("FILEPATH", mAudioFile.Path);
 
                 audioIntent.SetPackage(Activity.PackageName);
@@ -199,7 +199,7 @@ namespace ValtaNex.Droid
             base.OnPause();
 
             // Leaving the screen tells the service to stop and release playback.
-            Intent audioIntent = new Intent("DESTROY");
+            Intent audioIntent = new Intent(AudioPlayerService.ActionDestroy);
             audioIntent.SetPackage(Activity.PackageName);
             Activity.StartService(audioIntent);
 
@@ -247,7 +247,7 @@ namespace ValtaNex.Droid
         public void OnStopTrackingTouch(SeekBar seekBar)
         {
             // Indicate that a seek has occurred in Audio Player
-            Intent audioIntent = new Intent("SEEK");
+            Intent audioIntent = new Intent(AudioPlayerService.ActionSeek);
             // Sent as permille, on the same 0-1000 scale the service broadcasts back.
             audioIntent.PutExtra("SEEK_PERMILLE", seekBar.Progress);
             audioIntent.SetPackage(Activity.PackageName);

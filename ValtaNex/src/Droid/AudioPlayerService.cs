@@ -21,7 +21,7 @@ namespace ValtaNex.Droid
     /// fragment.
     /// </summary>
     [Service(Label="AudioPlayerService")]
-    [IntentFilter(new[] { "PLAY_PAUSE", "DESTROY", "SEEK" })]
+    [IntentFilter(new[] { ActionPlayPause, ActionDestroy, ActionSeek })]
     public class AudioPlayerService : Service
     {
         public const string ActionPlayPause = "PLAY_PAUSE";

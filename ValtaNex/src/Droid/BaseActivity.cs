@@ -35,7 +35,7 @@ namespace ValtaNex.Droid
 
 			// Status bar colouring exists from API 21; the flag must be set before the colour
 			// takes effect.
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+			if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
 				Window.SetStatusBarColor(new Color(ContextCompat.GetColor(this, Resource.Color.colorPrimaryDark)));

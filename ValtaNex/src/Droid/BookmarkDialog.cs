@@ -32,7 +32,7 @@ namespace ValtaNex.Droid
 		public override void OnStart()
 		{
 			base.OnStart();
-			Dialog.Window.SetLayout(-1, -2);
+			Dialog.Window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -55,16 +55,16 @@ namespace ValtaNex.Droid
         {
             int itemType = GetItemViewType(position);
 
-            // Types 7, 6, 4, 5 and 3 all share ContentGenericTextViewHolder and differ only in
+            // Text, Bullet, Italic, Bold and Headline all share ContentGenericTextViewHolder and differ only in
             // layout. These rows assume the block is a Content whose view model matches the type.
             // Otherwise the cast yields null and the call throws.
-            if (itemType == 7)
+            if (itemType == (int)ContentBlockType.Text)
             {
                 ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 TextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as TextContent;
                 vh.mText.Text = c.GetText();
             }
-            else if (itemType == 2)
+            else if (itemType == (int)ContentBlockType.Section)
             {
                 ContentSectionViewHolder vh = holder as ContentSectionViewHolder;
                 SectionContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as SectionContent;
@@ -114,31 +114,31 @@ namespace ValtaNex.Droid
                     vh.mText.Visibility = ViewStates.Gone;
                 }
             } 
-            else if (itemType == 6)
+            else if (itemType == (int)ContentBlockType.Bullet)
             {
                 ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 BulletTextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as BulletTextContent;
                 vh.mText.Text = c.GetText();
             }
-            else if (itemType == 4)
+            else if (itemType == (int)ContentBlockType.Italic)
             {
                 ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 ItalicTextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as ItalicTextContent;
                 vh.mText.Text = c.GetText();
             }
-            else if (itemType == 5)
+            else if (itemType == (int)ContentBlockType.Bold)
             {
                 ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 BoldTextContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as BoldTextContent;
                 vh.mText.Text = c.GetText();
             } 
-            else if (itemType == 3)
+            else if (itemType == (int)ContentBlockType.Headline)
             {
                 ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
                 HeadlineContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as HeadlineContent;
                 vh.mText.Text = c.GetText();
             } 
-            else if (itemType == 1)
+            else if (itemType == (int)ContentBlockType.Image)
             {
                 ContentImageViewHolder vh = holder as ContentImageViewHolder;
                 ImageContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as ImageContent;
@@ -155,7 +155,7 @@ namespace ValtaNex.Droid
                     vh.mImage.SetPadding(0, 0, 0, 0);
                 }
                 await Utils.LoadRemoteImageUrl(vh.mImage, mContext, c.GetImageURL());
-            } else if (itemType == 8)
+            } else if (itemType == (int)ContentBlockType.RecipeMethod)
             {
                 ContentRecipeViewHolder vh = holder as ContentRecipeViewHolder;
                 RecipeMethodContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as RecipeMethodContent;
@@ -173,7 +173,7 @@ namespace ValtaNex.Droid
                     ((TextView)v.FindViewById(Resource.Id.text)).Text = text;
                     vh.mTexts.AddView(v);
                 }
-            } else if (itemType == 9)
+            } else if (itemType == (int)ContentBlockType.RecipeIngredients)
             {
                 ContentRecipeViewHolder vh = holder as ContentRecipeViewHolder;
                 RecipeIngredientsContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as RecipeIngredientsContent;
@@ -191,7 +191,7 @@ namespace ValtaNex.Droid
                     right.Text = ingredient.Item2;
                     vh.mTexts.AddView(v);
                 }
-            }else if (itemType == 10)
+            }else if (itemType == (int)ContentBlockType.Ingredient)
             {
                 ContentIngredientViewHolder vh = holder as ContentIngredientViewHolder;
                 IngredientContentBlock c = (mContent[position] as IngredientContentBlock);
@@ -282,7 +282,7 @@ namespace ValtaNex.Droid
                 };
 
 
-            } else if (itemType == 11)
+            } else if (itemType == (int)ContentBlockType.Season)
             {
                 ContentSeasonViewHolder vh = holder as ContentSeasonViewHolder;
                 SeasonContentBlock c = (mContent[position] as SeasonContentBlock);
@@ -307,7 +307,7 @@ namespace ValtaNex.Droid
                 }
                 
             }
-            else if (itemType == 12)
+            else if (itemType == (int)ContentBlockType.LinkButton)
             {
                 ContentLinkButtonViewHolder vh = holder as ContentLinkButtonViewHolder;
                 LinkButtonContent c = (mContent[position] as ValtaNex.Models.Content).getViewModel() as LinkButtonContent;
@@ -316,7 +316,7 @@ namespace ValtaNex.Droid
                 {
                     (mContext as MainCallback).AddFragmentToStack(new WebViewFragment(c.GetUrl()));
                 };
-            } else if (itemType == 13)
+            } else if (itemType == (int)ContentBlockType.Warning)
             {
                 ContentWarningViewHolder vh = holder as ContentWarningViewHolder;
                 WarningContentBlock c = (mContent[position] as WarningContentBlock);
@@ -331,57 +331,57 @@ namespace ValtaNex.Droid
 
         public override ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            if (viewType == 7)
+            if (viewType == (int)ContentBlockType.Text)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_text, parent, false);
                 return new ContentGenericTextViewHolder(v);
             }
-            else if (viewType == 2)
+            else if (viewType == (int)ContentBlockType.Section)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_section, parent, false);
                 return new ContentSectionViewHolder(v);
             } 
-            else if (viewType == 6)
+            else if (viewType == (int)ContentBlockType.Bullet)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_bullettext, parent, false);
                 return new ContentGenericTextViewHolder(v);
             }
-            else if (viewType == 4)
+            else if (viewType == (int)ContentBlockType.Italic)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_italictext, parent, false);
                 return new ContentGenericTextViewHolder(v);
             }
-            else if (viewType == 5)
+            else if (viewType == (int)ContentBlockType.Bold)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_boldtext, parent, false);
                 return new ContentGenericTextViewHolder(v);
             }
-            else if (viewType == 3)
+            else if (viewType == (int)ContentBlockType.Headline)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_headline, parent, false);
                 return new ContentGenericTextViewHolder(v);
             }
-            else if (viewType == 1)
+            else if (viewType == (int)ContentBlockType.Image)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_image, parent, false);
                 return new ContentImageViewHolder(v);
-            } else if (viewType == 8 || viewType == 9)
+            } else if (viewType == (int)ContentBlockType.RecipeMethod || viewType == (int)ContentBlockType.RecipeIngredients)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_recipe, parent, false);
                 return new ContentRecipeViewHolder(v);
-            } else if (viewType == 10)
+            } else if (viewType == (int)ContentBlockType.Ingredient)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_ingredient, parent, false);
                 return new ContentIngredientViewHolder(v);
-            } else if (viewType == 11)
+            } else if (viewType == (int)ContentBlockType.Season)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_season, parent, false);
                 return new ContentSeasonViewHolder(v);
-            } else if (viewType == 12)
+            } else if (viewType == (int)ContentBlockType.LinkButton)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_linkbutton, parent, false);
                 return new ContentLinkButtonViewHolder(v);
-            } else if (viewType == 13)
+            } else if (viewType == (int)ContentBlockType.Warning)
             {
                 View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.content_view_warning, parent, false);
                 return new ContentWarningViewHolder(v);

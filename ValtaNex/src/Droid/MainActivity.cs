@@ -388,7 +388,7 @@ namespace ValtaNex.Droid
         {
             // Window.StatusBarColor exists only from API level 21 onward. Older devices keep their
             // status bar colour.
-            if ((int)Android.OS.Build.VERSION.SdkInt < 21)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 return;
             }

@@ -20,7 +20,7 @@ namespace ValtaNex.Droid
             MixPanelClient.Instance.Track(MixPanelClient.OPENED_MORE);
             SetContentView(Resource.Layout.activity_more);
             
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.SetStatusBarColor(new Android.Graphics.Color(ContextCompat.GetColor(this, Resource.Color.bluebg_blue)));
             }

@@ -60,7 +60,7 @@ namespace ValtaNex.Droid
 		public override void OnStart()
 		{
 			base.OnStart();
-			Dialog.Window.SetLayout(-1, -2);
+			Dialog.Window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 			if (mWidth != -1 && mHeight != -1)
 			{
 				// Overrides the layout size only when both width and height were passed in.

@@ -13,8 +13,7 @@ namespace ValtaNex.Droid
 		public override void OnStart()
 		{
 			base.OnStart();
-			// -1 and -2 are MATCH_PARENT width and WRAP_CONTENT height.
-			Dialog.Window.SetLayout(-1, -2);
+			Dialog.Window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
