@@ -1,7 +1,8 @@
 namespace ValtaNex
 {
     /// <summary>
-    /// Numeric values must match the content data; unrecognized ones map to Unknown.
+    /// The content data's type strings map to these values (Content.GetContentBlockType); unrecognized ones map to
+    /// Unknown. The numbers are the list's view types.
     /// </summary>
     public enum ContentBlockType
     {

@@ -174,8 +174,8 @@ namespace ValtaNex {
 
             // Rotates the month-ordered list so the current month comes first. In May,
             // currentMonth is 4: rows 4..11 (May to December) are followed by rows 0..3 (January
-            // to April). This assumes twelve Season rows, one per month; with fewer, GetRange
-            // throws.
+            // to April). This assumes twelve Season rows, one per month; with fewer rows than
+            // currentMonth, GetRange throws.
             int currentMonth = DateTime.Now.Month - 1;
             var earlierMonths = fullseasons.GetRange (0, currentMonth);
             var rotated = fullseasons.GetRange (currentMonth, fullseasons.Count - currentMonth);

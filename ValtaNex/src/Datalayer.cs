@@ -108,7 +108,7 @@ namespace ValtaNex
 
 		/// <summary>
 		/// Tries to make an API request, and automatically handles the output
-		/// May raise an ErrorMessageException or a TimeoutException, which must be caught to show feedback to the user
+		/// May raise an ErrorMessageException, a TimeoutException, an OfflineException or an UnauthorizedException, which must be caught to show feedback to the user
 		/// </summary>
 		/// <param name="apiRequester">API requester.</param>
 		async Task TryApiRequest (Func<Task> apiRequester) {
@@ -436,7 +436,7 @@ namespace ValtaNex
 
 												DatabaseHelper.AddPreloadContent (ImageModel.Url, tran);
 											}
-											tran.InsertAll (images, true); // run=true i.e. store associated children (though it's not necessary as there are no relationships between the tables)
+											tran.InsertAll (images, true); // runInTransaction=true, a savepoint inside this transaction
 										}
 									}
 								}
@@ -767,7 +767,7 @@ namespace ValtaNex
 
 												DatabaseHelper.AddPreloadContent (ImageModel.Url, tran);
 											}
-											tran.InsertAll (images, true); // run=true i.e. store associated children (though it's not necessary as there are no relationships between the tables)
+											tran.InsertAll (images, true); // runInTransaction=true, a savepoint inside this transaction
 										}
 									}
 								}

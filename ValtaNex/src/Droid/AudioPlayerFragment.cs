@@ -212,7 +212,7 @@ namespace ValtaNex.Droid
         /// </summary>
         private void UpdateSeekBar(int permille, int positionInSeconds, bool force)
         {
-            // If there has been interaction with the seekBar, update position without possible injury from the audio manager.
+            // If there has been interaction with the seekBar, update position without the service's broadcasts overwriting it.
             if(mSeekBarInteracting & force || !mSeekBarInteracting)
             {
                 // Level is 0-10000 is the designed input range for the drawable

@@ -132,8 +132,8 @@ namespace ValtaNex.Droid
 
             player.Prepared += (sender, args) =>
             {
-                // Playback starts when preparation completes; PlayPause after the synchronous
-                // Prepare may already see it playing.
+                // Prepared arrives after the synchronous Prepare has returned, when PlayPause has
+                // already started playback, so this Start changes nothing.
                 player.Start();
             };
 

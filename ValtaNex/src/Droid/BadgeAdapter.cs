@@ -12,7 +12,7 @@ using static ValtaNex.UserInfo;
 namespace ValtaNex.Droid
 {
     ///<summary>
-    /// Adapter for badges list. Used in each tab of UserInfoFragmant
+    /// Adapter for badges list. Used in the badges tab of ProfileFragment
     /// </summary>
 
     public class BadgeAdapter : RecyclerView.Adapter

@@ -13,7 +13,7 @@ namespace ValtaNex.Droid
 {
 
     /// <summary>
-    /// Fragment for a list of badges. Used in each tab of UserInfoFragmant 
+    /// Fragment for a list of badges. Used in the badges tab of ProfileFragment
     /// </summary>
 
     public class BadgeListFragment : Fragment, GenericPagerFragment

@@ -48,8 +48,8 @@ namespace ValtaNex.Droid
 
 			mSkip = FindViewById<Button>(Resource.Id.skip_button);
 
-			// A missing extra and any value other than "child" both behave as adult mode, because
-			// every later check compares against ADULT_MODE.
+			// A missing extra means adult mode; any value other than ADULT_MODE behaves as child
+			// mode, because every later check compares against ADULT_MODE.
 			mMode = Intent.GetStringExtra(MODE_ACTION) ?? ADULT_MODE;
 
 			if (mMode.Equals(ADULT_MODE))
@@ -70,7 +70,7 @@ namespace ValtaNex.Droid
 			tabLayout.SetupWithViewPager(mViewPager);
 
 			// Replaces the list created by the field initializer. Pages are added before the
-			// adapter is built below, which snapshots the count.
+			// adapter is built below.
 			mFragments = new List<Fragment>();
 			var steps = mMode.Equals(ADULT_MODE) ? IntroStep.GetIntroSteps() : IntroStep.GetChildIntroSteps();
 			foreach (var step in steps)
@@ -89,8 +89,6 @@ namespace ValtaNex.Droid
 
 			var viewpagerAdapter = new IntroStepAdapter(SupportFragmentManager, mFragments);
 
-			// The listener is added before the adapter is set, so the skip visibility logic sees
-			// pages from the start.
 			mViewPager.AddOnPageChangeListener(this);
 			mViewPager.Adapter = viewpagerAdapter;
 		}

@@ -222,7 +222,7 @@ namespace ValtaNex.Droid
             // back button therefore update before the fragment visibly leaves.
             mFragmentManager.PopBackStack();
             // If the list is empty, RemoveAt(-1) throws. OnBackPressed only calls this when more
-            // than one fragment is present.
+            // than one fragment is present, and the Up arrow is hidden at the root.
             mFragments.RemoveAt(mFragments.Count - 1);
             FragmentChanged();
         }
@@ -279,7 +279,7 @@ namespace ValtaNex.Droid
 
 
         /// <summary>
-        /// Override for back button on toolbar, navigating one step back in stack, or closing the app if at bottom of stack
+        /// Override for the back button, navigating one step back in stack, or closing the app if at bottom of stack
         /// </summary>
         public override void OnBackPressed()
         {

@@ -16,7 +16,7 @@ namespace ValtaNex.Droid
         void SetToolbarColor(Color color);
 
         /// <summary>
-        /// The parameterless overloads presumably restore default colors.
+        /// The parameterless overloads restore the default colors.
         /// </summary>
         void SetToolbarColor();
 

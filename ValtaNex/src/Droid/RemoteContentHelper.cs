@@ -23,8 +23,8 @@ namespace ValtaNex.Droid
                 {
                     string path = await rc.GetFilePathIfExists(url);
 
-                    // Assumes the path exists once preload succeeded; a null path would throw
-                    // outside the Java catch.
+                    // Assumes the path exists once preload succeeded; a null path throws a
+                    // NullPointerException, which the Java catch turns into null.
                     return new Java.IO.File(path);
                 }
                 else

@@ -102,8 +102,7 @@ namespace ValtaNex.Droid
             var sankPlaceContentFragment = SankPlaceContentFragment.newInstance(mSankPlace, Resources.GetString(Resource.String.text_sankeplace));
             fragments_content.Add(sankPlaceContentFragment);
             
-            // With zero ingredients the details line shows only the biotop title, as set in
-            // OnCreateView.
+            // With zero ingredients the details line shows only the biotop title.
             var ingredients = await Database.Instance.GetIngredientsBySankPlace(mSankPlace);
             // A page left while the query ran is no longer added, and has nothing left to fill.
             if (!IsAdded)

@@ -14,7 +14,7 @@ namespace ValtaNex.Droid
 {
 
     /// <summary>
-    /// Fragment for a list of scans. Used in each tab of UserInfoFragmant 
+    /// Fragment for a list of sanked items. Used in the finds tab of ProfileFragment
     /// </summary>
 
     public class SankedItemListFragment : Fragment, GenericPagerFragment
@@ -41,7 +41,7 @@ namespace ValtaNex.Droid
                await Refresh();
         }
 
-        // Remove a sanked item from the adapter, local storage and remote storage
+        // After a confirmation, remove a sanked item from remote and local storage
         private async Task RemoveSankedItem(UserInfoData.SankedItem sankedItem)
         {
             try

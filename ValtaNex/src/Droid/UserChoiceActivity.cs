@@ -8,7 +8,7 @@ using Android.Views;
 namespace ValtaNex.Droid
 {
     /// <summary>
-    /// First-run screen offering sign-up, login or skipping straight to the main screen.
+    /// Screen offering sign-up, login or skipping straight to the main screen.
     /// </summary>
     [Activity(Label = "@string/app_name",  ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait,
         WindowSoftInputMode = SoftInput.AdjustPan)]

@@ -218,8 +218,8 @@ namespace ValtaNex.Droid
 
                 int finalWidth = maxWidth;
                 int finalHeight = maxHeight;
-                // Example: a 4000x3000 image in 1080x1080 has ratio 1.33 below 1.0, so the height
-                // becomes 1080 / 1.33 = 810.
+                // Example: a 4000x3000 image in 1080x1080 has ratio 1.33, above the bounds' 1.0,
+                // so the height becomes 1080 / 1.33 = 810.
                 if (ratioMax > ratioBitmap)
                 {
                     finalWidth = (int)(maxHeight * ratioBitmap);

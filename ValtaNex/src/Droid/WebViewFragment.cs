@@ -83,8 +83,8 @@ namespace ValtaNex.Droid
 
 
         /// <summary>
-        /// Any failure extracting the host name yields null instead of throwing out of title
-        /// lookup.
+        /// A URL that cannot be parsed gives an empty title; any other failure yields null instead
+        /// of throwing out of title lookup.
         /// </summary>
         public override string GetFragmentTitle(Context activity)
         {

@@ -7,7 +7,7 @@ namespace ValtaNex.Helpers
 	{
 		public void sortItems()
 		{
-			// Ordinal, culture-aware comparison of Title; null titles sort first.
+			// Culture-sensitive comparison of Title; null titles sort first.
 			Items.Sort((x, y) => String.Compare(x.Title, y.Title));
 		}
 

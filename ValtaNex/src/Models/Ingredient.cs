@@ -171,7 +171,7 @@ namespace ValtaNex.Models
 
 
             }
-            // Returns an empty string when there are no seasons or none of the ids fall in 1–12.
+            // Returns an empty string when there are no seasons.
             return whichIcon;
         }
 
