@@ -124,7 +124,7 @@ namespace Android.Views.Animations
     [Register("android/view/animation/Animation", DoNotGenerateAcw = true)]
     public abstract class Animation : Java.Lang.Object
     {
-        // The resource it was loaded from, for the screen and the log.
+        // The resource it was loaded from.
         internal string Source { get; set; }
     }
 

@@ -349,7 +349,7 @@ namespace Android.Content.PM
 
         public bool HasSystemFeature(string name) => Device.HasSystemFeature(name);
 
-        // The device's own camera and gallery answer their intents.
+        // The device's own camera, gallery and browser answer their intents.
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
         {
             var list = new List<ResolveInfo>();

@@ -40,7 +40,7 @@ namespace Android.Media
         bool prepared;
         int position;
         long since;
-        int starts;
+        int scheduleGeneration;
         IOnCompletionListener completionListener;
 
         public bool IsPlaying { get; private set; }
@@ -54,7 +54,7 @@ namespace Android.Media
 
         public event EventHandler Completion;
 
-        // The stand-in player never fails.
+        // The stand-in player never raises Error.
         public event EventHandler<ErrorEventArgs> Error
         {
             add
@@ -127,11 +127,11 @@ namespace Android.Media
         {
             since = System.Environment.TickCount64;
             // The media ends after its length (a second when that is unknown, as for the placeholder videos).
-            int run = ++starts;
+            int generation = ++scheduleGeneration;
             var left = Duration > 0 ? Duration - position : 1000;
             Device.PostDelayed(() =>
             {
-                if (IsPlaying && run == starts)
+                if (IsPlaying && generation == scheduleGeneration)
                 {
                     position = Math.Max(position, Duration);
                     Complete();
@@ -174,7 +174,7 @@ namespace Android.Media
             position = 0;
         }
 
-        // The end of the media, when the device says so.
+        // The end of the media, when the timer that Schedule set runs out.
         internal void Complete()
         {
             IsPlaying = false;
@@ -257,7 +257,7 @@ namespace Android.Media
 
     static class AudioProbe
     {
-        static readonly int[] Mpeg2Layer3 = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
+        static readonly int[] Mpeg2Layer3Bitrates = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
 
         // (mime type, duration in ms) or null when the file is not MPEG-2 Layer III.
         public static Tuple<string, long> Read(string path)
@@ -277,7 +277,7 @@ namespace Android.Media
                 {
                     continue;
                 }
-                int bitrate = Mpeg2Layer3[bitrateIndex] * 1000;
+                int bitrate = Mpeg2Layer3Bitrates[bitrateIndex] * 1000;
                 return Tuple.Create("audio/mpeg", (d.Length - p) * 8000L / bitrate);
             }
             return null;

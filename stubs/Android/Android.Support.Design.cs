@@ -105,7 +105,7 @@ namespace Android.Support.Design.Widget
             selectedTab = null;
         }
 
-        // A tap on a tab: selects it and moves the pager to its page.
+        // Selects the tab; on a tap (updatePager) it also moves the pager to its page.
         internal void SelectTab(Tab tab, bool updatePager)
         {
             if (tab == null)

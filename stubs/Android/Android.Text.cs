@@ -1,4 +1,4 @@
-// Stand-in of Android.Text, Android.Text.Util and Android.Views.InputMethods for the ValtaNex app on the plain device (not the real SDK).
+// Stand-in of Android.Text.Util and Android.Views.InputMethods for the ValtaNex app on the plain device (not the real SDK).
 using System;
 using Android.Widget;
 

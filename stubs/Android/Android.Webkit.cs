@@ -74,7 +74,7 @@ namespace Android.Webkit
     public class WebView : ViewGroup
     {
         WebViewClient client = new WebViewClient();
-        int load;
+        int loadGeneration;
 
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -98,24 +98,24 @@ namespace Android.Webkit
         // Fetches a loopback page off the UI thread (other URLs only get the two calls); each URL of the redirect chain gets OnPageStarted, the last one OnPageFinished.
         public void LoadUrl(string url)
         {
-            int mine = ++load;
-            Device.Post(() => Start(url, mine));
+            int generation = ++loadGeneration;
+            Device.Post(() => Start(url, generation));
         }
 
-        void Start(string url, int mine)
+        void Start(string url, int generation)
         {
-            if (mine != load)
+            if (generation != loadGeneration)
             {
                 return;
             }
             Url = url;
             client.OnPageStarted(this, url, null);
-            Task.Run(() => Fetch(url)).ContinueWith(t => Device.Post(() => Arrived(url, mine, t)));
+            Task.Run(() => Fetch(url)).ContinueWith(t => Device.Post(() => Arrived(url, generation, t)));
         }
 
-        void Arrived(string url, int mine, Task<Tuple<string, string>> fetch)
+        void Arrived(string url, int generation, Task<Tuple<string, string>> fetch)
         {
-            if (mine != load)
+            if (generation != loadGeneration)
             {
                 return;
             }
@@ -130,7 +130,7 @@ namespace Android.Webkit
             {
                 if (!client.ShouldOverrideUrlLoading(this, next))
                 {
-                    Start(next, mine);
+                    Start(next, generation);
                 }
                 return;
             }

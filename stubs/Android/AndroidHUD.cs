@@ -15,7 +15,7 @@ namespace AndroidHUD
     {
         static AndHUD shared;
 
-        int shown;
+        int generation;
 
         AndHUD()
         {
@@ -42,7 +42,7 @@ namespace AndroidHUD
 
         public void Dismiss(Context context = null)
         {
-            shown++;
+            generation++;
             IsShowing = false;
             Status = null;
             IsSuccess = false;
@@ -50,7 +50,7 @@ namespace AndroidHUD
 
         void Display(string status, bool success, TimeSpan? timeout)
         {
-            int id = ++shown;
+            int id = ++generation;
             IsShowing = true;
             Status = status;
             IsSuccess = success;
@@ -58,7 +58,7 @@ namespace AndroidHUD
             {
                 Android.App.Device.PostDelayed(() =>
                 {
-                    if (shown == id)
+                    if (generation == id)
                     {
                         // A message that came and went between two screens still shows in the printout.
                         Android.App.Device.Note("~ HUD \"" + status + "\"" + (success ? " ✓" : ""));

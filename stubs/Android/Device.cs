@@ -246,7 +246,7 @@ namespace Android.App
 
             public override SynchronizationContext CreateCopy() => this;
 
-            // async void methods: the loop is not idle while one is running.
+            // async void methods: while one is running, the loop needs a longer quiet spell to be idle.
             public override void OperationStarted() => Interlocked.Increment(ref operations);
 
             public override void OperationCompleted() => Interlocked.Decrement(ref operations);
@@ -892,8 +892,8 @@ namespace Android.App
                         }
                     }
                 }
-                var names = tag.Contains('.') ? new[] { tag } : new[] { "android.widget." + tag, "android.view." + tag, "android.webkit." + tag };
-                foreach (var n in names)
+                var candidates = tag.Contains('.') ? new[] { tag } : new[] { "android.widget." + tag, "android.view." + tag, "android.webkit." + tag };
+                foreach (var n in candidates)
                 {
                     if (viewTypes.TryGetValue(n, out var known))
                     {

@@ -32,8 +32,8 @@ public static class Server
 	static string Base(HttpContext c) => $"{c.Request.Scheme}://{c.Request.Host}";
 	static IResult Ok(object o) => Results.Json(o, Json);
 	static IResult Error(int status, string message) => Results.Json(new { errorMessage = message }, Json, statusCode: status);
-	static Dictionary<string, string> P(HttpContext c) => (Dictionary<string, string>)c.Items["p"];
-	static string Get(HttpContext c, string key) => P(c).TryGetValue(key, out var v) && v != "null" ? v : null;
+	static Dictionary<string, string> Params(HttpContext c) => (Dictionary<string, string>)c.Items["p"];
+	static string Get(HttpContext c, string key) => Params(c).TryGetValue(key, out var v) && v != "null" ? v : null;
 
 	static byte[] Base64(string s)
 	{

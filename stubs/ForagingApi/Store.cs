@@ -60,7 +60,7 @@ public class Store
 	// Call under Gate: JsonNode materializes lazily, so even reads are not thread-safe.
 	// The seed array for the requested kind (content "adult" or "child") with every "/media/..." string made absolute: an entry
 	// whose "content" is the other kind is left out (an entry without it, or whose "content" is its body, goes to both).
-	// The hash is SHA-256 (hex) of exactly what is sent.
+	// The hash is SHA-256 (hex) of the data array exactly as sent.
 	public (string Data, string Hash) Feed(string seedKey, string content, string baseUrl)
 	{
 		var entries = Seed[seedKey].AsArray().Where(e => !(e["content"] is JsonValue kind && (string)kind != content));

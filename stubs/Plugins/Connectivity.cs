@@ -1,5 +1,5 @@
 // Stand-in for the Xam.Plugin.Connectivity package (namespace Plugin.Connectivity): only
-// CrossConnectivity.Current.IsConnected, which ValtaNex's Datalayer checks before a request.
+// CrossConnectivity.Current.IsConnected, which ValtaNex's Datalayer checks when a request fails.
 using System.Linq;
 using System.Net.NetworkInformation;
 

@@ -29,14 +29,14 @@ namespace ValtaNex.Tests
         }
 
         // The user as the server holds it.
-        static JToken Server() => JObject.Parse(Query(() => Http.GetStringAsync(
+        static JToken ServerUser() => JObject.Parse(Query(() => Http.GetStringAsync(
             $"{TestEnv.BaseUrl}/api/User?access_token=t&user_id={Settings.UserID}&user_token={Settings.UserToken}")))["Data"];
 
         // A find with a small JPEG when photo is set.
-        static void Find(int ingredient, string note, double lat, bool photo)
+        static void Find(int ingredient, string note, double coordinate, bool photo)
         {
             var images = photo ? new[] { Convert.ToBase64String(new SkiaSharp.SKBitmap(8, 8).Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 90).ToArray()) } : new string[0];
-            Query(async () => { await Datalayer.Instance.SankIngredient(ingredient, note, images, new SankedItem.SankedItemLocation { Latitude = lat, Longitude = lat }); return 0; });
+            Query(async () => { await Datalayer.Instance.SankIngredient(ingredient, note, images, new SankedItem.SankedItemLocation { Latitude = coordinate, Longitude = coordinate }); return 0; });
         }
 
         [Fact]
@@ -48,12 +48,12 @@ namespace ValtaNex.Tests
             var saved = Do("tap bookmark_button");
             Assert.Contains("bookmark_success_text TextView \"Råvaren er gemt på din profil.\"", saved);
             Assert.Contains("bookmark_button Button \"Gem\" @drawable/save_h", saved);
-            Assert.Equal("Ingredient", (string)Server()["Bookmarks"].Single()["Type"]);
+            Assert.Equal("Ingredient", (string)ServerUser()["Bookmarks"].Single()["Type"]);
             Do("tap done");
             var removed = Do("tap bookmark_button");
             Assert.Contains("bookmark_success_text TextView \"Råvaren er fjernet fra dine gemte.\"", removed);
             Assert.Contains("bookmark_button Button \"Gem\" @drawable/save *", removed);
-            Assert.Empty(Server()["Bookmarks"]);
+            Assert.Empty(ServerUser()["Bookmarks"]);
             Assert.Empty(Query(() => Database.Instance.Connection.Table<Bookmark>().ToListAsync()));
 
             Do("tap done");
@@ -64,7 +64,7 @@ namespace ValtaNex.Tests
             var row = Do("tap button_bookmark 1");
             Assert.Contains("\"Råvaren er gemt på din profil.\"", row);
             Assert.Contains("textview_content_image_headline TextView \"Ramsløg\"\n          button_bookmark Button \"Gem\" @drawable/save_h", row);
-            Assert.Equal(new[] { "Ingredient", "Recipe" }, Server()["Bookmarks"].Select(b => (string)b["Type"]).OrderBy(t => t));
+            Assert.Equal(new[] { "Ingredient", "Recipe" }, ServerUser()["Bookmarks"].Select(b => (string)b["Type"]).OrderBy(t => t));
             Assert.Equal(new[] { "Ingredient", "Recipe" }, Query(() => Database.Instance.Connection.Table<Bookmark>().ToListAsync()).Select(b => b.Type).OrderBy(t => t));
 
             Query(async () => { await Datalayer.Instance.LogOut(); return 0; });
@@ -95,7 +95,7 @@ namespace ValtaNex.Tests
             Assert.Contains("photo_done Button \"Færdig\"", done);
             Assert.Contains("sank_button Button \"Sank\" @drawable/single_h", done);
 
-            var find = Server()["SankedItems"].Single();
+            var find = ServerUser()["SankedItems"].Single();
             Assert.Equal("Stor plet ved bækken", (string)find["Note"]);
             Assert.Equal(55.6761, (double)find["Location"]["Latitude"]);
             var jpeg = Query(() => Http.GetByteArrayAsync((string)find["Image"]));
@@ -127,7 +127,7 @@ namespace ValtaNex.Tests
             var left = Do("tap confirm_button");
             Assert.Contains("(1 rows)", left);
             Assert.Contains("name TextView \"Ramsløg\"", left);
-            Assert.Equal("Ingredient", (string)Server()["Bookmarks"].Single()["Type"]);
+            Assert.Equal("Ingredient", (string)ServerUser()["Bookmarks"].Single()["Type"]);
             Assert.Single(Query(() => Database.Instance.GetBookmarks()));
             Leave();
         }
@@ -140,7 +140,7 @@ namespace ValtaNex.Tests
             Find(1, "Ved bækken", 55.5, true);
             Do("menu toolbar_item_main");
             var finds = Do("tab TabLayoutContent 1");
-            var date = TimeHelper.TimestampToDate((int)Server()["SankedItems"][1]["Timestamp"]);
+            var date = TimeHelper.TimestampToDate((int)ServerUser()["SankedItems"][1]["Timestamp"]);
             Assert.Matches("#0 LinearLayout\n.*\n +image ImageView [0-9a-f]{32}\\.jpg\n +name TextView \"Ramsløg\"\n +date TextView \"" + date + "\"", finds);
             Assert.Contains("name TextView \"Hyben\"", finds);
             var details = Do("tap \"Ramsløg\"");
@@ -156,7 +156,7 @@ namespace ValtaNex.Tests
             var left = Do("tap confirm_button");
             Assert.Contains("(1 rows)", left);
             Assert.DoesNotContain("\"Ramsløg\"", left);
-            Assert.Equal(5, (int)Server()["SankedItems"].Single()["IngredientID"]);
+            Assert.Equal(5, (int)ServerUser()["SankedItems"].Single()["IngredientID"]);
             Assert.Equal(5, Query(() => Database.Instance.GetSankedItems()).Single().IngredientID);
             Leave();
         }
@@ -168,7 +168,7 @@ namespace ValtaNex.Tests
             Find(5, null, 0, false);
             Do("menu toolbar_item_main");
             var badges = Do("tab TabLayoutContent 2");
-            var date = TimeHelper.TimestampToDate((int)Server()["Badges"][0]["Timestamp"]);
+            var date = TimeHelper.TimestampToDate((int)ServerUser()["Badges"][0]["Timestamp"]);
             Assert.Contains("(3 rows)", badges);
             Assert.Contains("badge ImageView @drawable/badge_color\n          name TextView \"Første fund\"\n          description TextView \"Registrér dit første fund.\"\n          date TextView \"" + date + "\"\n          check ImageView @drawable/check", badges);
             Assert.Contains("badge ImageView @drawable/badge_gray\n          name TextView \"Flittig sanker\"\n          description TextView \"Registrér 5 fund.\"\n        #2", badges);
@@ -196,10 +196,10 @@ namespace ValtaNex.Tests
             var saved = Do("menu profile_save");
             Assert.Contains("HUD \"Gemt\"", saved);
             Assert.Contains("profile_name_field EditText \"Bo Hansen\"\n    profile_email_field EditText \"" + email + "\"", saved);
-            Assert.Equal(email, (string)Server()["Email"]);
+            Assert.Equal(email, (string)ServerUser()["Email"]);
             Leave();
             Query(async () => { await Datalayer.Instance.LoginUser(email, "nyhemmelig"); return 0; });
-            Assert.Equal("Bo Hansen", (string)Server()["Name"]);
+            Assert.Equal("Bo Hansen", (string)ServerUser()["Name"]);
             Start();
             Do("screen");
             Do("menu toolbar_item_main");
@@ -208,7 +208,7 @@ namespace ValtaNex.Tests
             var camera = Do("tap photodialog_button_left");
             Assert.Contains("> android.media.action.IMAGE_CAPTURE", camera);
             Assert.Contains("ingredient_image ImageView bitmap 1080x810", camera);
-            var first = (string)Server()["Avatar"];
+            var first = (string)ServerUser()["Avatar"];
             Assert.StartsWith(TestEnv.BaseUrl, first);
             Assert.Matches("imageViewProfileImage ImageView [0-9a-f]{32}\\.jpg", Do("back"));
             Assert.Contains("dialog ImageDialog", Do("tap imageViewProfileImage"));
@@ -221,7 +221,7 @@ namespace ValtaNex.Tests
             Do("menu action_edit_profile");
             Do("tap change_profile_image");
             Assert.Contains("> android.intent.action.PICK", Do("tap dialog_button"));
-            Assert.NotEqual(first, (string)Server()["Avatar"]);
+            Assert.NotEqual(first, (string)ServerUser()["Avatar"]);
             Assert.DoesNotContain("\n! ", Do("back"));
             Leave();
         }
