@@ -1,8 +1,8 @@
 namespace ValtaNex
 {
     /// <summary>
-    /// The content data's type strings map to these values (Content.GetContentBlockType); unrecognized ones map to
-    /// Unknown. The numbers are the list's view types.
+    /// The content data's type strings map to these values (Content.GetContentBlockType);
+    /// unrecognized ones map to Unknown. The numbers are the list's view types.
     /// </summary>
     public enum ContentBlockType
     {

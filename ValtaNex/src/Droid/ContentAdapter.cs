@@ -55,9 +55,9 @@ namespace ValtaNex.Droid
         {
             int itemType = GetItemViewType(position);
 
-            // Text, Bullet, Italic, Bold and Headline all share ContentGenericTextViewHolder and differ only in
-            // layout. These rows assume the block is a Content whose view model matches the type.
-            // Otherwise the cast yields null and the call throws.
+            // Text, Bullet, Italic, Bold and Headline all share ContentGenericTextViewHolder and
+            // differ only in layout. These rows assume the block is a Content whose view model
+            // matches the type. Otherwise the cast yields null and the call throws.
             if (itemType == (int)ContentBlockType.Text)
             {
                 ContentGenericTextViewHolder vh = holder as ContentGenericTextViewHolder;
