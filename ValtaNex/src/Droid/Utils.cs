@@ -153,15 +153,25 @@ namespace ValtaNex.Droid
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ImageView, string> RequestedUrls = new System.Runtime.CompilerServices.ConditionalWeakTable<ImageView, string>();
 
         /// <summary>
+        /// The downloaded file, or null when the download fails or the view was asked for another
+        /// URL meanwhile.
+        /// </summary>
+        static async Task<Java.IO.File> GetFileStillRequested(ImageView imageView, string url)
+        {
+            RequestedUrls.AddOrUpdate(imageView, url);
+            Java.IO.File f = await RemoteContentHelper.GetFileFromUrl(url);
+            return f != null && RequestedUrls.TryGetValue(imageView, out var requested) && requested == url ? f : null;
+        }
+
+        /// <summary>
         /// Downloads first and loads the local file through Glide; when the download fails, or the
         /// view was asked for another URL meanwhile, the view is left unchanged.
         /// </summary>
         public static async Task LoadRemoteImageUrl(this ImageView imageView, Context context, string url)
         {
-            RequestedUrls.AddOrUpdate(imageView, url);
-            Java.IO.File f = await RemoteContentHelper.GetFileFromUrl(url);
+            Java.IO.File f = await GetFileStillRequested(imageView, url);
 
-            if (f != null && RequestedUrls.TryGetValue(imageView, out var requested) && requested == url)
+            if (f != null)
             {
                 Glide.With(context)
                     .Load(f)
@@ -174,10 +184,9 @@ namespace ValtaNex.Droid
 
         public static async Task LoadRemoteImageUrl(this ImageView imageView, Context context, string url, Drawable placeholder)
         {
-            RequestedUrls.AddOrUpdate(imageView, url);
-            Java.IO.File f = await RemoteContentHelper.GetFileFromUrl(url);
+            Java.IO.File f = await GetFileStillRequested(imageView, url);
 
-            if (f != null && RequestedUrls.TryGetValue(imageView, out var requested) && requested == url)
+            if (f != null)
             {
                 Glide.With(context)
                     .Load(f)
